@@ -105,14 +105,14 @@ namespace IMAPWriter
                 {
                     // On a failed login the other of the two hosts is tried once, and Constants
                     // keeps that host for later reconnects.
-                    if (Constants.IMAPServerName.ToLower().Contains("imap.notes.ap.collabserv.com"))
+                    if (Constants.IMAPServerName.ToLower().Contains(Constants.IBMVerseAPServer))
                     {
-                        Constants.IMAPServerName = "imap.notes.na.collabserv.com";
+                        Constants.IMAPServerName = Constants.IBMVerseNAServer;
                     }
 
                     else
                     {
-                        Constants.IMAPServerName = "imap.notes.ap.collabserv.com";
+                        Constants.IMAPServerName = Constants.IBMVerseAPServer;
                     }
 
                     // A fresh client replaces the old one before connecting to the second host,
