@@ -39,6 +39,26 @@ namespace GMailBackup.Tests
             }
         }
 
+        /// <summary>Appends one small mail per subject to the folder, creating the folder.</summary>
+        public static void Seed(string user, string password, string folderName, params string[] subjects)
+        {
+            using (ImapClient client = Open(user, password))
+            {
+                IMailFolder folder = folderName == "INBOX" ? client.Inbox : client.GetFolder(client.PersonalNamespaces[0]).Create(folderName, true);
+                foreach (string subject in subjects)
+                {
+                    MimeKit.MimeMessage message = new MimeKit.MimeMessage();
+                    message.From.Add(new MimeKit.MailboxAddress("Sender", "sender@gmail.test"));
+                    message.To.Add(new MimeKit.MailboxAddress("", user));
+                    message.Subject = subject;
+                    message.Date = new System.DateTimeOffset(2026, 3, 10, 9, 0, 0, System.TimeSpan.Zero);
+                    message.Body = new MimeKit.TextPart("plain") { Text = "Body of " + subject };
+                    folder.Append(message);
+                }
+                client.Disconnect(true);
+            }
+        }
+
         /// <summary>The subjects of the mails in one folder.</summary>
         public static List<string> Subjects(string user, string password, string folderName)
         {

@@ -21,11 +21,31 @@ namespace TORTEZA.WebMailReader
         }
         #region Events
         //Event Handler
-        public event AttachmentFound eGetAttachment;
-        public event FolderFound eGetFolder;
-        public event MailFound eGetMail;
-        public event MailboxFound eGetMailbox;
-        public event UpdatePercentage eGetPercentage;
+        public event AttachmentFound eGetAttachment
+        {
+            add { m_AttachmentFound += value; }
+            remove { m_AttachmentFound -= value; }
+        }
+        public event FolderFound eGetFolder
+        {
+            add { m_FolderFound += value; }
+            remove { m_FolderFound -= value; }
+        }
+        public event MailFound eGetMail
+        {
+            add { m_MailFound += value; }
+            remove { m_MailFound -= value; }
+        }
+        public event MailboxFound eGetMailbox
+        {
+            add { m_MailboxFound += value; }
+            remove { m_MailboxFound -= value; }
+        }
+        public event UpdatePercentage eGetPercentage
+        {
+            add { m_UpdatePercentage += value; }
+            remove { m_UpdatePercentage -= value; }
+        }
         #endregion
 
         #region Accessors
@@ -74,20 +94,60 @@ namespace TORTEZA.WebMailReader
 
         #region ICloud Members
         #region Events
-        public event DocumentFound eventDocumentFound;
-        public event ContactEntry eveContactEntry;
-        public event CalendarEntry eveCalendarEntry;
-        public event Documentdownload eveDocumentdownload;
-        public event DocumentFailure eventDocumentFailure;
-        public event NetworkFailure eventNetWorkFailure;
-        public event MailboxCompletion eventMailboxCompletion;
-        public event ItemDownloadError eventItemDownloadError;
-        public event SetLastErrorCode eveSetLastErrorCode;
+        public event DocumentFound eventDocumentFound
+        {
+            add { m_DocumentFound += value; }
+            remove { m_DocumentFound -= value; }
+        }
+        public event ContactEntry eveContactEntry
+        {
+            add { m_ContactEntry += value; }
+            remove { m_ContactEntry -= value; }
+        }
+        public event CalendarEntry eveCalendarEntry
+        {
+            add { m_CalendarEntry += value; }
+            remove { m_CalendarEntry -= value; }
+        }
+        public event Documentdownload eveDocumentdownload
+        {
+            add { m_Documentdownload += value; }
+            remove { m_Documentdownload -= value; }
+        }
+        public event DocumentFailure eventDocumentFailure
+        {
+            add { m_DocumentFailure += value; }
+            remove { m_DocumentFailure -= value; }
+        }
+        public event NetworkFailure eventNetWorkFailure
+        {
+            add { m_NetworkFailure += value; }
+            remove { m_NetworkFailure -= value; }
+        }
+        public event MailboxCompletion eventMailboxCompletion
+        {
+            add { m_MailboxCompletion += value; }
+            remove { m_MailboxCompletion -= value; }
+        }
+        public event ItemDownloadError eventItemDownloadError
+        {
+            add { m_ItemDownloadError += value; }
+            remove { m_ItemDownloadError -= value; }
+        }
+        public event SetLastErrorCode eveSetLastErrorCode
+        {
+            add { m_SetLastErrorCode += value; }
+            remove { m_SetLastErrorCode -= value; }
+        }
         /// <summary>
         /// Has its own invocation list apart from eventNetWorkFailure, so a handler on one gets
         /// nothing raised on the other.
         /// </summary>
-        public event NetworkFailure eveNetworkFailure;
+        public event NetworkFailure eveNetworkFailure
+        {
+            add { m_NetworkFailureSecondary += value; }
+            remove { m_NetworkFailureSecondary -= value; }
+        }
 
         #endregion
         #region Methods

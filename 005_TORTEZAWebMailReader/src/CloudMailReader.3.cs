@@ -401,7 +401,7 @@ namespace TORTEZA.WebMailReader
 
                                 // v is the consumer callback. A mail is passed on only when
                                 // processing succeeded and the last server reply was accepted.
-                                if (v != null && isEntryFound != false && objMailItem != null && objParam.isMailProper && objParam.result)
+                                if (m_MailFound != null && isEntryFound != false && objMailItem != null && objParam.isMailProper && objParam.result)
                                 {
                                     if (m_IsDemo)
                                         if (m_DemoMailCount >= 100)
@@ -425,7 +425,7 @@ namespace TORTEZA.WebMailReader
                                                break;
                                        }
 
-                                    if (v != null)
+                                    if (m_MailFound != null)
                                     {
                                         // The counter goes up before the cap check, so in demo
                                         // mode the 101st mail is counted but never passed on.
@@ -436,7 +436,7 @@ namespace TORTEZA.WebMailReader
                                             break;
                                         }
 
-                                        v(objMailItem);
+                                        m_MailFound(objMailItem);
                      
                                     }
                                     // Only mails that were passed on are recorded as downloaded.

@@ -35,9 +35,9 @@ namespace TORTEZA.WebMailReader
                     LastErrorCode = ErrorCode_Messages.OpenConnection_Success;
                 }
 
-                if (ag != null)
+                if (m_SetLastErrorCode != null)
                 {
-                    ag(p_ErrorCode);
+                    m_SetLastErrorCode(p_ErrorCode);
 
                 }
             }
@@ -115,9 +115,9 @@ namespace TORTEZA.WebMailReader
                     return true;
                 }
 
-                if (v != null)
+                if (m_MailFound != null)
                 {
-                    v(p_objMail);
+                    m_MailFound(p_objMail);
                 }
 
                 // The demo count is raised even when demo mode is off. It is also raised before
@@ -568,13 +568,13 @@ namespace TORTEZA.WebMailReader
                         // exists, no stop was asked for, and the response was both proper and
                         // successful. Any other case forces bMailParsing to false, so the mail is
                         // listed as invalid.
-                        if (v != null && bMailParsing != false && mail != null && m_bStopProcess == false && responseParams.isMailProper == true && responseParams.result == true)
+                        if (m_MailFound != null && bMailParsing != false && mail != null && m_bStopProcess == false && responseParams.isMailProper == true && responseParams.result == true)
                         {
                             m_objLogFile.LogInformation(CLASS_NAME + " ProcessMail Raise mail event.");
                             // Locking the handler serialises the event across the download
                             // threads, so subscribers receive one mail at a time.
-                            lock (v)
-                                v(mail);
+                            lock (m_MailFound)
+                                m_MailFound(mail);
                             m_objLogFile.LogInformation(CLASS_NAME + " ProcessMail Out of mail event.");
                             string strUID = mailId.GetUniqueID();
                             // A mail that now downloads correctly is removed from the invalid list

@@ -516,8 +516,8 @@ namespace TORTEZA.WebMailReader
 
             // This forwards the attachment event to the subscriber only when the process has not
             // been stopped.
-            if (t != null)
-                t(p_obj);
+            if (m_AttachmentFound != null)
+                m_AttachmentFound(p_obj);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -732,8 +732,8 @@ namespace TORTEZA.WebMailReader
                     m_folderList.Add(nFolderID.m_strFolderID, tempFolderContinEntry);
                 }
 
-                if (u != null && !m_bStopProcess)
-                    u(newFolder);
+                if (m_FolderFound != null && !m_bStopProcess)
+                    m_FolderFound(newFolder);
             }
             catch (Exception exp)
             {
@@ -927,13 +927,13 @@ namespace TORTEZA.WebMailReader
 
             try
             {
-                if (ai == null)
+                if (m_RemoteCertificateValidationCallback == null)
                 {
-                    ai = new RemoteCertificateValidationCallback(RemoteCerificateValidationCallBack);
+                    m_RemoteCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
                 }
                 // This sets a process-wide callback. SslStream uses its own callback or the
                 // default validation, not this one.
-                System.Net.ServicePointManager.ServerCertificateValidationCallback = ai;
+                System.Net.ServicePointManager.ServerCertificateValidationCallback = m_RemoteCertificateValidationCallback;
                 m_objLogFile.LogInformation(CLASS_NAME + "  --AuthenticateASClient-- In AuthenticateASClient method.");
                 if (m_bStopProcess)
                 {
@@ -1053,8 +1053,8 @@ namespace TORTEZA.WebMailReader
                                 LastErrorCode = ErrorCode_Messages.NetConnectionDropped;
                             }
 
-                            if (ag != null)
-                                ag(connectionStatus);
+                            if (m_SetLastErrorCode != null)
+                                m_SetLastErrorCode(connectionStatus);
                             Thread.Sleep(10 * 1000);
 
                             if ((connected = InternetConnectionCheck()) == true)
@@ -1064,8 +1064,8 @@ namespace TORTEZA.WebMailReader
                                 {
                                     LastErrorCode = ErrorCode_Messages.Success;
                                 }
-                                if (ag != null)
-                                    ag(connectionStatus);
+                                if (m_SetLastErrorCode != null)
+                                    m_SetLastErrorCode(connectionStatus);
 
                                 break;
                             }

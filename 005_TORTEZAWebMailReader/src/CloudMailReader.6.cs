@@ -557,9 +557,9 @@ namespace TORTEZA.WebMailReader
 
                             // v receives each parsed message, and only messages actually handed to
                             // v are counted.
-                            if (mail != null && v != null)
+                            if (mail != null && m_MailFound != null)
                             {
-                                v(mail);
+                                m_MailFound(mail);
                                 m_uiFolderItemsCnt++;
                             }
                         }
@@ -593,9 +593,9 @@ namespace TORTEZA.WebMailReader
 
                 if (LastErrorCode == ErrorCode_Messages.DownloadCompleted)
                 {
-                    if (r != null)
+                    if (m_FolderItemsCompletion != null)
                     {
-                        r(folderComletion);
+                        m_FolderItemsCompletion(folderComletion);
                     }
 
                     // After a complete quick scan, the mail list is dropped unless server deletion
@@ -609,9 +609,9 @@ namespace TORTEZA.WebMailReader
             }
             else if (LastErrorCode == ErrorCode_Messages.DownloadCompleted)
             {
-                if (r != null)
+                if (m_FolderItemsCompletion != null)
                 {
-                    r(folderComletion);
+                    m_FolderItemsCompletion(folderComletion);
                 }
 
             }
@@ -876,10 +876,10 @@ namespace TORTEZA.WebMailReader
                 if (m_bStopProcess)
                     break;
                 mail = ProcessMAIL(p_objGetParams, item);
-                if (v != null && mail != null)
+                if (m_MailFound != null && mail != null)
                 {
                     processedMail++;
-                    v(mail);
+                    m_MailFound(mail);
                 }
 
             }

@@ -17,49 +17,44 @@ namespace TORTEZA.WebMailReader
 {
     public partial class CloudMailReader :  ICloudReader
     {
-        #region Variables
-
-        public Guid m_ReaderGuid { get; set; }
-
-        #endregion
 
 
 
         #region Events
         public event CalendarFound eventCalendarFound
         {
-            add { k += value; }
-            remove { k -= value; }
+            add { m_CalendarFound += value; }
+            remove { m_CalendarFound -= value; }
         }
         public event ContactFound eventContactFound
         {
-            add { l += value; }
-            remove { l -= value; }
+            add { m_ContactFound += value; }
+            remove { m_ContactFound -= value; }
         }
         public event DistributionListFound eventDistListFound
         {
-            add { m += value; }
-            remove { m -= value; }
+            add { m_DistributionListFound += value; }
+            remove { m_DistributionListFound -= value; }
         }
         public event JournalFound eventJournalFound
         {
-            add { n += value; }
-            remove { n -= value; }
+            add { m_JournalFound += value; }
+            remove { m_JournalFound -= value; }
         }
         public event NoteFound eventNoteFound
         {
-            add { p += value; }
-            remove { p -= value; }
+            add { m_NoteFound += value; }
+            remove { m_NoteFound -= value; }
         }
         public event TaskFound eventTaskFound
         {
-            add { q += value; }
-            remove { q -= value; }
+            add { m_TaskFound += value; }
+            remove { m_TaskFound -= value; }
         }
         public event FolderItemsCompletion eFolderItemsCompletion
         {
-            add { r += value; }
-            remove { r -= value; }
+            add { m_FolderItemsCompletion += value; }
+            remove { m_FolderItemsCompletion -= value; }
         }
 
 
@@ -195,8 +190,8 @@ namespace TORTEZA.WebMailReader
             foreach (string key in m_folderList.Keys)
             {
                 m_FolderCount++;
-                if (m_folderList[key] != null && u != null)
-                    u(m_folderList[key].foder);
+                if (m_folderList[key] != null && m_FolderFound != null)
+                    m_FolderFound(m_folderList[key].foder);
             }
             return m_FolderCount;
         }//ending
@@ -211,8 +206,8 @@ namespace TORTEZA.WebMailReader
 
             uiMailBoxCount++;
 
-            if (w != null)
-                w(m_objMailbox);
+            if (m_MailboxFound != null)
+                m_MailboxFound(m_objMailbox);
 
             return uiMailBoxCount;
         }//ending
@@ -278,9 +273,9 @@ namespace TORTEZA.WebMailReader
                 }
 
                 l_objAttachment = GetAttachment(objAttachmentID);
-                if (this.t != null && l_objAttachment != null)
+                if (this.m_AttachmentFound != null && l_objAttachment != null)
                 {
-                    t(l_objAttachment);
+                    m_AttachmentFound(l_objAttachment);
                     uiAttachmentCount++;
                 }
 
@@ -329,10 +324,10 @@ namespace TORTEZA.WebMailReader
                         break;
                     }
                     l_objMail = ProcessMAIL(null, objmailID);
-                    if (this.v != null && l_objMail != null && this.m_bStopProcess == false)
+                    if (this.m_MailFound != null && l_objMail != null && this.m_bStopProcess == false)
                     {
                         uiMailCount++;
-                        v(l_objMail);
+                        m_MailFound(l_objMail);
 
                     }
                 }//ending 
@@ -373,6 +368,14 @@ namespace TORTEZA.WebMailReader
             {
                 m_objLogFile.LogError(CLASS_NAME, "Reset", ex);
             }
+        }
+
+        /// <summary>
+        /// The reader holds one user's mailbox, so resetting that user resets the reader.
+        /// </summary>
+        public void Reset(ClsStopProcessParams p_objStopParams)
+        {
+            Reset();
         }
         #endregion
         #region ReadConfigValue
@@ -507,7 +510,7 @@ namespace TORTEZA.WebMailReader
         {
             try
             {
-                Dns.GetHostEntry("www.google.com");
+                Dns.GetHostEntry(ConfigurationManager.AppSettings["www.google.com"] ?? "www.google.com");
                 this.m_bInternetConnection = true;
                 return true;
             }
@@ -803,6 +806,14 @@ namespace TORTEZA.WebMailReader
             {
             }
             return this.m_bStopProcess;
+        }
+
+        /// <summary>
+        /// The reader holds one user's mailbox, so stopping that user stops the reader.
+        /// </summary>
+        public bool StopProcess(ClsStopProcessParams p_objStopParams)
+        {
+            return StopProcess();
         }
         #endregion
         #endregion

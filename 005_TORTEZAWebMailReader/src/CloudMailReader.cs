@@ -8,13 +8,9 @@ using System.Threading;
 
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.Reader;
-using TORTEZA.Reader.AttachmentParser;
-using TORTEZA.Reader.Interface;
-using TORTEZA.Reader.MIMEParser;
 using TORTEZA.Reader.Reader2;
 using Logger;
 using System.Resources;
-using PstParserAPI = TORTEZA.Reader.PstParserAPI;
 
 namespace TORTEZA.WebMailReader
 {
@@ -31,7 +27,7 @@ namespace TORTEZA.WebMailReader
         #region Declaration
         
         #region Variable Declaration
-        public static ExceptionLogger m_objLogFile;
+        public static ExceptionLogger m_objLogFile = new ExceptionLogger("CloudMailReader");
         public String CLASS_NAME = "CloudMailReader";
         
         internal Guid m_GUID;
@@ -79,6 +75,7 @@ namespace TORTEZA.WebMailReader
         TORTEZA.Reader.Reader2.ICloudReader.ItemDownloadError m_ItemDownloadError;
         TORTEZA.Reader.Reader2.ICloudReader.SetLastErrorCode m_SetLastErrorCode;
         TORTEZA.Reader.Reader2.ICloudReader.NetworkFailure m_NetworkFailureSecondary;
+        static RemoteCertificateValidationCallback m_RemoteCertificateValidationCallback;
         #endregion Events
         int m_LastPercentage = 0;
         int MAX_PERCENTAGE = 100;

@@ -4,11 +4,24 @@ using System.Collections;
 namespace TORTEZA.SysMessagingItems
 {
     /// <summary>
-    /// The kind of a message item; writers route an item by it.
+    /// The kind of a message item; writers route an item by it. The readers' names for a mail
+    /// share the value of Mail.
     /// </summary>
     public enum IPMClassType
     {
-        Mail
+        Mail,
+        MAIL = Mail,
+        IPM_NOTE = Mail,
+        IMAPEmail = Mail,
+        E_MAIL = Mail,
+        Contact,
+        Appointment,
+        Document,
+        Message,
+        MeetingRequest,
+        MailFolder,
+        Task,
+        REPORT
     }
 
     /// <summary>
@@ -19,6 +32,49 @@ namespace TORTEZA.SysMessagingItems
     {
         public IPMClassType m_objIPMClassType;
         public ArrayList Attachments = new ArrayList();
+    }
+
+    /// <summary>
+    /// The ID of an item within its folder.
+    /// </summary>
+    [Serializable]
+    public class GenericItemID
+    {
+        public FolderID m_objFolderID;
+
+        public virtual string GetUniqueID()
+        {
+            return m_objFolderID.GetUniqueFolderID();
+        }
+    }
+
+    /// <summary>
+    /// The ID of a mail: its folder's unique ID and the mail's own ID, joined by '|'.
+    /// </summary>
+    [Serializable]
+    public class MailID : GenericItemID
+    {
+        public string m_strMailID;
+
+        public MailID(string p_strReaderID, string p_strMailboxID, string p_strFolderID, string p_strMailID)
+        {
+            m_objFolderID = new FolderID(p_strReaderID, p_strMailboxID, p_strFolderID);
+            m_strMailID = p_strMailID;
+        }
+
+        public override string GetUniqueID()
+        {
+            return base.GetUniqueID() + FolderID.SEPARATOR + m_strMailID;
+        }
+
+        /// <summary>The mail ID back from its unique ID.</summary>
+        public static MailID GetMailIDObject(string p_strUniqueID)
+        {
+            int iLast = p_strUniqueID.LastIndexOf(FolderID.SEPARATOR);
+            FolderID objFolderID = FolderID.GetFolderObject(p_strUniqueID.Substring(0, iLast));
+            return new MailID(objFolderID.m_objMailboxId.m_strReaderID, objFolderID.m_objMailboxId.m_strMailboxID,
+                objFolderID.m_strFolderID, p_strUniqueID.Substring(iLast + 1));
+        }
     }
 
     /// <summary>
@@ -35,18 +91,58 @@ namespace TORTEZA.SysMessagingItems
         public string BCC;
         public string Body;
         public string HTMLBody;
+        public string MD5;
         public bool UnRead;
         public string m_strFolderPath;
         public string m_strEMLFilePath;
+        public MailID m_objMailID;
+        public object ExtraMailProperties;
 
         public Mail()
         {
             m_objIPMClassType = IPMClassType.Mail;
         }
 
+        /// <summary>The same ID under the name some callers use.</summary>
+        public MailID m_objMail_ID
+        {
+            get { return m_objMailID; }
+            set { m_objMailID = value; }
+        }
+
         public void Dispose()
         {
             Attachments = null;
         }
+    }
+
+    [Serializable]
+    public class AttachmentID
+    {
+        public GenericItemID m_objItemID;
+    }
+
+    [Serializable]
+    public class Attachment
+    {
+        public byte[] AsArray;
+        public string FileName;
+    }
+
+    [Serializable]
+    public class ContactItem : GenericMessageItem
+    {
+    }
+
+    [Serializable]
+    public class AppointmentItem : GenericMessageItem
+    {
+    }
+
+    [Serializable]
+    public class DocumentItem : GenericMessageItem
+    {
+        public string FileName;
+        public string FilePath;
     }
 }
