@@ -19,7 +19,7 @@ using Google.Apis.Util.Store;
 using DDay.iCal;
 using DDay.iCal.Serialization.iCalendar;
 using System.Windows.Forms;
-using MailExaminerCommon;
+using ICloudReader = TORTEZA.Reader.Reader2.ICloudReader;
 using Google.Apis.Gmail.v1;
 using Google.Apis.Gmail.v1.Data;
 
@@ -148,7 +148,7 @@ namespace PrinoVex.GoogleReader
 
                 try
                 {
-                    var credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail)
+                    var credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail, MessageClass.TokenServerUrl)
                     {
                         User = m_USerName,
                         Scopes = new[] { CalendarService.Scope.Calendar }
@@ -765,7 +765,7 @@ namespace PrinoVex.GoogleReader
 
                     try
                     {
-                        var credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail)
+                        var credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail, MessageClass.TokenServerUrl)
                         {
                             User = m_USerName,
                             Scopes = new[] { DriveService.Scope.Drive }

@@ -146,7 +146,7 @@ internal class ContactManager
                 // Service account impersonation: the token is issued for m_USerName, not for the
                 // service account itself. This only works when the service account may act for
                 // that mailbox with the contacts feed scope listed here.
-                m_ServiceCredential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail)
+                m_ServiceCredential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail, MessageClass.TokenServerUrl)
                 {
                     User = m_USerName,
                     Scopes = new[] { "https://www.google.com/m8/feeds/" }

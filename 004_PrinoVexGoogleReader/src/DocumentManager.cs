@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using File = System.IO.File;
 using System.Net;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -157,7 +158,7 @@ namespace PrinoVex.GoogleReader
                 try
                 {
                     m_ServiceCredential = new Google.Apis.Auth.OAuth2.ServiceAccountCredential(
-                                             new Google.Apis.Auth.OAuth2.ServiceAccountCredential.Initializer(m_ServiceEmail)
+                                             new Google.Apis.Auth.OAuth2.ServiceAccountCredential.Initializer(m_ServiceEmail, MessageClass.TokenServerUrl)
                                              {
                                                  User = m_USerName,
                                                  Scopes = new string[] { DriveService.Scope.Drive, }

@@ -9,7 +9,6 @@ using TORTEZA.Reader.Reader2.ICloudReader;
 using TORTEZA.Reader.Reader2;
 using TORTEZA.MailExaminerCommon;
 using System.Data.SqlClient;
-using MessagingHelper;
 using System.Web.Script.Serialization;
 using System.Web;
 using Google.Apis.Gmail.v1;

@@ -90,6 +90,11 @@ namespace PrinoVex.GoogleReader {
                 eveCalendarEntry(p_objCalendar, p_strCalendarName, p_User);
         }
 
+        private void m_objProcess_eveDocumentError(string p_User, string p_DocumentName, string p_Reason) {
+            if (eventDocumentFailure != null)
+                eventDocumentFailure(p_User, p_DocumentName, p_Reason);
+        }
+
         private void m_objProcess_eveReadingDocument(string p_tmpDocPath, string p_User, string p_OriFileName) {
             if (eveDocumentdownload != null)
                 eveDocumentdownload(p_tmpDocPath, p_User, p_OriFileName);
@@ -244,6 +249,20 @@ namespace PrinoVex.GoogleReader {
         #endregion
 
         #region ICloudReader Members
+        /// <summary>
+        /// The mails whose download failed.
+        /// </summary>
+        public System.Collections.ArrayList GetSkippedMailList() {
+            return m_objProcess.m_SkippedMailList;
+        }
+
+        /// <summary>
+        /// Sets how many mails count as taken already against the demo's cap, as on a resume.
+        /// </summary>
+        void ICloudReader.SetDemoDownloadCount(int p_CNT) {
+            m_objProcess.m_DemoMailCount = p_CNT;
+        }
+
         public event CalendarFound eventCalendarFound;
 
         public event ContactFound eventContactFound;

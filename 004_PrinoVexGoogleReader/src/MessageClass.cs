@@ -11,6 +11,11 @@ namespace PrinoVex.GoogleReader
         internal static int GCClearCount = 5;
         internal static int RetryChkConnectionCount = 3;
         internal static int InternetNotAvailSleepTime = 1;
+        /// <summary>
+        /// Google's token server, where a service account gets its access tokens; the app setting
+        /// GoogleTokenServerUrl points it elsewhere.
+        /// </summary>
+        internal static readonly string TokenServerUrl = System.Configuration.ConfigurationManager.AppSettings["GoogleTokenServerUrl"] ?? Google.Apis.Auth.OAuth2.GoogleAuthConsts.OidcTokenUrl;
         private static ExceptionLogger m_objLogFile = new ExceptionLogger("MessageClass");
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -84,7 +89,7 @@ namespace PrinoVex.GoogleReader
             {
                 // Reachability means the host name resolves through DNS; no connection to the host
                 // is opened.
-                System.Net.Dns.GetHostEntry("www.google.com");
+                System.Net.Dns.GetHostEntry(System.Configuration.ConfigurationManager.AppSettings["www.google.com"] ?? "www.google.com");
                 return true;
             }
             catch (Exception)

@@ -21,7 +21,6 @@ using System.Security.Permissions;
 using System.Collections;
 using GData = Google.GData.Contacts;
 using AtomEntry = Google.GData.Contacts.ContactEntry;
-using AtomFeed = Google.GData.Contacts.ContactsFeed;
 using Google.Apis.Util.Store;
 using System.Web.Script.Serialization;
 using Logger;
@@ -37,12 +36,11 @@ using Google.GData.Client;
 using ThreadState = System.Threading.ThreadState;
 using Google.GData.Extensions;
 using Google.Contacts;
-using Google.GData.Client.ResumableUpload;
 using System.Runtime;
 
 namespace PrinoVex.GoogleReader
 {
-	class ProcessMails
+	class ProcessMailBox
     {
         internal delegate void MailDownload(TORTEZA.SysMessagingItems.GenericMessageItem p_MailObj, string p_MailID, string p_FolderID, string p_FilePath);
         internal event MailDownload OnMailDownload;
@@ -56,6 +54,22 @@ namespace PrinoVex.GoogleReader
         internal event MailboxFound eGetMailbox;
         internal event UpdatePercentage eUpdatePercentage;
         internal delegate void UpdatePercentage(int percentage);
+        internal delegate void DocumentError(string p_UserName, string p_DocumentName, string p_Reason);
+        internal event DocumentError eveDocumentError;
+        internal delegate void ReadDocument(string p_tmpDocPath, string p_User, string p_OriFileName);
+        internal event ReadDocument eveReadingDocument;
+        internal delegate void OnCalendarEntry(object p_objCalendar, string p_strCalendarName, string p_User);
+        internal event OnCalendarEntry eveOnCalendarEntry;
+        internal delegate void OnContactEntry(string p_strFileName, string p_strUserName, System.Data.DataTable p_objContactDataTable);
+        internal event OnContactEntry eveOnContactEntry;
+        internal delegate void NetworkFailure(string p_UserName, string p_ErrorMsg);
+        internal event NetworkFailure eveNetworkFailure;
+        /// <summary>Bytes of mail downloaded so far.</summary>
+        public long m_TotalDownloadsize;
+        /// <summary>Mails taken so far, against the demo's cap (DownloadParams.demolimit).</summary>
+        internal int m_DemoMailCount;
+        /// <summary>Mails whose download failed.</summary>
+        internal ArrayList m_SkippedMailList = new ArrayList();
         public Guid m_ReaderID;
         int ActiveWorkerCount;
         int ResumeUserThreadCount;
@@ -196,7 +210,7 @@ namespace PrinoVex.GoogleReader
         /// constructor for Scan Process class
         /// </summary>
         [SecuritySafeCritical]
-        internal ProcessMails(CreateCloudParams p_CloudParmsObj)
+        internal ProcessMailBox(CreateCloudParams p_CloudParmsObj)
         {
             ResumeUserThreadCount = 1;
             AllWorkerCompletedEvent = new ManualResetEvent(false);
@@ -217,7 +231,7 @@ namespace PrinoVex.GoogleReader
         /// Read Mails 
         /// </summary>
         [SecuritySafeCritical]
-        internal bool ReadMails(DownloadParams p_objScanParams)
+        internal bool ReadMailbox(DownloadParams p_objScanParams)
         {
             m_objLogFile.LogDebug("-----In  ReadMails");
             m_DownloadParams = p_objScanParams;
@@ -258,6 +272,7 @@ namespace PrinoVex.GoogleReader
                             obj.UserEmail = userEmail;
                             obj.p_objDownloadParams = p_objScanParams;
                             obj.PerUserPercentage = perUserPercentage;
+                            ReadOtherItems(obj);
                             GetMailsForUser_(obj);
                             PerScanPercentage += perUserPercentage;
                             LastPercentage = PerScanPercentage;
@@ -289,6 +304,8 @@ namespace PrinoVex.GoogleReader
                     if (m_IsNetConnectionNotAvailable)
                     {
                         LastErrorCode = ErrorCode_Messages.DOWNLOAD_ERROR_NO_NET_CONNECTIVITY;
+                        if (eveNetworkFailure != null)
+                            eveNetworkFailure(userEmail, "Network not available.");
                     }
                     if (LastErrorCode == ErrorCode_Messages.DOWNLOAD_ERROR_UNKNOWN_ERROR)
                     {
@@ -299,6 +316,45 @@ namespace PrinoVex.GoogleReader
                 GC.Collect();
             }
             return isDownLoadComplete;
+        }
+        /// <summary>
+        /// Takes the user's contacts, calendars and Drive documents, as the scan's item types ask,
+        /// through their managers, and hands each on through this reader's events.
+        /// </summary>
+        [SecuritySafeCritical]
+        private void ReadOtherItems(ThreadUSerData p_objUserData)
+        {
+            CheckItemType objItems = p_objUserData.p_objDownloadParams.m_ObjScanObjectList;
+            bool bIsDemo = p_objUserData.p_objDownloadParams.demolimit != null;
+            try
+            {
+                if (objItems == null || m_StopProcess)
+                    return;
+                if (objItems.bChkAll || objItems.bCkhContact)
+                {
+                    ContactManager objContacts = new ContactManager(p_objUserData, bIsDemo);
+                    objContacts.eveContactEntryFound += (f, u, t) => { if (eveOnContactEntry != null) eveOnContactEntry(f, u, t); };
+                    objContacts.ReadContacts();
+                }
+                if (objItems.bChkAll || objItems.bCkhCalendar)
+                {
+                    CalendarManager objCalendars = new CalendarManager(p_objUserData, bIsDemo);
+                    objCalendars.eveCalendarEntryFound += (c, n, u) => { if (eveOnCalendarEntry != null) eveOnCalendarEntry(c, n, u); };
+                    objCalendars.readCalendaras();
+                }
+                if (objItems.bChkAll || objItems.bChkDoc)
+                {
+                    DocumentManager objDocuments = new DocumentManager(p_objUserData, bIsDemo);
+                    objDocuments.m_TempFolderPath = m_CloudParmsObj.m_strDestinationPath;
+                    objDocuments.eveOnDocumentDownload += (path, id, u, name) => { if (eveReadingDocument != null) eveReadingDocument(path, u, name); };
+                    objDocuments.eveDocumentDownloadError += () => { if (eveDocumentError != null) eveDocumentError(p_objUserData.UserEmail, null, "Document download failed."); };
+                    objDocuments.readDocuments();
+                }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError("ProcessMails", "ReadOtherItems", ex);
+            }
         }
         [SecuritySafeCritical]
         public bool DeSerialize(String p_strDeSerialiseFilePath, out string pDestinationPath, out string UserName)
@@ -441,7 +497,7 @@ namespace PrinoVex.GoogleReader
                 if (m_UserLIst.Keys.Count == 0)
                 {
                     m_objLogFile.LogDebug("-----User list is empty.");
-                    return ReadMails(m_DownloadParams);
+                    return ReadMailbox(m_DownloadParams);
                 }
 
                 foreach (String userName in m_UserLIst.Keys)
@@ -468,7 +524,7 @@ namespace PrinoVex.GoogleReader
                         if (!m_UserLIst[userName].IsLabelListDownloaded)
                         {
                             m_objLogFile.LogDebug("-----Folder list is not there for this user so start from begining to download mails ");
-                            return ReadMails(m_DownloadParams);
+                            return ReadMailbox(m_DownloadParams);
                         }
                         gmailServiceObj = GetGmailServiceObject(m_UserLIst[userName].mailbox.m_strMailboxName, m_DownloadParams);
                         if (MesgIdList_to_Resume != null)
@@ -648,7 +704,7 @@ namespace PrinoVex.GoogleReader
                 userEmail = p_oDownloadParams.UserList[0].ToString();
                 X509Certificate2 p12Certificate = new X509Certificate2(p_oDownloadParams.POCParamObject.ServiceAccountP12Key, p_oDownloadParams.POCParamObject.ServiceAccountP12Pass, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable);
                 ServiceAccountCredential credential = new ServiceAccountCredential(
-                    new ServiceAccountCredential.Initializer(p_oDownloadParams.POCParamObject.ServiceAccountEmail)
+                    new ServiceAccountCredential.Initializer(p_oDownloadParams.POCParamObject.ServiceAccountEmail, MessageClass.TokenServerUrl)
                     {
                         User = p_oDownloadParams.UserList[0].ToString(),
                         Scopes = new[] { GmailService.Scope.MailGoogleCom }
@@ -728,7 +784,7 @@ namespace PrinoVex.GoogleReader
                 try
                 {
                     credential = new ServiceAccountCredential(
-                   new ServiceAccountCredential.Initializer(ServiceAccountEmail)
+                   new ServiceAccountCredential.Initializer(ServiceAccountEmail, MessageClass.TokenServerUrl)
                    {
                        User = p_user,
                        Scopes = new[] { "https://www.google.com/m8/feeds/" }
@@ -818,7 +874,7 @@ namespace PrinoVex.GoogleReader
                 try
                 {
                     credential = new ServiceAccountCredential(
-                   new ServiceAccountCredential.Initializer(ServiceAccountEmail)
+                   new ServiceAccountCredential.Initializer(ServiceAccountEmail, MessageClass.TokenServerUrl)
                    {
                        User = p_user,
                        Scopes = new[] { GmailService.Scope.MailGoogleCom }
@@ -1438,7 +1494,7 @@ namespace PrinoVex.GoogleReader
               
                 try
                 {
-                    credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(serviceAccId)
+                    credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(serviceAccId, MessageClass.TokenServerUrl)
                     {
                         User = strUserMailAddress,
                         Scopes = new[] { GmailService.Scope.MailGoogleCom }
@@ -1701,8 +1757,12 @@ namespace PrinoVex.GoogleReader
                     StopPrcoessEvent.Set();
                     return isMailDown;
                 }
+                // In the demo, mails stop at the cap that the download parameters set.
+                if (m_DownloadParams.demolimit != null && Interlocked.Increment(ref m_DemoMailCount) > m_DownloadParams.demolimit.Maildemolimit)
+                    return isMailDown;
                 mail = DownloadMail(objTh);
-             
+                if (mail == null && !m_StopProcess)
+                    m_SkippedMailList.Add(new Mail { m_strFolderPath = ((ThreadMail)objTh).FolderPath, EntryID = ((ThreadMail)objTh).MessageID });
 
                 if ((mail != null) && (OnMailDownload != null))
                 {
@@ -1820,6 +1880,7 @@ namespace PrinoVex.GoogleReader
                         Directory.CreateDirectory(m_CloudParmsObj.m_strDestinationPath);
                     }
                     File.WriteAllBytes(saveTo, b);
+                    m_TotalDownloadsize += b.Length;
                     b = null;
                     MailID mlsgId = new MailID(tempObjTh.ReaderID, tempObjTh.MailBoxID, tempObjTh.FolderID, messageID);
                     oMailManipulator = new MailManipulator();

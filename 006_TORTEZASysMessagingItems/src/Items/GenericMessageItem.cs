@@ -92,6 +92,7 @@ namespace TORTEZA.SysMessagingItems
         public string Body;
         public string HTMLBody;
         public string MD5;
+        public string EntryID;
         public bool UnRead;
         public string m_strFolderPath;
         public string m_strEMLFilePath;

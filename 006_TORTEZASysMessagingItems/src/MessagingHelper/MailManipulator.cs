@@ -21,7 +21,8 @@ namespace TORTEZA.MessagingHelper
         /// <summary>Raised with each attachment that MailHeaderPropertiesMapping finds.</summary>
         public event AttachmentFound1 eGetAttachment;
 
-        public Mail m_objMail { get; set; }
+        /// <summary>The mail being filled; a new manipulator starts with an empty one.</summary>
+        public Mail m_objMail { get; set; } = new Mail();
         #endregion
 
         #region ====== EML READING ======
