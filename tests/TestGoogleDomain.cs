@@ -30,14 +30,14 @@ namespace GMailBackup.Tests
         {
             if (Directory.Exists(Root))
                 Directory.Delete(Root, true);
-            Mail(Alice, "INBOX", "a-inbox-1", "Welcome aboard", "2026-03-10");
-            Mail(Alice, "Projects", "a-proj-1", "Kick-off notes", "2026-01-05");
-            Mail(Alice, "Projects/Beta", "a-beta-1", "Beta plan", "2026-03-12");
+            AddMail(Alice, "INBOX", "a-inbox-1", "Welcome aboard", "2026-03-10");
+            AddMail(Alice, "Projects", "a-proj-1", "Kick-off notes", "2026-01-05");
+            AddMail(Alice, "Projects/Beta", "a-beta-1", "Beta plan", "2026-03-12");
             Write(Alice, "contacts.json", "[" + Contact("c1", "Carol Client", "carol@client.test") + "," + Contact("c2", "Dan Dealer", "dan@dealer.test") + "]");
             Write(Alice, "calendars/primary.json", Calendar("Alice's calendar", "Quarterly review", "2026-04-02T10:00:00"));
             Write(Alice, "drive/Reports/q1.txt", "Q1 figures");
 
-            Mail(Bob, "INBOX", "b-inbox-1", "Hello Bob", "2026-03-11");
+            AddMail(Bob, "INBOX", "b-inbox-1", "Hello Bob", "2026-03-11");
             Write(Bob, "contacts.json", "[" + String.Join(",", Enumerable.Range(1, 30).Select(i => Contact("b" + i, "Contact " + i, "contact" + i + "@bob.test"))) + "]");
             for (int i = 1; i <= 30; i++)
             {
@@ -73,7 +73,7 @@ namespace GMailBackup.Tests
             }
         }
 
-        private static void Mail(string user, string label, string id, string subject, string date)
+        public static void AddMail(string user, string label, string id, string subject, string date)
         {
             Write(user, "mail/" + label + "/" + id + ".eml",
                 "From: Sender <sender@gapps.test>\r\nTo: " + user + "\r\nSubject: " + subject + "\r\nDate: " +

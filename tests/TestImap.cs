@@ -59,6 +59,17 @@ namespace GMailBackup.Tests
             }
         }
 
+        /// <summary>The names of the user's folders.</summary>
+        public static List<string> Folders(string user, string password)
+        {
+            using (ImapClient client = Open(user, password))
+            {
+                List<string> names = client.GetFolders(client.PersonalNamespaces[0]).Select(f => f.FullName).ToList();
+                client.Disconnect(true);
+                return names;
+            }
+        }
+
         /// <summary>The subjects of the mails in one folder.</summary>
         public static List<string> Subjects(string user, string password, string folderName)
         {

@@ -9,11 +9,9 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Net.Http.Headers;
 using Google.GData.Client;
-using Google.GData.Client.ResumableUpload;
 using Google.GData.Extensions;
 using Google.GData.Contacts;
 using Google.Apis.Auth.OAuth2;
-using Google.Apis.PlatformServices;
 using Google.Apis.Services;
 using Google.Apis.Drive.v2;
 using Google.Apis.Drive.v2.Data;
@@ -175,7 +173,7 @@ namespace GoogleMailDownloaderDataSource
                     if (bh != null)
                     {
                         BackupErrorMessages objBackupError = new BackupErrorMessages();
-                        bh(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, BackupErrorMessages.strConnectionSuccessMSG));
+                        bh(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_SUCCESS));
                     }
                     // A null user name or password skips login but still returns the successful
                     // connect result, so true here does not prove a login.
@@ -191,13 +189,13 @@ namespace GoogleMailDownloaderDataSource
                             if (bf != null)
                             {
                                 BackupErrorMessages objBackupError = new BackupErrorMessages();
-                                bf(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, BackupErrorMessages.strLoginSuccessMSG));
+                                bf(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, BackupErrorMessages.AUTHENTICATION_SUCCESS));
                             }
                         }
                         else if (bg != null)//login failed because of incorrect username and password.
                         {
                             BackupErrorMessages objBackupError = new BackupErrorMessages();
-                            bg(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, BackupErrorMessages.strIncorrectUserOrPasswordMSG));
+                            bg(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, BackupErrorMessages.AUTHENTICATION_FAILED));
                         }
                     }
 
@@ -211,9 +209,8 @@ namespace GoogleMailDownloaderDataSource
                     if (bi != null)
                     {
                         BackupErrorMessages objBackupError = new BackupErrorMessages();
-                        // The failure event reuses the connection-success message constant with
-                        // code 3.
-                        bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, BackupErrorMessages.strConnectionSuccessMSG));
+                        // The failure event carries the connection-failure message with code 3.
+                        bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_FAILED));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }

@@ -936,7 +936,7 @@ namespace GoogleMailDownloaderDataSource
 
                     l_objContactItemObj.Attachments = new ArrayList();
 
-                    Attachment l_contactImage = new Attachment();
+                    TORTEZA.SysMessagingItems.Attachment l_contactImage = new TORTEZA.SysMessagingItems.Attachment();
 
                     if(!string.IsNullOrEmpty(rowDetails["ImageByteArray"].ToString()))
                     {

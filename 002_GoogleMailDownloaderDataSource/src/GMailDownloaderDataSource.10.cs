@@ -18,19 +18,14 @@ using Google.Apis.Services;
 using Google.GData.Client;
 using Google.GData.Contacts;
 using Google.GData.Extensions;
-using Google.GData.Extensions.MailItems;
 using GoogleMailDownloaderDataSource.Classes;
 using GoogleMailDownloaderDataSource.Events;
 using Logger;
-using Gadgets;
 using System.Runtime.CompilerServices;
 using DDay.iCal;
 using DDay.iCal.Serialization.iCalendar;
 using DataSourceCommon;
 using GoogleMailDownloaderDataSource.Events.WriterEvents;
-using GoogleMailDownloaderDataSource.Classes.ItemConversion;
-using static GoogleMailDownloaderDataSource.Classes.ItemConversion.ItemConverter;
-using GoogleMailDownloaderDataSource.Classes.CalenderEntryConversion;
 using Google.Apis.Auth.OAuth2.Flows;
 using Google.Apis.Auth.OAuth2.Responses;
 
@@ -739,6 +734,17 @@ namespace GoogleMailDownloaderDataSource
                 strFileName = p_objWriteCalenderEntry.m_strFileName;
                 strDestFolder = p_objWriteCalenderEntry.m_strDestinationPath;
                 objiCalEntry = p_objWriteCalenderEntry.m_objCalenderEntry;
+                // An entry made from the Calendar API's events becomes an iCalendar here, event by
+                // event, as CreateICSFile builds one.
+                if (objiCalEntry == null && p_objWriteCalenderEntry.m_Cal_Events != null)
+                {
+                    objiCalEntry = new iCalendar();
+                    foreach (Google.Apis.Calendar.v3.Data.Event objEvent in p_objWriteCalenderEntry.m_Cal_Events.Items)
+                    {
+                        DDay.iCal.Event obj_iCalEvent = objiCalEntry.Create<DDay.iCal.Event>();
+                        createCalendarEvent(ref obj_iCalEvent, objEvent);
+                    }
+                }
 
                 if (Directory.Exists(strDestFolder) == false)
                 {

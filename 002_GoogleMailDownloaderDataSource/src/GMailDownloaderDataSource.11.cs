@@ -5,7 +5,6 @@ using System.Collections;
 using DataSource;
 using DataSourceCommon;
 using Logger;
-using ReaderManager;
 using System.Net;
 using System.Runtime.CompilerServices;
 using Google.GData.Client;

@@ -14,13 +14,10 @@ using TORTEZA.MailExaminerCommon;
 using DataSource;
 using DataSourceCommon;
 using GoogleMailDownloaderDataSource.Events;
-using SysCommon.CloudAppCommon;
 using Google.Apis.Calendar.v3.Data;
 using Google.GData.Client;
 using Google.GData.Contacts;
 using Logger;
-using SysCommon;
-using WriterManager;
 using System.Timers;
 
 
@@ -227,7 +224,7 @@ namespace GoogleMailDownloaderDataSource
                 objArgs[1] = p_strCLSID;
                 l_Reader2Obj = CreateReaderObject(objArgs);
 
-                l_Reader2Obj.eGetFolder += new FolderFound(this.f_Reader2Obj_eGetFolder);
+                l_Reader2Obj.eGetFolder += new TORTEZA.Reader.FolderFound(this.f_Reader2Obj_eGetFolder);
                 l_Reader2Obj.eGetMail += new MailFound(this.f_Reader2Obj_eGetMail);
             }
             catch (Exception ex)
@@ -291,8 +288,8 @@ namespace GoogleMailDownloaderDataSource
                 // the same reader does not attach it twice and raise every item twice.
                 m_Reader2Obj.eGetMailbox -= new MailboxFound(this.m_Reader2Obj_eGetMailbox);
                 m_Reader2Obj.eGetMailbox += new MailboxFound(this.m_Reader2Obj_eGetMailbox);
-                m_Reader2Obj.eGetFolder -= new FolderFound(this.f_Reader2Obj_eGetFolder);
-                m_Reader2Obj.eGetFolder += new FolderFound(this.f_Reader2Obj_eGetFolder);
+                m_Reader2Obj.eGetFolder -= new TORTEZA.Reader.FolderFound(this.f_Reader2Obj_eGetFolder);
+                m_Reader2Obj.eGetFolder += new TORTEZA.Reader.FolderFound(this.f_Reader2Obj_eGetFolder);
                 m_Reader2Obj.eGetMail -= new MailFound(this.f_Reader2Obj_eGetMail);
                 m_Reader2Obj.eGetMail += new MailFound(this.f_Reader2Obj_eGetMail);
                 m_Reader2Obj.eventCalendarFound -= new CalendarFound(this.m_Reader2Obj_eventCalendarFound);
@@ -310,7 +307,7 @@ namespace GoogleMailDownloaderDataSource
                 m_Reader2Obj.eveCalendarEntry -= new CalendarEntry(this.m_Reader2Obj_eveCalendarEntry);
                 m_Reader2Obj.eveCalendarEntry += new CalendarEntry(this.m_Reader2Obj_eveCalendarEntry);
                 // This handler is only added, with no removal before it.
-                m_Reader2Obj.eveContactEntry += new ContactEntry(this.m_Reader2Obj_eveContactEntry);
+                m_Reader2Obj.eveContactEntry += new TORTEZA.Reader.Reader2.ICloudReader.ContactEntry(this.m_Reader2Obj_eveContactEntry);
                 m_Reader2Obj.eveNetworkFailure -= new TORTEZA.Reader.Reader2.ICloudReader.NetworkFailure(this.m_Reader2Obj_eveNetworkFailure);
                 m_Reader2Obj.eveNetworkFailure += new TORTEZA.Reader.Reader2.ICloudReader.NetworkFailure(this.m_Reader2Obj_eveNetworkFailure);
                 DownloadParams p_cloudDownloadParams = new DownloadParams();
@@ -451,9 +448,14 @@ namespace GoogleMailDownloaderDataSource
                     }
                     else if (m_iErrorCode == 2)
                     {
-                        // Code 2 counts as a finished user and clears the pause flag.
+                        // Code 2 counts as a finished user and clears the pause flag; the scan
+                        // took every user of the run, so the run is complete.
                         m_bIsCompleteUser = true;
                         m_bPause = false;
+                        if (be != null)
+                        {
+                            be(0);
+                        }
                     }
                 }
             }
@@ -532,9 +534,8 @@ namespace GoogleMailDownloaderDataSource
 
                 if (WriteCalenderEntry(calobj))
                 {
-                    // The post-increment passes the count from before this calendar, so the first
-                    // saved calendar reports 0.
-                    m_objCalender_OnCalEvent(m_CalCount++);
+                    // The count includes this calendar, so the first saved calendar reports 1.
+                    m_objCalender_OnCalEvent(++m_CalCount);
                 }
             }
             catch (Exception ex)
@@ -557,7 +558,9 @@ namespace GoogleMailDownloaderDataSource
                 if (File.Exists(p_tmpDocPath))
                 {
 
-                    l_RootPath = m_strDestinationFolderPathWithUser + "\\Documents";
+                    // A user's documents go beside the Contacts and Calendar folders that the
+                    // contact and calendar handlers fill: <destination>\<user>\Documents.
+                    l_RootPath = m_DestiPath.TrimEnd('\\') + "\\" + p_UserName + "\\Documents";
                     l_originalpath = p_tmpDocPath;
                     fileName = Path.GetFileName(l_originalpath);
                     // Everything after the first match of the user name in the temporary path is

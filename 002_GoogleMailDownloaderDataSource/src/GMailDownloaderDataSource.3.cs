@@ -14,7 +14,6 @@ using Google.Apis.Auth.OAuth2;
 using System.Data;
 using System.Reflection;
 using System.Windows.Forms;
-using TORTEZA.Reader.ReaderManager;
 using TORTEZA.MailExaminerCommon;
 using System.Runtime.CompilerServices;
 

@@ -2,7 +2,6 @@ using System;
 using Chilkat;
 using TORTEZA;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.Logger;
 using TORTEZA.Writer;
 using DataSource;
 using DataSourceCommon;
@@ -10,7 +9,6 @@ using GoogleMailDownloaderDataSource.Events.WriterEvents;
 using System.IO;
 using System.Collections;
 using GoogleMailDownloaderDataSource.Events;
-using GoogleMailDownloaderDataSource.ExceptionHandling;
 using System.Net.Mail;
 
 

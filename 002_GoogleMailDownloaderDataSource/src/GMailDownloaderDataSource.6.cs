@@ -9,23 +9,17 @@ using System.Threading;
 using Google.GData.Client;
 using Google.GData.Contacts;
 using Google.GData.Extensions;
-using Google.GData.Extensions.MediaRss;
 
 using Chilkat;
 using log4net;
-using SysMessagingItems;
-using TORTEZA.Writer.Reponce;
 using GoogleMailDownloaderDataSource.Events;
 using GoogleMailDownloaderDataSource.Reader;
 using TORTEZA.Writer;
-using TORTEZA.Writer.Writer;
 using ICloudReader = TORTEZA.Reader.Reader2.ICloudReader.ICloudReader;
 using TORTEZA.Reader;
-using IWriterResponse = TORTEZA.Writer.IWriterResponse;
 using IWriter = TORTEZA.Writer.IWriter;
 
 using DataSourceCommon;
-using TORTEZA.Reader.Reponce;
 
 namespace GoogleMailDownloaderDataSource
 {

@@ -183,9 +183,9 @@ namespace GoogleMailDownloaderDataSource
                         mailboxParam.UserAdmin = new TORTEZA.Writer.SysWriterCommon.Credentials(m_UserName, f_strPassword);
                         mailboxParam.UserAdmin.UserName = m_UserName;
                         mailboxParam.UserAdmin.Password = f_strPassword;
-                        // The IMAP target is fixed to this host on port 993, the standard port for
-                        // IMAP over TLS.
-                        mailboxParam.IMAPServerName = "imap.notes.ap.collabserv.com";
+                        // The IMAP target is this host on port 993, the standard port for IMAP over
+                        // TLS; an app setting keyed by the host's name points it elsewhere.
+                        mailboxParam.IMAPServerName = System.Configuration.ConfigurationManager.AppSettings["imap.notes.ap.collabserv.com"] ?? "imap.notes.ap.collabserv.com";
                         mailboxParam.PortNumber = 993;
                         object[] args ={ mailboxParam};
 

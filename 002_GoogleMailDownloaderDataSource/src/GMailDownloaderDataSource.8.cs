@@ -751,7 +751,6 @@ namespace GoogleMailDownloaderDataSource
                 // Errors from the writer are logged and not passed on, so the caller still counts
                 // the contact as saved.
                 m_objFileWriteManager.WriteContactEntry(p_objWriteCalenderEntry);
-                string status = p_objWriteCalenderEntry.CONTACT_ENTRY_DATA;
             }
             catch (Exception ex)
             {

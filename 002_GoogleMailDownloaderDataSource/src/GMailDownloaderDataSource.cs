@@ -17,7 +17,6 @@ using Google.GData.Client;
 using Google.GData.Contacts;
 using Google.GData.Extensions;
 using GoogleMailDownloaderDataSource.Reader;
-using IWriter;
 using Logger;
 using Microsoft.Win32;
 using TORTEZA.SysMessagingItems;
@@ -230,32 +229,68 @@ namespace GoogleMailDownloaderDataSource
 
         #region Events
 
-        public event ExportStatus eveExportStatus;
+        public event ExportStatus eveExportStatus
+        {
+            add { ar += value; }
+            remove { ar -= value; }
+        }
 
         public event OnEmlWriteEventHandler OnWriteEmail;
 
         public event OnEmlWriteFolderEventHandler OnWriteFolder;
 
-        public event OnWiteFileTypeEventHandler OnWriteFileType;
+        public event OnWiteFileTypeEventHandler OnWriteFileType
+        {
+            add { av += value; }
+            remove { av -= value; }
+        }
 
         public event OnLoginFailure OnLoginFail;
 
-        public event OnInvalidLogin OnLoginFailed;
+        public event OnInvalidLogin OnLoginFailed
+        {
+            add { ax += value; }
+            remove { ax -= value; }
+        }
 
-        public event NetworkFailure OnNetworkFail;
+        public event NetworkFailure OnNetworkFail
+        {
+            add { ay += value; }
+            remove { ay -= value; }
+        }
 
-        public event Status OnStatus;
+        public event Status OnStatus
+        {
+            add { az += value; }
+            remove { az -= value; }
+        }
 
         public event OnEmailsEventCreated OnEmailsEvent;
 
-        public event OnFileNameChanged eventOnFileNameChanged;
+        public event OnFileNameChanged eventOnFileNameChanged
+        {
+            add { bb += value; }
+            remove { bb -= value; }
+        }
 
-        public event OnDriveFull eventOnDriveFull;
+        public event OnDriveFull eventOnDriveFull
+        {
+            add { bc += value; }
+            remove { bc -= value; }
+        }
 
         //for templist of users
-        public event OnMailboxFound eveOnmailboxFound;
+        public event OnMailboxFound eveOnmailboxFound
+        {
+            add { bd += value; }
+            remove { bd -= value; }
+        }
 
-        public event dAllUsersCompleted OnAllUsersCompleted;
+        public event dAllUsersCompleted OnAllUsersCompleted
+        {
+            add { be += value; }
+            remove { be -= value; }
+        }
 
         #endregion
 

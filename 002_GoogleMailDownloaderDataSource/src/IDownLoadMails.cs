@@ -1,6 +1,5 @@
 using System;
 using DataSourceCommon;
-using UIGadgets;
 
 
 namespace GoogleMailDownloaderDataSource

@@ -4,7 +4,6 @@ using TORTEZA;
 using TORTEZA.SysMessagingItems;
 using DataSource;
 using DataSourceCommon;
-using GoogleMailDownloaderDataSource.Events.ReaderEvents;
 using GoogleMailDownloaderDataSource.Events.WriterEvents;
 
 

@@ -428,9 +428,9 @@ namespace TORTEZA.WebMailReader
                                     if (m_MailFound != null)
                                     {
                                         // The counter goes up before the cap check, so in demo
-                                        // mode the 101st mail is counted but never passed on.
-                                        m_DemoMailCount++;
-                                        if (m_IsDemo && m_DemoMailCount > 100)
+                                        // mode the 101st mail is counted but never passed on. The
+                                        // worker threads share it, so it goes up in one step.
+                                        if (Interlocked.Increment(ref m_DemoMailCount) > 100 && m_IsDemo)
                                         {
                                             LastErrorCode = ErrorCode_Messages.DEMO_COMPLETED;
                                             break;

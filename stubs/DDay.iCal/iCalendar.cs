@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 
 namespace DDay.iCal
 {
@@ -40,7 +41,7 @@ namespace DDay.iCal
         public iCalDateTime RecurrenceID { get; set; }
         public IList<Attendee> Attendees { get; } = new List<Attendee>();
         public IList<Attachment> Attachments { get; } = new List<Attachment>();
-        public IList<RecurrencePattern> RecurrenceRules { get; } = new List<RecurrencePattern>();
+        public IList<IRecurrencePattern> RecurrenceRules { get; } = new List<IRecurrencePattern>();
         public IList<IAlarm> Alarms { get; } = new List<IAlarm>();
     }
 
@@ -80,16 +81,65 @@ namespace DDay.iCal
         public string TZID { get; set; }
     }
 
-    /// <summary>A recurrence rule, kept as its RRULE text ("FREQ=...;..." with or without "RRULE:").</summary>
-    public class RecurrencePattern
+    public enum FrequencyType { None, Secondly, Minutely, Hourly, Daily, Weekly, Monthly, Yearly }
+
+    /// <summary>A weekday of a BYDAY list, with its offset ("-1FR", the last Friday).</summary>
+    public class WeekDay
     {
+        public DayOfWeek DayOfWeek { get; set; }
+        public int Offset { get; set; }
+    }
+
+    public interface IRecurrencePattern
+    {
+        FrequencyType Frequency { get; }
+        int Interval { get; }
+        int Count { get; }
+        DateTime Until { get; set; }
+        IList<WeekDay> ByDay { get; }
+        IList<int> ByMonthDay { get; }
+        IList<int> ByMonth { get; }
+    }
+
+    /// <summary>
+    /// A recurrence rule, read from its RRULE text ("FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE", with or
+    /// without "RRULE:"). Interval and Count are -1 when the rule leaves them out.
+    /// </summary>
+    public class RecurrencePattern : IRecurrencePattern
+    {
+        private static readonly string[] s_days = { "SU", "MO", "TU", "WE", "TH", "FR", "SA" };
+
         public RecurrencePattern(string value)
         {
             Value = value.StartsWith("RRULE:", StringComparison.OrdinalIgnoreCase) ? value.Substring(6) : value;
+            Interval = Count = -1;
+            foreach (string part in Value.Split(';'))
+            {
+                string[] pair = part.Split('=');
+                if (pair.Length != 2) continue;
+                string name = pair[0].Trim().ToUpperInvariant(), item = pair[1].Trim();
+                if (name == "FREQ") Frequency = (FrequencyType)Enum.Parse(typeof(FrequencyType), item, true);
+                else if (name == "INTERVAL") Interval = int.Parse(item);
+                else if (name == "COUNT") Count = int.Parse(item);
+                else if (name == "UNTIL") Until = DateTime.ParseExact(item.TrimEnd('Z'), item.Contains("T") ? "yyyyMMdd'T'HHmmss" : "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                else if (name == "BYMONTHDAY") ByMonthDay = item.Split(',').Select(int.Parse).ToList();
+                else if (name == "BYMONTH") ByMonth = item.Split(',').Select(int.Parse).ToList();
+                else if (name == "BYDAY") ByDay = item.Split(',').Select(d => new WeekDay
+                {
+                    DayOfWeek = (DayOfWeek)Array.IndexOf(s_days, d.Substring(d.Length - 2).ToUpperInvariant()),
+                    Offset = d.Length > 2 ? int.Parse(d.Substring(0, d.Length - 2)) : 0
+                }).ToList();
+            }
         }
 
         public string Value { get; private set; }
+        public FrequencyType Frequency { get; private set; }
+        public int Interval { get; private set; }
+        public int Count { get; private set; }
         public DateTime Until { get; set; }
+        public IList<WeekDay> ByDay { get; private set; } = new List<WeekDay>();
+        public IList<int> ByMonthDay { get; private set; } = new List<int>();
+        public IList<int> ByMonth { get; private set; } = new List<int>();
     }
 
     /// <summary>

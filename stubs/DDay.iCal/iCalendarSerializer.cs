@@ -21,7 +21,7 @@ namespace DDay.iCal.Serialization.iCalendar
             foreach (Event item in calendar.Events)
             {
                 lines.Add("BEGIN:VEVENT");
-                lines.Add("UID:" + Escape(item.UID));
+                Add(lines, "UID", item.UID);
                 lines.Add("DTSTAMP:" + DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss'Z'"));
                 Add(lines, "CREATED", item.Created);
                 Add(lines, "DTSTART", item.Start);
@@ -36,7 +36,7 @@ namespace DDay.iCal.Serialization.iCalendar
                 if (item.Organizer != null) lines.Add("ORGANIZER:" + item.Organizer.Value);
                 foreach (Attendee attendee in item.Attendees)
                     lines.Add("ATTENDEE:" + attendee.Value.OriginalString);
-                foreach (RecurrencePattern rule in item.RecurrenceRules)
+                foreach (RecurrencePattern rule in item.RecurrenceRules.Cast<RecurrencePattern>())
                     lines.Add("RRULE:" + (rule.Until == DateTime.MinValue || rule.Value.Contains("UNTIL=") ? rule.Value : rule.Value + ";UNTIL=" + rule.Until.ToString("yyyyMMdd'T'HHmmss")));
                 foreach (Attachment attachment in item.Attachments)
                 {

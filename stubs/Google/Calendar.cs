@@ -146,6 +146,28 @@ namespace Google.Apis.Calendar.v3.Data
         public IList<EventAttendee> Attendees { get; set; }
         public IList<EventAttachment> Attachments { get; set; }
         public RemindersData Reminders { get; set; }
+        public bool? AnyoneCanAddSelf { get; set; }
+        public bool? AttendeesOmitted { get; set; }
+        public bool? EndTimeUnspecified { get; set; }
+        public bool? PrivateCopy { get; set; }
+        public string ColorId { get; set; }
+        public int? Sequence { get; set; }
+        public EventDateTime OriginalStartTime { get; set; }
+        public SourceData Source { get; set; }
+        public ExtendedPropertiesData ExtendedProperties { get; set; }
+
+        public class SourceData
+        {
+            public string Title { get; set; }
+            public string Url { get; set; }
+        }
+
+        public class ExtendedPropertiesData
+        {
+            [Newtonsoft.Json.JsonProperty("private")]
+            public IDictionary<string, string> Private__ { get; set; }
+            public IDictionary<string, string> Shared { get; set; }
+        }
 
         public class CreatorData
         {

@@ -100,6 +100,13 @@ namespace Google.GData.Contacts
         public List<Event> Events { get; set; } = new List<Event>();
         public List<Website> Websites { get; set; } = new List<Website>();
         public List<Relation> Relations { get; set; } = new List<Relation>();
+        public List<UserDefinedField> UserDefinedFields { get; set; } = new List<UserDefinedField>();
+    }
+
+    public class UserDefinedField
+    {
+        public string Key { get; set; }
+        public string Value { get; set; }
     }
 
     public class Event
@@ -207,6 +214,8 @@ namespace Google.Contacts
     public class Contact
     {
         public string Id { get; set; }
+        public string Title { get; set; }
+        public string Summary { get; set; }
         public Name Name { get; set; }
         public string Content { get; set; }
         public string PhotoEtag { get; set; }

@@ -125,6 +125,11 @@ namespace Google.Apis.Drive.v2
             {
                 return m_files.Item(m_files.PathOf(m_fileId));
             }
+
+            public Task<Data.File> ExecuteAsync()
+            {
+                return Task.Run(() => Execute());
+            }
         }
     }
 }

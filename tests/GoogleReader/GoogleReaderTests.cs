@@ -16,7 +16,6 @@ namespace GMailBackup.Tests.GoogleReaderTests
     /// GoogleReader over the Google stand-ins' test domain, created and scanned with the
     /// parameters the data source passes.
     /// </summary>
-    [Collection("google")]
     public class GoogleReaderTests
     {
         private readonly List<Mailbox> m_mailboxes = new List<Mailbox>();

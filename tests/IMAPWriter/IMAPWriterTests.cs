@@ -9,7 +9,6 @@ using Xunit;
 
 namespace GMailBackup.Tests.IMAPWriterTests
 {
-    [Collection("imap")]
     public class IMAPWriterTests
     {
         private const string User = "verse1@verse.test";

@@ -13,7 +13,6 @@ namespace GMailBackup.Tests.WebMailReaderTests
     /// <summary>
     /// CloudMailReader over dovecot's "Gmail" user, created and driven as the data source does.
     /// </summary>
-    [Collection("imap")]
     public class CloudMailReaderTests
     {
         private const string User = "gmail1@gmail.test";

@@ -1390,7 +1390,7 @@ namespace GoogleMailDownloaderDataSource.Classes
         {
             {
                 bool bReturnValue = false;
-                CreateParams objParam = null;
+                TORTEZA.Writer.CreateParams objParam = null;
                 GenericMessageItem objGenericMessageItem = null;
                 try
                 {
@@ -1496,7 +1496,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                         destinationPath3 = generateEMLPath(email, f_iYear, f_strNewPath, fNameTemp);
                                         objMail.m_strEMLFilePath = destinationPath3;
                                         objGenericMessageItem = objMail;
-                                        objParam = new CreateParams();
+                                        objParam = new TORTEZA.Writer.CreateParams();
                                         objParam.objGenericMsgItem = objGenericMessageItem;
                                         try
                                         {
@@ -1691,7 +1691,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                 ArrayList objOutlookAttachmentCollection = new ArrayList();
                 for (i = 0; (i < p_ChilkatEmail.NumAttachments); i++)
                 {
-                    Attachment objTORTEZAAttachment = new Attachment();
+                    TORTEZA.SysMessagingItems.Attachment objTORTEZAAttachment = new TORTEZA.SysMessagingItems.Attachment();
                     objTORTEZAAttachment.AsArray = p_ChilkatEmail.GetAttachmentData(i);
                     objTORTEZAAttachment.FileName = p_ChilkatEmail.GetAttachmentFilename(i);
                     String strAttachFileName = string.Empty;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using DataSource.Classes;
 using Google.Apis.Calendar.v3;
 using Google.Apis.Calendar.v3.Data;
 using GoogleMailDownloaderDataSource.Events.WriterEvents;

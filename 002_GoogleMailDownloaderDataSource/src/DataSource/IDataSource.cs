@@ -5,7 +5,7 @@ using DataSource;
 namespace DataSource
 {
     /// <summary>
-    /// Lifecycle of a source: SetLocalVariables first, then LogIn, then Start, and Close last.
+    /// A source: SetLocalVariables first, then the IMAP client is created and its folders listed.
     /// </summary>
     public interface IDataSource
     {
@@ -14,14 +14,11 @@ namespace DataSource
         // Set the Local variables
         void SetLocalVariables(ClsSourceCredentials p_objSourceCredentials);
 
-        // Login on to Source
-        bool LogIn(string dtFromDate, string dtToDate, bool headerandbody);
+        // Create the IMAP client of the source and log in
+        bool CreateImapClient(ClsSourceCredentials p_objClassSourceCredentials);
 
-        // Get the Mails and process them based on the application requirement
-        void Start();
-
-        // Close the connection
-        void Close();
+        // Get the folders of the source
+        Chilkat.Mailboxes getAllFolders(Chilkat.Imap p_objImap, string p_strReference);
 
         #endregion "Methods [END]"
     }

@@ -28,6 +28,17 @@ namespace GoogleMailDownloaderDataSource.Events
         private string m_errorMessage;
         private string m_hostName;
 
+        /// <summary>The codes of this event, as named by their callers.</summary>
+        public enum ConnectionSuccessErrorCodes
+        {
+            CONNECTION_SUCCESSFU = 3
+        }
+
+        public ConnectionSuccessEventArgs(string hostName, ConnectionSuccessErrorCodes errorCode, string errorMessage)
+            : this(hostName, (int)errorCode, errorMessage)
+        {
+        }
+
         public ConnectionSuccessEventArgs(string hostName, int errorCode, string errorMessage)
         {
             m_hostName = hostName;
@@ -59,6 +70,17 @@ namespace GoogleMailDownloaderDataSource.Events
         private int m_errorCode;
         private string m_errorMessage;
         private string m_hostName;
+
+        /// <summary>The codes of this event, as named by their callers.</summary>
+        public enum ConnectionFailureErrorCodes
+        {
+            CONNECTION_SUCCESSFU = 3
+        }
+
+        public ConnectionFailureEventArgs(string hostName, ConnectionFailureErrorCodes errorCode, string errorMessage)
+            : this(hostName, (int)errorCode, errorMessage)
+        {
+        }
 
         public ConnectionFailureEventArgs(string hostName, int errorCode, string errorMessage)
         {
@@ -93,6 +115,17 @@ namespace GoogleMailDownloaderDataSource.Events
         private string m_errorMessage;
         private string m_userName;
 
+        /// <summary>The codes of this event, as named by their callers.</summary>
+        public enum OnLoginSuccessErrorCodes
+        {
+            LOGIN_SUCCESSFUL = 4
+        }
+
+        public OnLoginSuccessEventArgs(string userName, OnLoginSuccessErrorCodes errorCode, string errorMessage)
+            : this(userName, (int)errorCode, errorMessage)
+        {
+        }
+
         public OnLoginSuccessEventArgs(string userName, int errorCode, string errorMessage)
         {
             m_userName = userName;
@@ -124,6 +157,17 @@ namespace GoogleMailDownloaderDataSource.Events
         private int m_errorCode;
         private string m_errorMessage;
         private string m_userName;
+
+        /// <summary>The codes of this event, as named by their callers.</summary>
+        public enum OnLoginFailureErrorCodes
+        {
+            INVALID_CREDENTIALS = 2
+        }
+
+        public OnLoginFailureEventArgs(string userName, OnLoginFailureErrorCodes errorCode, string errorMessage)
+            : this(userName, (int)errorCode, errorMessage)
+        {
+        }
 
         public OnLoginFailureEventArgs(string userName, int errorCode, string errorMessage)
         {

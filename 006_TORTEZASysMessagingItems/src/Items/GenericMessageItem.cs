@@ -123,27 +123,31 @@ namespace TORTEZA.SysMessagingItems
         public GenericItemID m_objItemID;
     }
 
+    /// <summary>
+    /// An attachment: its content and name; a contact's photo is marked as such.
+    /// </summary>
     [Serializable]
     public class Attachment
     {
         public byte[] AsArray;
         public string FileName;
-    }
-
-    [Serializable]
-    public class ContactItem : GenericMessageItem
-    {
-    }
-
-    [Serializable]
-    public class AppointmentItem : GenericMessageItem
-    {
+        public string Extension;
+        public int FileSize;
+        public string ContentID;
+        public AttachmentID Attachment_ID;
+        public bool AttachmentContactPhoto;
     }
 
     [Serializable]
     public class DocumentItem : GenericMessageItem
     {
+        public GenericItemID Doc_ID;
         public string FileName;
         public string FilePath;
+
+        public DocumentItem()
+        {
+            m_objIPMClassType = IPMClassType.Document;
+        }
     }
 }

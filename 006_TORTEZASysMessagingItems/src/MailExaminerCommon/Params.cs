@@ -160,6 +160,16 @@ namespace TORTEZA.MailExaminerCommon
     [Serializable]
     public class DownloadParams : ScanParams
     {
+        public DownloadParams() { }
+
+        /// <summary>A download throttled to the speed (kbps) and share of it, taking every mail or a filtered few.</summary>
+        public DownloadParams(long p_lThrottlingkbps, float p_fThrottlingPercentage, bool p_bDownloadAll)
+        {
+            Throttlingkbps = p_lThrottlingkbps;
+            ThrottlingPercentage = p_fThrottlingPercentage;
+            IsDownloadAll_MAIL = p_bDownloadAll;
+        }
+
         public ArrayList UserList;
         public POCParam POCParamObject;
         public ItemDownloadlimit demolimit;

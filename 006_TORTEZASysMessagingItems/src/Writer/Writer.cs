@@ -61,5 +61,13 @@ namespace TORTEZA.Writer
         public string DestinationFolderPath;
         public string DestinationFileNameWithoutExtension;
         public string ShortFolderPath;
+        public DemoLimitaionDetails demoLimitationDetails;
+    }
+
+    /// <summary>
+    /// The demo's limits a writer keeps to.
+    /// </summary>
+    public class DemoLimitaionDetails
+    {
     }
 }
