@@ -14,6 +14,8 @@ namespace GMailBackup.Tests
     {
         public const string Alice = "alice@gapps.test";
         public const string Bob = "bob@gapps.test";
+        /// <summary>A Gmail user who signs in with a password, whose mail the IMAP server holds.</summary>
+        public const string GmailUser = "gmail2@gmail.test";
         public const string ServiceAccount = "migrator@gapps-project.iam.gserviceaccount.test";
         public const string P12Password = "notasecret";
         private static readonly object s_lock = new object();
@@ -44,6 +46,24 @@ namespace GMailBackup.Tests
                 Write(Bob, "calendars/calendar" + i + ".json", Calendar("Calendar " + i, "Event " + i, "2026-05-01T09:00:00"));
                 Write(Bob, "drive/doc" + i + ".txt", "Document " + i);
             }
+        }
+
+        /// <summary>
+        /// The Drive file, calendar and contact of the password user, and the token that user's
+        /// earlier sign-in left in the program's store (GoogleApiAuth beside the program).
+        /// </summary>
+        public static void CreatePasswordUser()
+        {
+            Create();
+            Write(GmailUser, "contacts.json", "[" + Contact("g1", "Gina Guest", "gina@guest.test") + "]");
+            Write(GmailUser, "calendars/primary.json", Calendar("Gmail calendar", "Dentist", "2026-06-01T08:30:00"));
+            Write(GmailUser, "drive/notes.txt", "Meeting notes");
+            string token = "standin." + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(GmailUser)) + ".earlier";
+            string store = Path.Combine(System.Windows.Forms.Application.StartupPath, "GoogleApiAuth", GmailUser.Split('@')[0]);
+            Directory.CreateDirectory(store);
+            File.WriteAllText(Path.Combine(store, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-" + GmailUser),
+                "{\"access_token\":\"" + token + "\",\"token_type\":\"Bearer\",\"expires_in\":3600,\"refresh_token\":\"" + token +
+                "\",\"Issued\":\"" + DateTime.Now.ToString("s") + "\",\"IssuedUtc\":\"" + DateTime.UtcNow.ToString("s") + "Z\"}");
         }
 
         /// <summary>The service account's p12 key, made once with openssl.</summary>

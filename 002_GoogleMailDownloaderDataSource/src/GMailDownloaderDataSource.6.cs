@@ -304,6 +304,8 @@ namespace GoogleMailDownloaderDataSource
                 // sDestination is static, so threads running at the same time for different users
                 // share it, and the last one to write wins.
                 GoogleMailDownloaderDataSource.Classes.MessageClass.sDestination = objFileParam.m_objGMailDownLoadOptions.DESTINATION_FOLDER_WITH_USER;
+                // The user's own folder, where the writer, calendars, documents and reports go.
+                m_strDestinationFolderPathWithUser = objFileParam.m_objGMailDownLoadOptions.DESTINATION_FOLDER_WITH_USER;
                 // The thread counter is incremented here and never decremented in this method.
                 Interlocked.Increment(ref m_intCurrentThreadCount);
                 GetItems(objFileParam);

@@ -344,7 +344,8 @@ namespace GoogleMailDownloaderDataSource
             try
             {
                 using (var client = new WebClient())
-                using (client.OpenRead("http://www.google.com"))
+                // An app setting keyed by the address points the check elsewhere.
+                using (client.OpenRead(System.Configuration.ConfigurationManager.AppSettings["http://www.google.com"] ?? "http://www.google.com"))
                 {
                     f_stat = true;
                     return true;

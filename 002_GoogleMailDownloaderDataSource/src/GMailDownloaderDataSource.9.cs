@@ -404,8 +404,14 @@ namespace GoogleMailDownloaderDataSource
 
                     // This blocks until the user completes browser consent or a cached token is
                     // loaded from the data store.
+                    // The token server is Google's, unless the app setting GoogleTokenServerUrl
+                    // names another.
+                    var flowInitializer = new TokenServerFlowInitializer(ConfigurationManager.AppSettings["GoogleTokenServerUrl"] ?? Google.Apis.Auth.OAuth2.GoogleAuthConsts.OidcTokenUrl)
+                    {
+                        ClientSecrets = clientSecrets
+                    };
                     m_UserCredentials = Google.Apis.Auth.OAuth2.GoogleWebAuthorizationBroker.AuthorizeAsync(
-                        clientSecrets, scopes, p_strUserName, System.Threading.CancellationToken.None, dataStore).Result;
+                        flowInitializer, scopes, p_strUserName, System.Threading.CancellationToken.None, dataStore).Result;
                  
                
                 if (m_UserCredentials != null)
@@ -424,6 +430,17 @@ namespace GoogleMailDownloaderDataSource
                 m_objExceptionLogger.LogError("GMailDownloaderDataSource", methodName, exp.Message);
                 m_objExceptionLogger.LogError("Stack Trace", null, exp.StackTrace);
                 return returnValue;
+            }
+        }
+
+        /// <summary>
+        /// Google's sign-in flow with the token server it is given.
+        /// </summary>
+        private class TokenServerFlowInitializer : Google.Apis.Auth.OAuth2.Flows.GoogleAuthorizationCodeFlow.Initializer
+        {
+            internal TokenServerFlowInitializer(string p_strTokenServerUrl)
+                : base(Google.Apis.Auth.OAuth2.GoogleAuthConsts.OidcAuthorizationUrl, p_strTokenServerUrl, Google.Apis.Auth.OAuth2.GoogleAuthConsts.RevokeTokenUrl)
+            {
             }
         }
 

@@ -3,8 +3,11 @@
 from here; a plain sign-in stand-in, not a rebuilt one.
 
 A service account posts a signed JWT (grant_type jwt-bearer) and gets an access token for the
-user it impersonates ("sub", else the account itself, "iss"). The token reads
-"standin.BASE64(user).NONCE", so the Google API stand-ins know whom a request acts for.
+user it impersonates ("sub", else the account itself, "iss"); a user who signed in earlier posts
+the refresh token kept from then (grant_type refresh_token) and gets a new access token for that
+user. Tokens read "standin.BASE64(user).NONCE", so the Google API stand-ins know whom a request
+acts for.
+It also answers GET / as Google's home page does, which the program's connectivity check fetches.
 
     token_server.py HOST PORT
 """
@@ -25,15 +28,25 @@ def claims(assertion):
 
 
 class TokenHandler(BaseHTTPRequestHandler):
+    def do_GET(self):
+        self.answer(200, {"page": "home"})
+
     def do_POST(self):
         form = urllib.parse.parse_qs(self.rfile.read(int(self.headers.get("Content-Length", 0))).decode())
         try:
-            if form.get("grant_type", [""])[0] != JWT_BEARER:
+            grant = form.get("grant_type", [""])[0]
+            if grant == JWT_BEARER:
+                jwt = claims(form["assertion"][0])
+                if not jwt.get("iss") or jwt.get("exp", 0) < time.time():
+                    raise ValueError("invalid_grant")
+                user = jwt.get("sub") or jwt["iss"]
+            elif grant == "refresh_token":
+                kind, user, _ = form["refresh_token"][0].split(".")
+                if kind != "standin":
+                    raise ValueError("invalid_grant")
+                user = base64.b64decode(user).decode()
+            else:
                 raise ValueError("unsupported_grant_type")
-            jwt = claims(form["assertion"][0])
-            if not jwt.get("iss") or jwt.get("exp", 0) < time.time():
-                raise ValueError("invalid_grant")
-            user = jwt.get("sub") or jwt["iss"]
         except (KeyError, IndexError, ValueError) as error:
             self.answer(400, {"error": str(error) if isinstance(error, ValueError) else "invalid_request"})
             return
