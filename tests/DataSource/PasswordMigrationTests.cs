@@ -90,5 +90,40 @@ namespace GMailBackup.Tests.DataSourceTests
             Assert.Equal(new[] { Gmail }, m_invalidLogins);
             Assert.Empty(TargetSubjects());
         }
+    
+
+        [Fact]
+        public void APausedRun_ResumedFromItsSavedState_EndsWithEveryMailOnce()
+        {
+            TestImap.Seed(Gmail, GmailPassword, "Archive", Enumerable.Range(1, 40).Select(i => "Archived " + i).ToArray());
+            ClsGetFileParam fileParam;
+            GMailDownloaderDataSource source = Source(GmailPassword, out fileParam);
+            Thread run = new Thread(() => source.ThreadPoolCallback(fileParam));
+            run.Start();
+            SpinWait.SpinUntil(() => { lock (m_exported) return m_exported.Count >= 5; }, 60000);
+
+            // The row's Action link: pause, as the progress screen's PauseThread does.
+            source.m_bPause = true;
+            ((TORTEZA.Reader.IReader)source.m_Reader2Obj).StopProcess();
+            ((TORTEZA.Reader.IReader)source.m_Reader2Obj).Serialize(source.m_StrSerializePath);
+            run.Join();
+            int pausedAt = m_exported.Count;
+            Assert.Empty(m_completed);
+
+            // ... and resume, as its ResumeThread does.
+            source.m_bPause = false;
+            ((TORTEZA.Reader.IReader)source.m_Reader2Obj).Reset();
+            ((TORTEZA.Reader.IReader)source.m_Reader2Obj).DeSerialize(source.m_StrSerializePath);
+            source.m_Reader2Obj.Resume();
+            string message;
+            source.m_iErrorCode = source.m_Reader2Obj.GetLastErrorCode(out message);
+            source.ResumeOthers();
+            source.progressUpdate(source.m_UserName, source.m_strDestinationFolderPathWithUser);
+
+            List<string> expected = new[] { "Invoice 1", "Invoice 2", "Receipt 1" }.Concat(Enumerable.Range(1, 40).Select(i => "Archived " + i)).OrderBy(s => s).ToList();
+            Assert.True(pausedAt < expected.Count);
+            Assert.Equal(expected, TargetSubjects());
+            Assert.Equal(new[] { Gmail }, m_completed);
+        }
     }
 }
