@@ -480,7 +480,9 @@ namespace GMailBackup {
             // 
             // imageListObj
             // 
-            this.imageListObj.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListObj.ImageStream")));
+            // The image list holds its one picture (User.ico) as a placeholder: a serialized image
+            // list stream cannot be made or read under Mono.
+            this.imageListObj.Images.Add(global::GMailBackup.Properties.Resources.User);
             this.imageListObj.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListObj.Images.SetKeyName(0, "User.ico");
             // 

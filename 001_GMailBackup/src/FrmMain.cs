@@ -9,17 +9,14 @@ using System.Windows.Forms;
 using DataSourceCommon;
 using GMailBackup.Common;
 using GMailBackup.Controlls;
-using GMailBackup.Dialog;
 using log4net;
 using log4net.Config;
 using Logger;
-using PrinoVex.UIFramework;
 using GalneVan.Tools;
 
 namespace GMailBackup {
     using System.Reflection;
     using PrinoVex.Gadgets;
-    using SYSLocalLibrary;
 
     ///<summary>
     /// Entry Point For Application

@@ -159,8 +159,10 @@ namespace GMailBackup
                         return false;
                     }
                 }
-                // Decrypts again after a possible rewrite so both paths go through the same check.
-                strEncryptedBackUpType = Util.Decrypt(ConfigurationSettings.AppSettings["BackupType"], true);
+                // Decrypts again after a possible rewrite so both paths go through the same check;
+                // after a rewrite that is the value just saved, which Mono's refresh does not
+                // bring back into AppSettings.
+                strEncryptedBackUpType = Util.Decrypt(String.IsNullOrEmpty(strChangedEncryptedBackUpType) ? ConfigurationSettings.AppSettings["BackupType"] : strChangedEncryptedBackUpType, true);
                 if (!String.IsNullOrEmpty(strEncryptedBackUpType))
                 {
                     // Only "MultiUser", ignoring case, selects the multi-user edition; any other

@@ -1,12 +1,10 @@
 using DevComponents.DotNetBar;
 using GMailBackup.Common;
-using GMailBackup.Transaction;
 using Google.Apis.Admin.Directory.directory_v1;
 using Google.Apis.Admin.Directory.directory_v1.Data;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
 using Google.Apis.Util.Store;
-using ICloudReader;
 using Logger;
 using System;
 using System.Collections;

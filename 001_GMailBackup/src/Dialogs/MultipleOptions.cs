@@ -1,0 +1,44 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace GMailBackup
+{
+    /// <summary>
+    /// The first step of an export: where the users come from.
+    /// </summary>
+    public class MultipleOptions : Form
+    {
+        #region Declaration
+        public delegate void OptionSelected(string p_strOption);
+        public event OptionSelected OnOptionSelected;
+        private static readonly string[] s_Options = { "Import By OAuth", "Import from Server", "Import From CSV", "Single User Backup" };
+        #endregion
+
+        public MultipleOptions()
+        {
+            StartPosition = FormStartPosition.CenterParent;
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = MinimizeBox = false;
+            ClientSize = new Size(320, 210);
+            FlowLayoutPanel pnlOptions = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(12) };
+            foreach (string strOption in s_Options)
+                pnlOptions.Controls.Add(new RadioButton { Text = strOption, Width = 280, Checked = strOption == s_Options[0] });
+
+            Button btnNext = new Button { Text = "Next" };
+            btnNext.Click += (s, e) =>
+            {
+                foreach (RadioButton objOption in pnlOptions.Controls)
+                {
+                    if (objOption.Checked && OnOptionSelected != null)
+                        OnOptionSelected(objOption.Text);
+                }
+            };
+            Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            pnlOptions.Controls.Add(btnNext);
+            pnlOptions.Controls.Add(btnCancel);
+            Controls.Add(pnlOptions);
+            AcceptButton = btnNext;
+            CancelButton = btnCancel;
+        }
+    }
+}
