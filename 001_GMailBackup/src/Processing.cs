@@ -113,6 +113,12 @@ namespace GMailBackup
             {
                 components.Dispose();
             }
+            // Mono does not enable the owner again when a modal window is disposed without being
+            // closed first.
+            if (disposing && Modal)
+            {
+                Close();
+            }
             base.Dispose(disposing);
         }
 

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace GMailBackup
@@ -27,11 +28,18 @@ namespace GMailBackup
             Button btnNext = new Button { Text = "Next" };
             btnNext.Click += (s, e) =>
             {
-                foreach (RadioButton objOption in pnlOptions.Controls)
+                string strOption = pnlOptions.Controls.OfType<RadioButton>().First(r => r.Checked).Text;
+                // The option is handed on once this dialog's modal loop has ended: under Mono a
+                // dialog that the handler opens inside that loop closes at once.
+                DialogResult = DialogResult.OK;
+                Timer tmrHandOn = new Timer { Interval = 1 };
+                tmrHandOn.Tick += (s2, e2) =>
                 {
-                    if (objOption.Checked && OnOptionSelected != null)
-                        OnOptionSelected(objOption.Text);
-                }
+                    tmrHandOn.Dispose();
+                    if (OnOptionSelected != null)
+                        OnOptionSelected(strOption);
+                };
+                tmrHandOn.Start();
             };
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             pnlOptions.Controls.Add(btnNext);

@@ -104,7 +104,7 @@ namespace DataSourceCommon
             ISCALENDER = p_bCalender;
             ISRIVISIONS = p_bRevisions;
             EMLFORMAT = p_objFormat;
-            DESTINATION_FOLDER = p_strDestinationFolder;
+            DESTINATION_FOLDER_WITH_USER = p_strDestinationFolder;
             DOWN_LOAD_START_DATE_TIME = p_dtStart;
             DOWN_LOAD_END_DATE_TIME = p_dtEnd;
             DELETE_AFTER_DOWNLOAD = p_bDeleteAfterDownload;
@@ -121,7 +121,6 @@ namespace DataSourceCommon
         public bool ISCALENDER { get; set; }
         public bool ISRIVISIONS { get; set; }
         public OUTPUT_MAILSTORE_TYPE EMLFORMAT { get; set; }
-        public string DESTINATION_FOLDER { get; set; }
         public string DESTINATION_FOLDER_WITH_USER { get; set; }
         public DateTime DOWN_LOAD_START_DATE_TIME { get; set; }
         public DateTime DOWN_LOAD_END_DATE_TIME { get; set; }
