@@ -36,9 +36,15 @@ namespace GMailBackup.Tests
             Directory.CreateDirectory(folder);
             foreach (string file in Directory.GetFiles(s_built))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-            string config = Path.Combine(folder, "GMailBackup.exe.config");
-            File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(config), "key=\"BackupType\" value=\"[^\"]*\"", "key=\"BackupType\" value=\"" + backupType + "\""));
+            Setting(folder, "BackupType", backupType);
             return folder;
+        }
+
+        /// <summary>Sets an app setting in the config of the copy in that folder.</summary>
+        public static void Setting(string folder, string key, string value)
+        {
+            string config = Path.Combine(folder, "GMailBackup.exe.config");
+            File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(config), "key=\"" + key + "\" value=\"[^\"]*\"", "key=\"" + key + "\" value=\"" + value + "\""));
         }
 
         public static TestApp Start(string folder, string args)
@@ -87,6 +93,19 @@ namespace GMailBackup.Tests
             Xdotool("mousemove --window " + window + " " + x + " " + y);
             Thread.Sleep(300);
             Xdotool("click 1");
+        }
+
+        /// <summary>Clicks a text box or grid cell of the window twice, types the text and leaves with Tab.</summary>
+        public void Fill(string window, int x, int y, string text)
+        {
+            Click(window, x, y);
+            Thread.Sleep(600);
+            Click(window, x, y);
+            Thread.Sleep(600);
+            Xdotool("type --delay 30 \"" + text + "\"");
+            Thread.Sleep(300);
+            Xdotool("key Tab");
+            Thread.Sleep(500);
         }
 
         /// <summary>Clicks the button of that text (each button is a window of its own) until the program ends.</summary>

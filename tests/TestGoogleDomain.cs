@@ -58,10 +58,15 @@ namespace GMailBackup.Tests
             Write(GmailUser, "contacts.json", "[" + Contact("g1", "Gina Guest", "gina@guest.test") + "]");
             Write(GmailUser, "calendars/primary.json", Calendar("Gmail calendar", "Dentist", "2026-06-01T08:30:00"));
             Write(GmailUser, "drive/notes.txt", "Meeting notes");
-            string token = "standin." + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(GmailUser)) + ".earlier";
-            string store = Path.Combine(System.Windows.Forms.Application.StartupPath, "GoogleApiAuth", GmailUser.Split('@')[0]);
+            WriteToken(Path.Combine(System.Windows.Forms.Application.StartupPath, "GoogleApiAuth", GmailUser.Split('@')[0]), GmailUser);
+        }
+
+        /// <summary>The token an earlier browser sign-in of the user left in the store folder.</summary>
+        public static void WriteToken(string store, string user)
+        {
+            string token = "standin." + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user)) + ".earlier";
             Directory.CreateDirectory(store);
-            File.WriteAllText(Path.Combine(store, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-" + GmailUser),
+            File.WriteAllText(Path.Combine(store, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-" + user),
                 "{\"access_token\":\"" + token + "\",\"token_type\":\"Bearer\",\"expires_in\":3600,\"refresh_token\":\"" + token +
                 "\",\"Issued\":\"" + DateTime.Now.ToString("s") + "\",\"IssuedUtc\":\"" + DateTime.UtcNow.ToString("s") + "Z\"}");
         }
