@@ -42,6 +42,12 @@ namespace GMailBackup.Tests
         /// <summary>Appends one small mail per subject to the folder, creating the folder.</summary>
         public static void Seed(string user, string password, string folderName, params string[] subjects)
         {
+            Seed(user, password, folderName, 0, subjects);
+        }
+
+        /// <summary>Appends one mail per subject, its body padded to the size given.</summary>
+        public static void Seed(string user, string password, string folderName, int bodySize, params string[] subjects)
+        {
             using (ImapClient client = Open(user, password))
             {
                 IMailFolder folder = folderName == "INBOX" ? client.Inbox : client.GetFolder(client.PersonalNamespaces[0]).Create(folderName, true);
@@ -52,7 +58,7 @@ namespace GMailBackup.Tests
                     message.To.Add(new MimeKit.MailboxAddress("", user));
                     message.Subject = subject;
                     message.Date = new System.DateTimeOffset(2026, 3, 10, 9, 0, 0, System.TimeSpan.Zero);
-                    message.Body = new MimeKit.TextPart("plain") { Text = "Body of " + subject };
+                    message.Body = new MimeKit.TextPart("plain") { Text = ("Body of " + subject).PadRight(bodySize, '.') };
                     folder.Append(message);
                 }
                 client.Disconnect(true);

@@ -75,7 +75,12 @@ def serve(connection, backend):
                     client_to_server(connection, server, commands)
                 except OSError:
                     pass
-                # The client is gone: its dovecot session ends with it.
+                # The client is gone: its dovecot session ends with it. The relay thread's
+                # reader keeps the socket open past close(), so it is shut down first.
+                try:
+                    server.shutdown(socket.SHUT_RDWR)
+                except OSError:
+                    pass
                 server.close()
                 relay.join(5)
 

@@ -103,5 +103,35 @@ namespace GMailBackup.Tests.ProgramTests
             Assert.Equal(new[] { "Invoice 1" }, TestImap.Folders(Verse1, Verse1Password).SelectMany(f => TestImap.Subjects(Verse1, Verse1Password, f)));
             Assert.Empty(TestImap.Folders(Verse2, Verse2Password).SelectMany(f => TestImap.Subjects(Verse2, Verse2Password, f)));
         }
+            [Fact]
+        public void ExportFromCsv_TheRowsActionLink_PausesTheUser_AndResumesItToTheEnd()
+        {
+            string[] subjects = Enumerable.Range(1, 100).Select(i => "Invoice " + i).ToArray();
+            TestImap.Clear(Gmail1, Gmail1Password);
+            TestImap.Seed(Gmail1, Gmail1Password, "INBOX", 50000, subjects);
+            System.Func<string[]> migrated = () => TestImap.Folders(Verse1, Verse1Password).SelectMany(f => TestImap.Subjects(Verse1, Verse1Password, f)).ToArray();
+            using (TestApp app = TestApp.Start(m_folder, "DEMO 100"))
+            {
+                string window = ChooseUsers(app, "Import From CSV", Gmail1 + "," + Gmail1Password + "\n");
+                app.Click(app.Window("^Next$"), 10, 10);
+                app.Window("^Start$");
+                app.Fill(window, 193, 267, Verse1);
+                app.Fill(window, 293, 267, Verse1Password);
+                app.Fill(window, 755, 184, m_destination);
+                app.Click(app.Window("^Start$"), 10, 10);
+                // Paused from the row's link once the first mail is in, so the writer is up.
+                for (int i = 0; i < 300 && migrated().Length == 0; i++)
+                    System.Threading.Thread.Sleep(100);
+                app.Click(window, 985, 223);
+                System.Threading.Thread.Sleep(3000);
+                int paused = migrated().Length;
+                System.Threading.Thread.Sleep(3000);
+                Assert.InRange(migrated().Length, paused, paused);
+                Assert.InRange(paused, 0, 99);
+                app.Click(window, 985, 223);
+                Assert.NotNull(app.Window("^Exporting completed successfully.$", 120));
+            }
+            Assert.Equal(subjects.OrderBy(s => s), migrated().OrderBy(s => s));
+        }
     }
 }

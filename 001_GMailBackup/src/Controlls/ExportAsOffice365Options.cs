@@ -84,6 +84,9 @@ namespace GMailBackup.Controlls
         /// </summary>
         private void btnStart_Click(object sender, EventArgs e)
         {
+            // The row last typed into is still in edit; ending it puts its login in the table
+            // that is copied below.
+            BindingContext[m_dtUsers].EndCurrentEdit();
             foreach (DataRow drUser in m_dtUsers.Rows)
             {
                 if (string.IsNullOrEmpty(drUser["IMAPUserName"].ToString().Trim()) || string.IsNullOrEmpty(drUser["IMAPPassword"].ToString()))

@@ -1717,9 +1717,6 @@ namespace GMailBackup.Controlls
                         {
                             ((DataGridView)sender).ReadOnly = false;
 
-                            System.Windows.Forms.DataGridViewLinkCell cell = new System.Windows.Forms.DataGridViewLinkCell();
-                            cell.UseColumnTextForLinkValue = true;
-                            cell.Value = "Resume";
                             string strUserName = ((DataGridView)sender).Rows[e.RowIndex].Cells[0].Value.ToString();
 
 
@@ -1738,7 +1735,9 @@ namespace GMailBackup.Controlls
                                 t.Start(data);
                             }
                             sysUserNameGridView.Cursor = Cursors.WaitCursor;
-                            ((DataGridView)sender).CurrentCell.Value = cell.Value.ToString();
+                            // Written straight into the clicked cell: Mono cannot hold a value in a
+                            // link cell that belongs to no grid.
+                            ((DataGridView)sender).CurrentCell.Value = "Resume";
 
                             m_PauseCount++;
                             if (m_ResumeCount != 0)
