@@ -48,6 +48,17 @@ namespace GMailBackup.Tests
         /// <summary>Appends one mail per subject, its body padded to the size given.</summary>
         public static void Seed(string user, string password, string folderName, int bodySize, params string[] subjects)
         {
+            Seed(user, password, folderName, null, bodySize, subjects);
+        }
+
+        /// <summary>Appends one small mail per subject, received (its IMAP internal date) on the date given.</summary>
+        public static void Seed(string user, string password, string folderName, System.DateTimeOffset received, params string[] subjects)
+        {
+            Seed(user, password, folderName, received, 0, subjects);
+        }
+
+        private static void Seed(string user, string password, string folderName, System.DateTimeOffset? received, int bodySize, string[] subjects)
+        {
             using (ImapClient client = Open(user, password))
             {
                 IMailFolder folder = folderName == "INBOX" ? client.Inbox : client.GetFolder(client.PersonalNamespaces[0]).Create(folderName, true);
@@ -59,7 +70,10 @@ namespace GMailBackup.Tests
                     message.Subject = subject;
                     message.Date = new System.DateTimeOffset(2026, 3, 10, 9, 0, 0, System.TimeSpan.Zero);
                     message.Body = new MimeKit.TextPart("plain") { Text = ("Body of " + subject).PadRight(bodySize, '.') };
-                    folder.Append(message);
+                    if (received.HasValue)
+                        folder.Append(message, MessageFlags.None, received.Value);
+                    else
+                        folder.Append(message);
                 }
                 client.Disconnect(true);
             }

@@ -50,6 +50,11 @@ namespace GoogleMailDownloaderDataSource
         private int subfolderCount;
         private string m_downloadStartTimeFactor;
 
+        /// <summary>
+        /// The Gmail IMAP host; an app setting keyed by its name points it elsewhere.
+        /// </summary>
+        private static readonly string m_strGmailHost = System.Configuration.ConfigurationManager.AppSettings["imap.gmail.com"] ?? "imap.gmail.com";
+
 
         #region Events Area
 
@@ -704,7 +709,7 @@ namespace GoogleMailDownloaderDataSource
                                     // Reconnecting drops the selected mailbox, so it is selected
                                     // again before the next fetch. The UIDs remain valid after the
                                     // reconnect.
-                                    impClient.Connect("imap.gmail.com");
+                                    impClient.Connect(m_strGmailHost);
                                     impClient.Login(UName, PassWord);
                                     impClient.SelectMailbox(m_strFolderName);
 
@@ -734,7 +739,7 @@ namespace GoogleMailDownloaderDataSource
                                     noOfMessages = noOfMessages - downloadGroupCount + fetchBundleCount;
                                     m_objLogFile.Debug("fetchBundleRetries" + fetchBundleRetries);
 
-                                    impClient.Connect("imap.gmail.com");
+                                    impClient.Connect(m_strGmailHost);
                                     impClient.Login(UName, PassWord);
                                     impClient.SelectMailbox(m_strFolderName);
 
@@ -834,7 +839,7 @@ namespace GoogleMailDownloaderDataSource
                                                 }
                                                 j = i + 1;
                                                 Thread.Sleep(20000);
-                                                impClient.Connect("imap.gmail.com");
+                                                impClient.Connect(m_strGmailHost);
                                                 impClient.Login(UName, PassWord);
                                                 impClient.SelectMailbox(m_strFolderName);
                                                 ind = j;
@@ -938,7 +943,7 @@ namespace GoogleMailDownloaderDataSource
                                         { }
                                     }
                                     Thread.Sleep(20000);
-                                    impClient.Connect("imap.gmail.com");
+                                    impClient.Connect(m_strGmailHost);
                                     impClient.Login(UName, PassWord);
                                     impClient.SelectMailbox(m_strFolderName);
 
@@ -997,7 +1002,7 @@ namespace GoogleMailDownloaderDataSource
                                                     { }
                                                     noOfMessages--;
 
-                                                    impClient.Connect("imap.gmail.com");
+                                                    impClient.Connect(m_strGmailHost);
                                                     impClient.Login(UName, PassWord);
                                                     impClient.SelectMailbox(m_strFolderName);
                                                     resumeIndex = i + 1;
@@ -1093,6 +1098,7 @@ namespace GoogleMailDownloaderDataSource
                         {
                             return result;
                         }
+                        SaveEmlFromMSet(impClient, Mybundle, fName, UName, PassWord, ms);
                         for (int i = 0; i < Mybundle.MessageCount; i++)
                         {
                             try
@@ -1136,6 +1142,7 @@ namespace GoogleMailDownloaderDataSource
                             {
                                 return result;
                             }
+                            SaveEmlFromMSet(impClient, Mybundle, fName, UName, PassWord, m_MilSet);
                             for (int i = 0; i < Mybundle.MessageCount; i++)
                             {
                                 // perI only grows while OnMailReadEvent has listeners, so without
@@ -1214,7 +1221,8 @@ namespace GoogleMailDownloaderDataSource
                                 eBundle.GetEmail(k);
                             }
                             catch { }
-                            email = ImapClient.FetchSingle(k, false);
+                            // The k-th mail of the set, by its UID.
+                            email = ImapClient.FetchSingle(mSet.GetId(k - 1), true);
 
                             EmailClass emailClass = new EmailClass(email);
                             if (email == null)
@@ -1229,7 +1237,7 @@ namespace GoogleMailDownloaderDataSource
                                 i = k + 1;
 
                                 //Retry Login and Get the Object
-                                ImapClient.Connect("imap.gmail.com");
+                                ImapClient.Connect(m_strGmailHost);
                                 ImapClient.Login(userName, passWord);
                                 reconnected = true;
                                 break;
@@ -1458,7 +1466,7 @@ namespace GoogleMailDownloaderDataSource
 
             try
             {
-                success = imapClient.Connect("imap.gmail.com");
+                success = imapClient.Connect(m_strGmailHost);
                 if (success)
                 {
                     if (ConnectionSuccessEvent != null)

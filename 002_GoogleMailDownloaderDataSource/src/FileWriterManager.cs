@@ -1102,7 +1102,9 @@ namespace GoogleMailDownloaderDataSource
                 switch (ee.EML_FORMAT)
                 {
                     case DataSourceCommon.OUTPUT_MAILSTORE_TYPE.EML:
-                        l_blnWrite = WriteEntryAsEML(ref ee, true);
+                        // An entry holds either a Chilkat mail (the IMAP backup engines) or a
+                        // generic item; each has its own EML writer.
+                        l_blnWrite = ee.OBJ_CHILKUT_MAIL != null ? WriteEntryAsEML(ref ee) : WriteEntryAsEML(ref ee, true);
                         break;
                     case DataSourceCommon.OUTPUT_MAILSTORE_TYPE.MBOX:
                         l_blnWrite = WriteEntryAsMBOX(ee);

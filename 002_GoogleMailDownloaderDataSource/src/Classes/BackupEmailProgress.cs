@@ -71,6 +71,11 @@ namespace GoogleMailDownloaderDataSource.Classes
         private double m_dRate;
         private char[] m_InvalidCharSet;
 
+        /// <summary>
+        /// The Gmail IMAP host; an app setting keyed by its name points it elsewhere.
+        /// </summary>
+        private static readonly string f_strGmailHost = System.Configuration.ConfigurationManager.AppSettings["imap.gmail.com"] ?? "imap.gmail.com";
+
         public Hashtable m_htMailBoxMaintainer;
         public Hashtable m_htChileParentFolderMaintainer;
         public TORTEZA.SysMessagingItems.Mailbox m_objGlobalMailBox;
@@ -485,7 +490,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                                         m_objLogFile.Debug("Sleeping for 1 second");
                                                         Thread.Sleep(100);
                                                         iSendeTry++;
-                                                        imapClient.Connect("imap.gmail.com");
+                                                        imapClient.Connect(f_strGmailHost);
                                                         imapClient.Login(f_strUserName, f_strPassword);
                                                         m_objLogFile.Debug("Attempt to reconnect to IMAP in start :" + iSendeTry);
                                                         continue;
@@ -913,7 +918,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                             m_objLogFile.Debug("Sleeping for 1 second");
                                             Thread.Sleep(100);
                                             iSendeTry++;
-                                            p_ImpClient.Connect("imap.gmail.com");
+                                            p_ImpClient.Connect(f_strGmailHost);
                                             p_ImpClient.Login(p_strUsreName, p_strPassWord);
                                             p_ImpClient.SelectMailbox(f_strFolderName);
                                             m_objLogFile.Debug("Attempt to reconnect to IMAP:" + iSendeTry);
@@ -1021,7 +1026,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                             // next one.
                                             loopIndex--;
                                             iSendeTry++;
-                                            p_ImpClient.Connect("imap.gmail.com");
+                                            p_ImpClient.Connect(f_strGmailHost);
                                             p_ImpClient.Login(p_strUsreName, p_strPassWord);
                                             p_ImpClient.SelectMailbox(f_strFolderName);
                                             m_objLogFile.Debug("Attempt to reconnect to IMAP:" + iSendeTry);
@@ -1277,7 +1282,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                 if (email == null)
                                 {
                                     i = eBundleCount + 1;
-                                    ImapClient.Connect("imap.gmail.com");
+                                    ImapClient.Connect(f_strGmailHost);
                                     ImapClient.Login(userName, passWord);
                                     continue;
                                 }
@@ -2143,9 +2148,9 @@ namespace GoogleMailDownloaderDataSource.Classes
             Mime mime = new Mime();
             try
             {
-                // The host is fixed to the Gmail IMAP server. The port and SSL come from
+                // The host is the Gmail IMAP server. The port and SSL come from
                 // CreateImapClient.
-                success = imapClient.Connect("imap.gmail.com");
+                success = imapClient.Connect(f_strGmailHost);
                 if (success == true)
                 {
                     if (ConnectionSuccessEvent != null)
