@@ -50,11 +50,6 @@ namespace GoogleMailDownloaderDataSource
         private int subfolderCount;
         private string m_downloadStartTimeFactor;
 
-        /// <summary>
-        /// The Gmail IMAP host; an app setting keyed by its name points it elsewhere.
-        /// </summary>
-        private static readonly string m_strGmailHost = System.Configuration.ConfigurationManager.AppSettings["imap.gmail.com"] ?? "imap.gmail.com";
-
 
         #region Events Area
 
@@ -709,7 +704,7 @@ namespace GoogleMailDownloaderDataSource
                                     // Reconnecting drops the selected mailbox, so it is selected
                                     // again before the next fetch. The UIDs remain valid after the
                                     // reconnect.
-                                    impClient.Connect(m_strGmailHost);
+                                    impClient.Connect(Message.IMAP_SERVER_NAME);
                                     impClient.Login(UName, PassWord);
                                     impClient.SelectMailbox(m_strFolderName);
 
@@ -739,7 +734,7 @@ namespace GoogleMailDownloaderDataSource
                                     noOfMessages = noOfMessages - downloadGroupCount + fetchBundleCount;
                                     m_objLogFile.Debug("fetchBundleRetries" + fetchBundleRetries);
 
-                                    impClient.Connect(m_strGmailHost);
+                                    impClient.Connect(Message.IMAP_SERVER_NAME);
                                     impClient.Login(UName, PassWord);
                                     impClient.SelectMailbox(m_strFolderName);
 
@@ -839,7 +834,7 @@ namespace GoogleMailDownloaderDataSource
                                                 }
                                                 j = i + 1;
                                                 Thread.Sleep(20000);
-                                                impClient.Connect(m_strGmailHost);
+                                                impClient.Connect(Message.IMAP_SERVER_NAME);
                                                 impClient.Login(UName, PassWord);
                                                 impClient.SelectMailbox(m_strFolderName);
                                                 ind = j;
@@ -943,7 +938,7 @@ namespace GoogleMailDownloaderDataSource
                                         { }
                                     }
                                     Thread.Sleep(20000);
-                                    impClient.Connect(m_strGmailHost);
+                                    impClient.Connect(Message.IMAP_SERVER_NAME);
                                     impClient.Login(UName, PassWord);
                                     impClient.SelectMailbox(m_strFolderName);
 
@@ -1002,7 +997,7 @@ namespace GoogleMailDownloaderDataSource
                                                     { }
                                                     noOfMessages--;
 
-                                                    impClient.Connect(m_strGmailHost);
+                                                    impClient.Connect(Message.IMAP_SERVER_NAME);
                                                     impClient.Login(UName, PassWord);
                                                     impClient.SelectMailbox(m_strFolderName);
                                                     resumeIndex = i + 1;
@@ -1237,7 +1232,7 @@ namespace GoogleMailDownloaderDataSource
                                 i = k + 1;
 
                                 //Retry Login and Get the Object
-                                ImapClient.Connect(m_strGmailHost);
+                                ImapClient.Connect(Message.IMAP_SERVER_NAME);
                                 ImapClient.Login(userName, passWord);
                                 reconnected = true;
                                 break;
@@ -1466,7 +1461,7 @@ namespace GoogleMailDownloaderDataSource
 
             try
             {
-                success = imapClient.Connect(m_strGmailHost);
+                success = imapClient.Connect(Message.IMAP_SERVER_NAME);
                 if (success)
                 {
                     if (ConnectionSuccessEvent != null)

@@ -216,7 +216,7 @@ namespace GoogleMailDownloaderDataSource
                 CreateCloudParams cloudPara = new CreateCloudParams();
 
                 cloudPara.m_strDeSerialiseFilePath = m_StrSerializePath;
-                cloudPara.HostName = System.Configuration.ConfigurationManager.AppSettings["imap.gmail.com"] ?? "imap.gmail.com";
+                cloudPara.HostName = Classes.Message.IMAP_SERVER_NAME;
                 cloudPara.PortNumber = 993;
                 string p_strCLSID = "{01B5D572-D8B6-4ae0-95A2-01AA812F54B4}";
                 object[] objArgs = new object[2];

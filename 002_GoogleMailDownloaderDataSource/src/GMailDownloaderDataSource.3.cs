@@ -522,7 +522,7 @@ namespace GoogleMailDownloaderDataSource
             }
             ThrottleOptions[] objTrottle = null;
             // Password logins always go through Gmail's IMAP server on the TLS port 993.
-            createCloudParams.HostName = System.Configuration.ConfigurationManager.AppSettings["imap.gmail.com"] ?? "imap.gmail.com";
+            createCloudParams.HostName = Classes.Message.IMAP_SERVER_NAME;
             createCloudParams.PortNumber = 993;
             createCloudParams.m_strDestinationPath = strDestinationPath;
             createCloudParams.UserName = m_objClassSourceCredentials.STR_USER_NAME;

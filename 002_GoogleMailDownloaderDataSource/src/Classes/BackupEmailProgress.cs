@@ -71,11 +71,6 @@ namespace GoogleMailDownloaderDataSource.Classes
         private double m_dRate;
         private char[] m_InvalidCharSet;
 
-        /// <summary>
-        /// The Gmail IMAP host; an app setting keyed by its name points it elsewhere.
-        /// </summary>
-        private static readonly string f_strGmailHost = System.Configuration.ConfigurationManager.AppSettings["imap.gmail.com"] ?? "imap.gmail.com";
-
         public Hashtable m_htMailBoxMaintainer;
         public Hashtable m_htChileParentFolderMaintainer;
         public TORTEZA.SysMessagingItems.Mailbox m_objGlobalMailBox;
@@ -490,7 +485,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                                         m_objLogFile.Debug("Sleeping for 1 second");
                                                         Thread.Sleep(100);
                                                         iSendeTry++;
-                                                        imapClient.Connect(f_strGmailHost);
+                                                        imapClient.Connect(Message.IMAP_SERVER_NAME);
                                                         imapClient.Login(f_strUserName, f_strPassword);
                                                         m_objLogFile.Debug("Attempt to reconnect to IMAP in start :" + iSendeTry);
                                                         continue;
@@ -918,7 +913,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                             m_objLogFile.Debug("Sleeping for 1 second");
                                             Thread.Sleep(100);
                                             iSendeTry++;
-                                            p_ImpClient.Connect(f_strGmailHost);
+                                            p_ImpClient.Connect(Message.IMAP_SERVER_NAME);
                                             p_ImpClient.Login(p_strUsreName, p_strPassWord);
                                             p_ImpClient.SelectMailbox(f_strFolderName);
                                             m_objLogFile.Debug("Attempt to reconnect to IMAP:" + iSendeTry);
@@ -1026,7 +1021,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                             // next one.
                                             loopIndex--;
                                             iSendeTry++;
-                                            p_ImpClient.Connect(f_strGmailHost);
+                                            p_ImpClient.Connect(Message.IMAP_SERVER_NAME);
                                             p_ImpClient.Login(p_strUsreName, p_strPassWord);
                                             p_ImpClient.SelectMailbox(f_strFolderName);
                                             m_objLogFile.Debug("Attempt to reconnect to IMAP:" + iSendeTry);
@@ -1282,7 +1277,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                 if (email == null)
                                 {
                                     i = eBundleCount + 1;
-                                    ImapClient.Connect(f_strGmailHost);
+                                    ImapClient.Connect(Message.IMAP_SERVER_NAME);
                                     ImapClient.Login(userName, passWord);
                                     continue;
                                 }
@@ -2150,7 +2145,7 @@ namespace GoogleMailDownloaderDataSource.Classes
             {
                 // The host is the Gmail IMAP server. The port and SSL come from
                 // CreateImapClient.
-                success = imapClient.Connect(f_strGmailHost);
+                success = imapClient.Connect(Message.IMAP_SERVER_NAME);
                 if (success == true)
                 {
                     if (ConnectionSuccessEvent != null)

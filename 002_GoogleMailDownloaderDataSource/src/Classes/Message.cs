@@ -11,10 +11,11 @@ namespace GoogleMailDownloaderDataSource.Classes
     static class Message
     {
         /// <summary>
-        /// Host used for every IMAP connection; it is static and not readonly, so any code in the
-        /// assembly can reassign it.
+        /// Host used for every IMAP connection to Gmail; an app setting keyed by its name points
+        /// it elsewhere. It is static and not readonly, so any code in the assembly can reassign
+        /// it.
         /// </summary>
-        internal static string IMAP_SERVER_NAME = "imap.gmail.com";
+        internal static string IMAP_SERVER_NAME = System.Configuration.ConfigurationManager.AppSettings["imap.gmail.com"] ?? "imap.gmail.com";
     }
 
     
