@@ -448,14 +448,9 @@ namespace GoogleMailDownloaderDataSource
                     }
                     else if (m_iErrorCode == 2)
                     {
-                        // Code 2 counts as a finished user and clears the pause flag; the scan
-                        // took every user of the run, so the run is complete.
+                        // Code 2 counts as a finished user and clears the pause flag.
                         m_bIsCompleteUser = true;
                         m_bPause = false;
-                        if (be != null)
-                        {
-                            be(0);
-                        }
                     }
                 }
             }

@@ -66,7 +66,7 @@ namespace PrinoVex.GoogleReader
         internal event NetworkFailure eveNetworkFailure;
         /// <summary>Bytes of mail downloaded so far.</summary>
         public long m_TotalDownloadsize;
-        /// <summary>Mails taken so far, against the demo's cap (DownloadParams.demolimit).</summary>
+        /// <summary>Mails of the current user taken so far, against the demo's cap (DownloadParams.demolimit).</summary>
         internal int m_DemoMailCount;
         /// <summary>Mails whose download failed.</summary>
         internal ArrayList m_SkippedMailList = new ArrayList();
@@ -237,7 +237,6 @@ namespace PrinoVex.GoogleReader
             m_DownloadParams = p_objScanParams;
             DownloadParams objDownloadParamsTemp = null;
             String userEmail = "";
-            ThreadUSerData obj = null;
             int perUserPercentage = 0;
             int PerScanPercentage = 0;
             bool isDownLoadComplete = false;
@@ -267,13 +266,7 @@ namespace PrinoVex.GoogleReader
                                 break;
                             }
                             userEmail = objDownloadParamsTemp.UserList[i] as String;
-                            obj = new ThreadUSerData();
-                            obj.ReaderId = m_ReaderID.ToString();
-                            obj.UserEmail = userEmail;
-                            obj.p_objDownloadParams = p_objScanParams;
-                            obj.PerUserPercentage = perUserPercentage;
-                            ReadOtherItems(obj);
-                            GetMailsForUser_(obj);
+                            ReadUser(userEmail, p_objScanParams, perUserPercentage);
                             PerScanPercentage += perUserPercentage;
                             LastPercentage = PerScanPercentage;
                             if (eUpdatePercentage != null)
@@ -316,6 +309,22 @@ namespace PrinoVex.GoogleReader
                 GC.Collect();
             }
             return isDownLoadComplete;
+        }
+        /// <summary>
+        /// Reads one user of the scan: contacts, calendars and documents, then the mailbox. The
+        /// demo's cap is per user, so the user's mails are counted from the first.
+        /// </summary>
+        [SecuritySafeCritical]
+        private void ReadUser(String userEmail, DownloadParams p_objScanParams, int perUserPercentage)
+        {
+            ThreadUSerData obj = new ThreadUSerData();
+            obj.ReaderId = m_ReaderID.ToString();
+            obj.UserEmail = userEmail;
+            obj.p_objDownloadParams = p_objScanParams;
+            obj.PerUserPercentage = perUserPercentage;
+            m_DemoMailCount = 0;
+            ReadOtherItems(obj);
+            GetMailsForUser_(obj);
         }
         /// <summary>
         /// Takes the user's contacts, calendars and Drive documents, as the scan's item types ask,
@@ -596,7 +605,7 @@ namespace PrinoVex.GoogleReader
                         {
                             if (OnUserComplete != null)
                             {
-                                OnUserComplete(userName, Convert.ToInt32(LastErrorCode));
+                                OnUserComplete(m_UserLIst[userName].mailbox.m_strMailboxName, Convert.ToInt32(LastErrorCode));
                             }
                         }
                     }
@@ -609,6 +618,20 @@ namespace PrinoVex.GoogleReader
                             eUpdatePercentage(PerScanPercentage);
                         }
                     }
+                }
+                // The users of the run that the pause came before have no mailbox yet: they are
+                // read now, as ReadMailbox reads each user.
+                foreach (String userEmail in m_DownloadParams.UserList)
+                {
+                    if (m_StopProcess || m_IsNetConnectionNotAvailable)
+                    {
+                        break;
+                    }
+                    if (m_UserLIst.Values.Any(entry => entry.mailbox.m_strMailboxName == userEmail))
+                    {
+                        continue;
+                    }
+                    ReadUser(userEmail, m_DownloadParams, perUserPercentage);
                 }
                 retVal = true;
             }

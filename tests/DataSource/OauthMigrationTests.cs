@@ -27,7 +27,7 @@ namespace GMailBackup.Tests.DataSourceTests
         private readonly List<string> m_exported = new List<string>();
         private readonly List<OnEntryFoundEventArgs> m_entries = new List<OnEntryFoundEventArgs>();
         private readonly List<string> m_invalidLogins = new List<string>();
-        private int m_allCompleted;
+        private readonly List<string> m_completedUsers = new List<string>();
         private readonly string m_destination = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
         public OauthMigrationTests()
@@ -38,7 +38,7 @@ namespace GMailBackup.Tests.DataSourceTests
             Directory.CreateDirectory(m_destination);
         }
 
-        private void Migrate(bool demo, params string[][] users)
+        private GMailDownloaderDataSource Source(out ClsGetFileParam fileParam, params string[][] users)
         {
             GMailDownloaderDataSourceFactory factory = new GMailDownloaderDataSourceFactory
             {
@@ -60,12 +60,23 @@ namespace GMailBackup.Tests.DataSourceTests
             source.eveExportStatus += (item, ok, count) => { lock (m_exported) m_exported.Add(item.FolderPath.Split('\\')[0] + " " + ok + " " + count); };
             source.OnEntryFound += (sender, e) => m_entries.Add(e);
             source.OnLoginFailed += m_invalidLogins.Add;
-            source.OnAllUsersCompleted += count => m_allCompleted++;
+            source.OnDownloadSuccess += (sender, e) => m_completedUsers.Add(e.ENTRY_BELONG_USER_NAME);
 
             ClsGMailDownLoadOptions options = new ClsGMailDownLoadOptions(true, true, true, true, false, OUTPUT_MAILSTORE_TYPE.IBM_VERSE, m_destination,
                 DateTime.MinValue, DateTime.MinValue, false, "1", Path.GetTempPath(), null, false, null) { IsOauthCredential = true };
-            source.MigrateOauthUsers(new ClsGetFileParam { m_objSourceCredentials = credentials, m_objGMailDownLoadOptions = options },
-                new ArrayList(users.Select(u => u[0]).ToArray()), demo);
+            fileParam = new ClsGetFileParam { m_objSourceCredentials = credentials, m_objGMailDownLoadOptions = options };
+            return source;
+        }
+
+        private void Migrate(bool demo, params string[][] users)
+        {
+            ClsGetFileParam fileParam;
+            Source(out fileParam, users).MigrateOauthUsers(fileParam, new ArrayList(users.Select(u => u[0]).ToArray()), demo);
+        }
+
+        private static List<string> Subjects(string user, string password)
+        {
+            return TestImap.Folders(user, password).SelectMany(f => TestImap.Subjects(user, password, f)).OrderBy(s => s).ToList();
         }
 
         private int Count(DOWNLOAD_TYPE type, string user)
@@ -91,7 +102,7 @@ namespace GMailBackup.Tests.DataSourceTests
             Assert.Contains("Carol Client", string.Concat(Directory.GetFiles(alice, "*.vcf", SearchOption.AllDirectories).Select(File.ReadAllText)));
             Assert.Contains("SUMMARY:Quarterly review", string.Concat(Directory.GetFiles(alice, "*.ics", SearchOption.AllDirectories).Select(File.ReadAllText)));
             Assert.Equal("Q1 figures", File.ReadAllText(Directory.GetFiles(alice, "q1.txt", SearchOption.AllDirectories).Single()));
-            Assert.Equal(1, m_allCompleted);
+            Assert.Equal(new[] { TestGoogleDomain.Alice, TestGoogleDomain.Bob }, m_completedUsers);
         }
     
 
@@ -102,18 +113,52 @@ namespace GMailBackup.Tests.DataSourceTests
 
             Assert.Empty(TestImap.Folders(Verse1, Verse1Password).Where(f => f != "INBOX"));
             Assert.Empty(m_exported);
-            Assert.Equal(1, m_allCompleted);
+            Assert.Equal(new[] { TestGoogleDomain.Alice }, m_completedUsers);
         }
 
         [Fact]
-        public void MigrateOauthUsers_InTheDemo_MovesOneHundredMails()
+        public void MigrateOauthUsers_InTheDemo_MovesOneHundredMailsOfEachUser()
         {
             for (int i = 1; i <= 103; i++)
                 TestGoogleDomain.AddMail(TestGoogleDomain.Bob, "Bulk", "bulk-" + i, "Bulk " + i, "2026-02-01");
 
-            Migrate(true, new[] { TestGoogleDomain.Bob, Verse2, Verse2Password });
+            Migrate(true, new[] { TestGoogleDomain.Bob, Verse2, Verse2Password }, new[] { TestGoogleDomain.Alice, Verse1, Verse1Password });
 
             Assert.Equal(100, TestImap.Folders(Verse2, Verse2Password).Sum(f => TestImap.Subjects(Verse2, Verse2Password, f).Count));
+            Assert.Equal(3, TestImap.Folders(Verse1, Verse1Password).Sum(f => TestImap.Subjects(Verse1, Verse1Password, f).Count));
+        }
+
+        [Fact]
+        public void APausedRun_ResumedFromItsSavedState_EndsEveryUserWithEveryMailOnce()
+        {
+            List<string> bulk = Enumerable.Range(1, 40).Select(i => "Bulk " + i).ToList();
+            foreach (string subject in bulk)
+                TestGoogleDomain.AddMail(TestGoogleDomain.Bob, "Bulk", subject.Replace(' ', '-'), subject, "2026-02-01");
+            ClsGetFileParam fileParam;
+            GMailDownloaderDataSource source = Source(out fileParam, new[] { TestGoogleDomain.Bob, Verse2, Verse2Password }, new[] { TestGoogleDomain.Alice, Verse1, Verse1Password });
+            Thread run = new Thread(() => source.MigrateOauthUsers(fileParam, new ArrayList(new[] { TestGoogleDomain.Bob, TestGoogleDomain.Alice }), false));
+            run.Start();
+            SpinWait.SpinUntil(() => { lock (m_exported) return m_exported.Count >= 5; }, 60000);
+
+            // Bob's row's Action link: pause, as the progress screen's PauseThread does on an OAuth run, ...
+            source.m_bPause = true;
+            TORTEZA.MailExaminerCommon.ClsStopProcessParams stop = new TORTEZA.MailExaminerCommon.ClsStopProcessParams { UserName = TestGoogleDomain.Bob };
+            source.m_Reader2Obj.StopProcess(stop);
+            ((TORTEZA.Reader.IReader)source.m_Reader2Obj).Serialize(source.m_StrSerializePath);
+            run.Join();
+            int pausedAt = m_exported.Count;
+            Assert.Empty(m_completedUsers);
+
+            // ... and resume, as its ResumeThread does: Bob goes on, then Alice, whom the pause came before.
+            source.m_bPause = false;
+            source.m_Reader2Obj.Reset(stop);
+            ((TORTEZA.Reader.IReader)source.m_Reader2Obj).DeSerialize(source.m_StrSerializePath);
+            source.m_Reader2Obj.Resume();
+
+            Assert.InRange(pausedAt, 5, 40);
+            Assert.Equal(bulk.Concat(new[] { "Hello Bob" }).OrderBy(s => s), Subjects(Verse2, Verse2Password));
+            Assert.Equal(new[] { "Beta plan", "Kick-off notes", "Welcome aboard" }, Subjects(Verse1, Verse1Password));
+            Assert.Equal(new[] { TestGoogleDomain.Bob, TestGoogleDomain.Alice }, m_completedUsers);
         }
     }
 }

@@ -83,6 +83,9 @@ namespace GMailBackup.Tests.ProgramTests
                 // The unknown user of the CSV is warned about; the other two are listed.
                 app.Click(app.Window("^OK$"), 10, 10);
                 Assert.True(Migrate(app, window, Verse1, Verse1Password, Verse2, Verse2Password));
+                // The run ends once: no second completion alert (its OK button) follows the first.
+                app.Click(app.Window("^OK$"), 10, 10);
+                Assert.Null(app.Window("^OK$", 5));
             }
             Assert.Equal(new[] { "Welcome aboard" }, TestImap.Subjects(Verse1, Verse1Password, TestGoogleDomain.Alice + @"\INBOX"));
             Assert.Equal(new[] { "Hello Bob" }, TestImap.Subjects(Verse2, Verse2Password, TestGoogleDomain.Bob + @"\INBOX"));
