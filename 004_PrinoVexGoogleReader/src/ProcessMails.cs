@@ -70,6 +70,8 @@ namespace PrinoVex.GoogleReader
         internal int m_DemoMailCount;
         /// <summary>Mails whose download failed.</summary>
         internal ArrayList m_SkippedMailList = new ArrayList();
+        /// <summary>The user whose contacts, calendars and documents ReadOtherItems reads.</summary>
+        string m_strOtherItemsUser;
         public Guid m_ReaderID;
         int ActiveWorkerCount;
         int ResumeUserThreadCount;
@@ -339,24 +341,25 @@ namespace PrinoVex.GoogleReader
             {
                 if (objItems == null || m_StopProcess)
                     return;
+                m_strOtherItemsUser = p_objUserData.UserEmail;
                 if (objItems.bChkAll || objItems.bCkhContact)
                 {
                     ContactManager objContacts = new ContactManager(p_objUserData, bIsDemo);
-                    objContacts.eveContactEntryFound += (f, u, t) => { if (eveOnContactEntry != null) eveOnContactEntry(f, u, t); };
+                    objContacts.eveContactEntryFound += new ContactManager.OnContactEntryFoundEvent(this.objContacts_eveContactEntryFound);
                     objContacts.ReadContacts();
                 }
                 if (objItems.bChkAll || objItems.bCkhCalendar)
                 {
                     CalendarManager objCalendars = new CalendarManager(p_objUserData, bIsDemo);
-                    objCalendars.eveCalendarEntryFound += (c, n, u) => { if (eveOnCalendarEntry != null) eveOnCalendarEntry(c, n, u); };
+                    objCalendars.eveCalendarEntryFound += new CalendarManager.CalendarEntryFound(this.objCalendars_eveCalendarEntryFound);
                     objCalendars.readCalendaras();
                 }
                 if (objItems.bChkAll || objItems.bChkDoc)
                 {
                     DocumentManager objDocuments = new DocumentManager(p_objUserData, bIsDemo);
                     objDocuments.m_TempFolderPath = m_CloudParmsObj.m_strDestinationPath;
-                    objDocuments.eveOnDocumentDownload += (path, id, u, name) => { if (eveReadingDocument != null) eveReadingDocument(path, u, name); };
-                    objDocuments.eveDocumentDownloadError += () => { if (eveDocumentError != null) eveDocumentError(p_objUserData.UserEmail, null, "Document download failed."); };
+                    objDocuments.eveOnDocumentDownload += new DocumentManager.OnDocumentDownload(this.objDocuments_eveOnDocumentDownload);
+                    objDocuments.eveDocumentDownloadError += new DocumentManager.DocumentDownloadError(this.objDocuments_eveDocumentDownloadError);
                     objDocuments.readDocuments();
                 }
             }
@@ -364,6 +367,26 @@ namespace PrinoVex.GoogleReader
             {
                 m_objLogFile.LogError("ProcessMails", "ReadOtherItems", ex);
             }
+        }
+        private void objContacts_eveContactEntryFound(string p_strFileName, string p_strUserName, System.Data.DataTable p_objContactDataTable)
+        {
+            if (eveOnContactEntry != null)
+                eveOnContactEntry(p_strFileName, p_strUserName, p_objContactDataTable);
+        }
+        private void objCalendars_eveCalendarEntryFound(object p_objCalendar, string p_strCalendarName, string p_User)
+        {
+            if (eveOnCalendarEntry != null)
+                eveOnCalendarEntry(p_objCalendar, p_strCalendarName, p_User);
+        }
+        private void objDocuments_eveOnDocumentDownload(string p_DownloadPath, string p_DocID, string p_User, string p_OriFileName)
+        {
+            if (eveReadingDocument != null)
+                eveReadingDocument(p_DownloadPath, p_User, p_OriFileName);
+        }
+        private void objDocuments_eveDocumentDownloadError()
+        {
+            if (eveDocumentError != null)
+                eveDocumentError(m_strOtherItemsUser, null, "Document download failed.");
         }
         [SecuritySafeCritical]
         public bool DeSerialize(String p_strDeSerialiseFilePath, out string pDestinationPath, out string UserName)

@@ -42,10 +42,17 @@ namespace GMailBackup.Controlls
             m_dtUsers.Columns.Add("User", typeof(string));
             m_dtUsers.Columns.Add("Password", typeof(string));
             m_gridUsers.DataSource = m_dtUsers;
-            m_gridUsers.DataBindingComplete += (s, e) => { if (m_gridUsers.Columns.Contains("Password")) m_gridUsers.Columns["Password"].Visible = false; };
-            btnNext.Click += btnNext_Click;
+            m_gridUsers.DataBindingComplete += new DataGridViewBindingCompleteEventHandler(this.m_gridUsers_DataBindingComplete);
+            btnNext.Click += new System.EventHandler(this.btnNext_Click);
             Controls.Add(m_gridUsers);
             Controls.Add(btnNext);
+        }
+
+        /// <summary>The users' passwords stay in the table but are not shown.</summary>
+        private void m_gridUsers_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+            if (m_gridUsers.Columns.Contains("Password"))
+                m_gridUsers.Columns["Password"].Visible = false;
         }
 
         #region Users

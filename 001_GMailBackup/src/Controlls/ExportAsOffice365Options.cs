@@ -30,6 +30,7 @@ namespace GMailBackup.Controlls
         internal readonly CheckBox chkDocuments = new CheckBox { Text = "Documents", Checked = true, AutoSize = true };
         internal readonly TextBox txtDestination = new TextBox { Width = 320 };
         internal readonly DataTable m_dtUsers = new DataTable();
+        internal readonly DataGridView gridUsers = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false };
         internal readonly Button btnStart = new Button { Text = "Start" };
         #endregion
 
@@ -53,29 +54,33 @@ namespace GMailBackup.Controlls
 
             FlowLayoutPanel pnlItems = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 70, Padding = new Padding(8) };
             Button btnBrowse = new Button { Text = "Browse..." };
-            btnBrowse.Click += (s, e) =>
-            {
-                using (FolderBrowserDialog dlgFolder = new FolderBrowserDialog())
-                {
-                    if (dlgFolder.ShowDialog() == DialogResult.OK)
-                        txtDestination.Text = dlgFolder.SelectedPath;
-                }
-            };
+            btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
             pnlItems.Controls.AddRange(new Control[] { chkMails, chkContacts, chkCalendars, chkDocuments,
                 new Label { Text = "Save contacts, calendars and documents to", AutoSize = true }, txtDestination, btnBrowse });
 
-            DataGridView gridUsers = new DataGridView { Dock = DockStyle.Fill, DataSource = m_dtUsers, AllowUserToAddRows = false };
-            gridUsers.DataBindingComplete += (s, e) =>
-            {
-                gridUsers.Columns["UserName"].ReadOnly = true;
-                gridUsers.Columns["IMAPUserName"].HeaderText = "IBM Verse login";
-                gridUsers.Columns["IMAPPassword"].HeaderText = "IBM Verse password";
-            };
+            gridUsers.DataSource = m_dtUsers;
+            gridUsers.DataBindingComplete += new DataGridViewBindingCompleteEventHandler(this.gridUsers_DataBindingComplete);
             btnStart.Dock = DockStyle.Bottom;
-            btnStart.Click += btnStart_Click;
+            btnStart.Click += new System.EventHandler(this.btnStart_Click);
             Controls.Add(gridUsers);
             Controls.Add(pnlItems);
             Controls.Add(btnStart);
+        }
+
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            using (FolderBrowserDialog dlgFolder = new FolderBrowserDialog())
+            {
+                if (dlgFolder.ShowDialog() == DialogResult.OK)
+                    txtDestination.Text = dlgFolder.SelectedPath;
+            }
+        }
+
+        private void gridUsers_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+            gridUsers.Columns["UserName"].ReadOnly = true;
+            gridUsers.Columns["IMAPUserName"].HeaderText = "IBM Verse login";
+            gridUsers.Columns["IMAPPassword"].HeaderText = "IBM Verse password";
         }
 
         /// <summary>

@@ -29,8 +29,20 @@ namespace GMailBackup.Controlls
             FlowLayoutPanel pnlLinks = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(20) };
             pnlLinks.Controls.AddRange(new Control[] { lnkFirst, lblFirst, lnkSecond });
             Controls.Add(pnlLinks);
-            lnkFirst.LinkClicked += (s, e) => { if (SendProductLinkEvent != null) SendProductLinkEvent(this, new LinkEventArgs()); };
-            lnkSecond.LinkClicked += (s, e) => { if (SendHelpLinkEvent != null) SendHelpLinkEvent(this, new LinkEventArgs()); };
+            lnkFirst.LinkClicked += new LinkLabelLinkClickedEventHandler(this.lnkFirst_LinkClicked);
+            lnkSecond.LinkClicked += new LinkLabelLinkClickedEventHandler(this.lnkSecond_LinkClicked);
+        }
+
+        private void lnkFirst_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            if (SendProductLinkEvent != null)
+                SendProductLinkEvent(this, new LinkEventArgs());
+        }
+
+        private void lnkSecond_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            if (SendHelpLinkEvent != null)
+                SendHelpLinkEvent(this, new LinkEventArgs());
         }
 
         public string FirstLink { get { return lnkFirst.Text; } set { lnkFirst.Text = value; } }

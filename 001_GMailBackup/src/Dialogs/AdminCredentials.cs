@@ -40,9 +40,10 @@ namespace GMailBackup
             StartPosition = FormStartPosition.CenterParent;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = MinimizeBox = false;
-            ClientSize = new Size(420, 330);
+            ClientSize = new Size(280, 400);
 
-            FlowLayoutPanel pnlFields = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(10) };
+            // One column: each label right above its box, and OK and Cancel below them.
+            FlowLayoutPanel pnlFields = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, Padding = new Padding(10) };
             m_rdoOptions = new[] { "Import By OAuth", "Import from Server", "Import From CSV", "Single User Backup" }
                 .Select(o => new RadioButton { Text = o, Width = 240, Checked = o.Equals(p_strOptionSelected, StringComparison.OrdinalIgnoreCase) }).ToArray();
             if (!m_rdoOptions.Any(r => r.Checked))
@@ -54,7 +55,7 @@ namespace GMailBackup
 
             Button btnOk = new Button { Text = "OK" };
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            btnOk.Click += btnOk_Click;
+            btnOk.Click += new System.EventHandler(this.btnOk_Click);
             pnlFields.Controls.Add(btnOk);
             pnlFields.Controls.Add(btnCancel);
             Controls.Add(pnlFields);

@@ -53,7 +53,7 @@ namespace GMailBackup
             pnlFields.Controls.Add(dtpTo);
 
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            btnLogin.Click += btnLogin_Click;
+            btnLogin.Click += new System.EventHandler(this.btnLogin_Click);
             pnlFields.Controls.Add(btnLogin);
             pnlFields.Controls.Add(btnCancel);
             Controls.Add(pnlFields);
@@ -61,7 +61,7 @@ namespace GMailBackup
             CancelButton = btnCancel;
         }
 
-        private static void AddRow(TableLayoutPanel p_pnlFields, string p_strLabel, TextBox p_txtField, string p_strBrowseFilter)
+        private void AddRow(TableLayoutPanel p_pnlFields, string p_strLabel, TextBox p_txtField, string p_strBrowseFilter)
         {
             p_txtField.Width = 260;
             p_pnlFields.Controls.Add(new Label { Text = p_strLabel, AutoSize = true, Anchor = AnchorStyles.Left });
@@ -71,16 +71,21 @@ namespace GMailBackup
                 p_pnlFields.Controls.Add(new Label());
                 return;
             }
-            Button btnBrowse = new Button { Text = "Browse..." };
-            btnBrowse.Click += (s, e) =>
-            {
-                using (OpenFileDialog dlgOpen = new OpenFileDialog { Filter = p_strBrowseFilter })
-                {
-                    if (dlgOpen.ShowDialog() == DialogResult.OK)
-                        p_txtField.Text = dlgOpen.FileName;
-                }
-            };
+            // The button keeps its text box, and the text box its file filter.
+            Button btnBrowse = new Button { Text = "Browse...", Tag = p_txtField };
+            p_txtField.Tag = p_strBrowseFilter;
+            btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
             p_pnlFields.Controls.Add(btnBrowse);
+        }
+
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            TextBox txtField = (TextBox)((Button)sender).Tag;
+            using (OpenFileDialog dlgOpen = new OpenFileDialog { Filter = (string)txtField.Tag })
+            {
+                if (dlgOpen.ShowDialog() == DialogResult.OK)
+                    txtField.Text = dlgOpen.FileName;
+            }
         }
 
         /// <summary>

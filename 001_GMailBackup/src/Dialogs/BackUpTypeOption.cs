@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using GMailBackup.Common;
@@ -11,26 +12,28 @@ namespace GMailBackup
     {
         public delegate void OnAdvanceTypeOptionBtnClick(RadioButton p_objRadioButton);
         public event OnAdvanceTypeOptionBtnClick OnAdvaceTypeRecoverClick;
+        private readonly RadioButton rdoSingle = new RadioButton { Text = "Single User BackUp", Width = 220 };
+        private readonly RadioButton rdoMulti = new RadioButton { Text = "Multi User BackUp", Width = 220, Checked = true };
 
         public BackUpTypeOption()
         {
             Text = Constants.PRODUCTNAME;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(280, 140);
-            RadioButton rdoSingle = new RadioButton { Text = "Single User BackUp", Width = 220 };
-            RadioButton rdoMulti = new RadioButton { Text = "Multi User BackUp", Width = 220, Checked = true };
             Button btnOk = new Button { Text = "OK", DialogResult = DialogResult.OK };
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            btnOk.Click += (s, e) =>
-            {
-                if (OnAdvaceTypeRecoverClick != null)
-                    OnAdvaceTypeRecoverClick(rdoSingle.Checked ? rdoSingle : rdoMulti);
-            };
+            btnOk.Click += new System.EventHandler(this.btnOk_Click);
             FlowLayoutPanel pnlOptions = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(10) };
             pnlOptions.Controls.AddRange(new Control[] { rdoSingle, rdoMulti, btnOk, btnCancel });
             Controls.Add(pnlOptions);
             AcceptButton = btnOk;
             CancelButton = btnCancel;
+        }
+
+        private void btnOk_Click(object sender, EventArgs e)
+        {
+            if (OnAdvaceTypeRecoverClick != null)
+                OnAdvaceTypeRecoverClick(rdoSingle.Checked ? rdoSingle : rdoMulti);
         }
     }
 }

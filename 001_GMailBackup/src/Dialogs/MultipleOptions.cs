@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,6 +14,9 @@ namespace GMailBackup
         public delegate void OptionSelected(string p_strOption);
         public event OptionSelected OnOptionSelected;
         private static readonly string[] s_Options = { "Import By OAuth", "Import from Server", "Import From CSV", "Single User Backup" };
+        private readonly FlowLayoutPanel pnlOptions = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(12) };
+        private Timer tmrHandOn;
+        private string m_strOption;
         #endregion
 
         public MultipleOptions()
@@ -21,32 +25,35 @@ namespace GMailBackup
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = MinimizeBox = false;
             ClientSize = new Size(320, 210);
-            FlowLayoutPanel pnlOptions = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(12) };
             foreach (string strOption in s_Options)
                 pnlOptions.Controls.Add(new RadioButton { Text = strOption, Width = 280, Checked = strOption == s_Options[0] });
 
             Button btnNext = new Button { Text = "Next" };
-            btnNext.Click += (s, e) =>
-            {
-                string strOption = pnlOptions.Controls.OfType<RadioButton>().First(r => r.Checked).Text;
-                // The option is handed on once this dialog's modal loop has ended: under Mono a
-                // dialog that the handler opens inside that loop closes at once.
-                DialogResult = DialogResult.OK;
-                Timer tmrHandOn = new Timer { Interval = 1 };
-                tmrHandOn.Tick += (s2, e2) =>
-                {
-                    tmrHandOn.Dispose();
-                    if (OnOptionSelected != null)
-                        OnOptionSelected(strOption);
-                };
-                tmrHandOn.Start();
-            };
+            btnNext.Click += new System.EventHandler(this.btnNext_Click);
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             pnlOptions.Controls.Add(btnNext);
             pnlOptions.Controls.Add(btnCancel);
             Controls.Add(pnlOptions);
             AcceptButton = btnNext;
             CancelButton = btnCancel;
+        }
+
+        private void btnNext_Click(object sender, EventArgs e)
+        {
+            m_strOption = pnlOptions.Controls.OfType<RadioButton>().First(r => r.Checked).Text;
+            // The option is handed on once this dialog's modal loop has ended: under Mono a
+            // dialog that the handler opens inside that loop closes at once.
+            DialogResult = DialogResult.OK;
+            tmrHandOn = new Timer { Interval = 1 };
+            tmrHandOn.Tick += new System.EventHandler(this.tmrHandOn_Tick);
+            tmrHandOn.Start();
+        }
+
+        private void tmrHandOn_Tick(object sender, EventArgs e)
+        {
+            tmrHandOn.Dispose();
+            if (OnOptionSelected != null)
+                OnOptionSelected(m_strOption);
         }
     }
 }

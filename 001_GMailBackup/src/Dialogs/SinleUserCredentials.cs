@@ -37,7 +37,7 @@ namespace GMailBackup
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             pnlFields.Controls.AddRange(new Control[] { rdoSingleUser, rdoCSV, new Label { Text = "User name" }, txtUserName, new Label { Text = "Password" }, txtPassword,
                 new Label { Text = "Users CSV file" }, txtCSVFile, btnOk, btnCancel });
-            btnOk.Click += btnOk_Click;
+            btnOk.Click += new System.EventHandler(this.btnOk_Click);
             Controls.Add(pnlFields);
             AcceptButton = btnOk;
             CancelButton = btnCancel;

@@ -31,15 +31,17 @@ namespace GMailBackup
             m_gridSlots.DataSource = m_dtThrottleValue;
 
             Button btnOk = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
-            btnOk.Click += (s, e) =>
-            {
-                if (OnThrottleInfo != null)
-                    OnThrottleInfo(m_dtThrottleValue.Copy());
-                Close();
-            };
+            btnOk.Click += new System.EventHandler(this.btnOk_Click);
             Controls.Add(m_gridSlots);
             Controls.Add(btnOk);
             AcceptButton = btnOk;
+        }
+
+        private void btnOk_Click(object sender, EventArgs e)
+        {
+            if (OnThrottleInfo != null)
+                OnThrottleInfo(m_dtThrottleValue.Copy());
+            Close();
         }
     }
 }
