@@ -102,5 +102,11 @@ namespace GMailBackup.Tests
                 return subjects;
             }
         }
+
+        /// <summary>The subjects of the mails in all of the user's folders, sorted.</summary>
+        public static List<string> Subjects(string user, string password)
+        {
+            return Folders(user, password).SelectMany(f => Subjects(user, password, f)).OrderBy(s => s).ToList();
+        }
     }
 }

@@ -74,11 +74,6 @@ namespace GMailBackup.Tests.DataSourceTests
             Source(out fileParam, users).MigrateOauthUsers(fileParam, new ArrayList(users.Select(u => u[0]).ToArray()), demo);
         }
 
-        private static List<string> Subjects(string user, string password)
-        {
-            return TestImap.Folders(user, password).SelectMany(f => TestImap.Subjects(user, password, f)).OrderBy(s => s).ToList();
-        }
-
         private int Count(DOWNLOAD_TYPE type, string user)
         {
             return m_entries.Where(e => e.DOWNLOAD_TYPE == type && e.ENTRY_BELONG_USER_NAME == user).Select(e => e.ENTRY_COUNT).DefaultIfEmpty(0).Max();
@@ -156,8 +151,8 @@ namespace GMailBackup.Tests.DataSourceTests
             source.m_Reader2Obj.Resume();
 
             Assert.InRange(pausedAt, 5, 40);
-            Assert.Equal(bulk.Concat(new[] { "Hello Bob" }).OrderBy(s => s), Subjects(Verse2, Verse2Password));
-            Assert.Equal(new[] { "Beta plan", "Kick-off notes", "Welcome aboard" }, Subjects(Verse1, Verse1Password));
+            Assert.Equal(bulk.Concat(new[] { "Hello Bob" }).OrderBy(s => s), TestImap.Subjects(Verse2, Verse2Password));
+            Assert.Equal(new[] { "Beta plan", "Kick-off notes", "Welcome aboard" }, TestImap.Subjects(Verse1, Verse1Password));
             Assert.Equal(new[] { TestGoogleDomain.Bob, TestGoogleDomain.Alice }, m_completedUsers);
         }
     }

@@ -59,7 +59,7 @@ namespace GMailBackup.Tests.DataSourceTests
 
         private List<string> TargetSubjects()
         {
-            return TestImap.Folders(Verse, VersePassword).SelectMany(f => TestImap.Subjects(Verse, VersePassword, f)).OrderBy(s => s).ToList();
+            return TestImap.Subjects(Verse, VersePassword);
         }
 
         [Fact]
