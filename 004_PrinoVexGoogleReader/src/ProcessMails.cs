@@ -1235,7 +1235,6 @@ namespace PrinoVex.GoogleReader
                     {
                         if (m_StopProcess)
                         {
-                            StopPrcoessEvent.Set();
                             if (i == 0)
                             {
                                 lastIndex = 0;
@@ -1273,6 +1272,12 @@ namespace PrinoVex.GoogleReader
                         objTh.FolderPath = p_objparam.folderPath;
                         if (!CallDownloadMail(objTh))
                         {
+                            // A mail that a pause stopped before it was read is read on resume.
+                            if (m_StopProcess)
+                            {
+                                lastIndex = i;
+                                break;
+                            }
                             remaining_Messagelist.Add(p_objparam.result[i]);
                         }
                         if (!MessageClass.CheckInternetConnection())
@@ -1360,6 +1365,11 @@ namespace PrinoVex.GoogleReader
             catch (Exception ex)
             {
                 m_objLogFile.LogError("ProcessMails", " DwonloadFolderMails ", ex);
+            }
+            // A stop is answered once the folder's remaining mails are kept for the resume.
+            if (m_StopProcess)
+            {
+                StopPrcoessEvent.Set();
             }
             m_objLogFile.LogDebug("-----Out DwonloadFolderMails");
         }
@@ -1800,7 +1810,6 @@ namespace PrinoVex.GoogleReader
             {
                 if (m_StopProcess)
                 {
-                    StopPrcoessEvent.Set();
                     return isMailDown;
                 }
                 // In the demo, mails stop at the cap that the download parameters set.
@@ -1862,7 +1871,6 @@ namespace PrinoVex.GoogleReader
             {
                 if (m_StopProcess)
                 {
-                    StopPrcoessEvent.Set();
                     return null;
                 }
                 tempObjTh = (ThreadMail)objTh;
@@ -1885,7 +1893,6 @@ namespace PrinoVex.GoogleReader
                 {
                     if (m_StopProcess)
                     {
-                        StopPrcoessEvent.Set();
                         break;
                     }
                     try
