@@ -125,13 +125,13 @@ namespace GMailBackup.Tests.ProgramTests
                 // Paused from the row's link once the first mail is in, so the writer is up.
                 for (int i = 0; i < 300 && migrated().Length == 0; i++)
                     System.Threading.Thread.Sleep(100);
-                app.Click(window, 985, 223);
+                app.Click(window, 950, 223);
                 System.Threading.Thread.Sleep(3000);
                 int paused = migrated().Length;
                 System.Threading.Thread.Sleep(3000);
                 Assert.InRange(migrated().Length, paused, paused);
                 Assert.InRange(paused, 0, 99);
-                app.Click(window, 985, 223);
+                app.Click(window, 950, 223);
                 Assert.NotNull(app.Window("^Exporting completed successfully.$", 120));
             }
             Assert.Equal(subjects.OrderBy(s => s), migrated().OrderBy(s => s));

@@ -222,6 +222,7 @@ namespace GMailBackup.Controlls
             this.CalenderCount.Name = "CalenderCount";
             this.CalenderCount.ReadOnly = true;
             this.CalenderCount.Resizable = System.Windows.Forms.DataGridViewTriState.True;
+            this.CalenderCount.Visible = false;
             // 
             // ContactCount
             // 
