@@ -119,8 +119,8 @@ namespace GMailBackup.Tests.DataSourceTests
 
             Migrate(true, new[] { TestGoogleDomain.Bob, Verse2, Verse2Password }, new[] { TestGoogleDomain.Alice, Verse1, Verse1Password });
 
-            Assert.Equal(100, TestImap.Folders(Verse2, Verse2Password).Sum(f => TestImap.Subjects(Verse2, Verse2Password, f).Count));
-            Assert.Equal(3, TestImap.Folders(Verse1, Verse1Password).Sum(f => TestImap.Subjects(Verse1, Verse1Password, f).Count));
+            Assert.Equal(100, TestImap.Subjects(Verse2, Verse2Password).Count);
+            Assert.Equal(3, TestImap.Subjects(Verse1, Verse1Password).Count);
         }
 
         [Fact]

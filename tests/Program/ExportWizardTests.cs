@@ -103,16 +103,15 @@ namespace GMailBackup.Tests.ProgramTests
                 string window = ChooseUsers(app, "Import From CSV", Gmail1 + "," + Gmail1Password + "\n" + TestGoogleDomain.GmailUser + ",wrong\n");
                 Assert.True(Migrate(app, window, Verse1, Verse1Password, Verse2, Verse2Password));
             }
-            Assert.Equal(new[] { "Invoice 1" }, TestImap.Folders(Verse1, Verse1Password).SelectMany(f => TestImap.Subjects(Verse1, Verse1Password, f)));
-            Assert.Empty(TestImap.Folders(Verse2, Verse2Password).SelectMany(f => TestImap.Subjects(Verse2, Verse2Password, f)));
+            Assert.Equal(new[] { "Invoice 1" }, TestImap.Subjects(Verse1, Verse1Password));
+            Assert.Empty(TestImap.Subjects(Verse2, Verse2Password));
         }
-            [Fact]
+        [Fact]
         public void ExportFromCsv_TheRowsActionLink_PausesTheUser_AndResumesItToTheEnd()
         {
             string[] subjects = Enumerable.Range(1, 100).Select(i => "Invoice " + i).ToArray();
             TestImap.Clear(Gmail1, Gmail1Password);
             TestImap.Seed(Gmail1, Gmail1Password, "INBOX", 50000, subjects);
-            System.Func<string[]> migrated = () => TestImap.Folders(Verse1, Verse1Password).SelectMany(f => TestImap.Subjects(Verse1, Verse1Password, f)).ToArray();
             using (TestApp app = TestApp.Start(m_folder, "DEMO 100"))
             {
                 string window = ChooseUsers(app, "Import From CSV", Gmail1 + "," + Gmail1Password + "\n");
@@ -123,18 +122,18 @@ namespace GMailBackup.Tests.ProgramTests
                 app.Fill(window, 755, 184, m_destination);
                 app.Click(app.Window("^Start$"), 10, 10);
                 // Paused from the row's link once the first mail is in, so the writer is up.
-                for (int i = 0; i < 300 && migrated().Length == 0; i++)
+                for (int i = 0; i < 300 && TestImap.Subjects(Verse1, Verse1Password).Count == 0; i++)
                     System.Threading.Thread.Sleep(100);
                 app.Click(window, 950, 223);
                 System.Threading.Thread.Sleep(3000);
-                int paused = migrated().Length;
+                int paused = TestImap.Subjects(Verse1, Verse1Password).Count;
                 System.Threading.Thread.Sleep(3000);
-                Assert.InRange(migrated().Length, paused, paused);
+                Assert.InRange(TestImap.Subjects(Verse1, Verse1Password).Count, paused, paused);
                 Assert.InRange(paused, 0, 99);
                 app.Click(window, 950, 223);
                 Assert.NotNull(app.Window("^Exporting completed successfully.$", 120));
             }
-            Assert.Equal(subjects.OrderBy(s => s), migrated().OrderBy(s => s));
+            Assert.Equal(subjects.OrderBy(s => s), TestImap.Subjects(Verse1, Verse1Password));
         }
     }
 }
