@@ -442,7 +442,7 @@ namespace GMailBackup
                 objclsGMailDownLoadInfo.SERVER_IMAP_OBJECT = m_objImapCLient;
 
                 //Attempts to get all required mail from the IMAP account.
-                m_objGMailDownLoadDS.StartDownladingMails(objclsGMailDownLoadInfo);
+                val = m_objGMailDownLoadDS.StartDownladingMails(objclsGMailDownLoadInfo);
 
                 //Call the DoWork function to load the information on the progress bar
                 loadProgressControll();
@@ -501,14 +501,14 @@ namespace GMailBackup
             Boolean val = false;
             try
             {
+                //Create an instance of the email class.
+                m_objBMail = new BackupEmail(f_UserName, f_Password, f_Port, true, true, f_activeDir);
+
                 //Register events for the email class.
                 RegisterEvents();
 
                 //Loads the information on the progress bar.
                 loadProgressControll();
-
-                //Create an instance of the email class.
-                m_objBMail = new BackupEmail(f_UserName, f_Password, f_Port, true, true, f_activeDir);
 
                 //Call the StartResume method.
                 val = m_objBMail.StartResume(Convert.ToDateTime(f_fromDate), Convert.ToDateTime(f_toDate), true, f_downloadStartTimeFactor, Constants.DOWNLOADGROUPCOUNT, ObjectHolder.BACKUPTYPE, f_hashTableFolder, f_CompletedFolders);
