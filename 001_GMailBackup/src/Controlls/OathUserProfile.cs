@@ -160,6 +160,7 @@ namespace GMailBackup.Controlls
         {
             try
             {
+                m_boolStopFetchingUsers = false;
                 m_objProcessing = new Processing();
                 m_objProcessing.OnCloseButtonClick += new Processing.CloseProcessing(m_objProcessing_OnCloseButtonClick);
                 m_objFetchUsersWorkerThread = new BackgroundWorker();
@@ -192,7 +193,7 @@ namespace GMailBackup.Controlls
                     // The directory service is built once per run, before any line is read; if
                     // building it fails it is null and every lookup below returns false.
                     m_objDirectoryService = CreateDirectoryService(m_strAdminID);
-                    System.IO.StreamReader file = new System.IO.StreamReader(m_AdminData.csvFilepath);
+                    using (System.IO.StreamReader file = new System.IO.StreamReader(m_AdminData.csvFilepath))
 
 
                     while (!file.EndOfStream)                                               
@@ -512,6 +513,7 @@ namespace GMailBackup.Controlls
                 m_objExceptionLogger.LogError("OathUserProfile", "CreateUserNamePassDataTable", "===========Log2==============");
                 // Columns are rebuilt on every load; the column names "Chk" and "User" are used by
                 // the sort, Select filters and check handlers, so they must not change.
+                m_objGlobalUserNamePassHolder.Rows.Clear();
                 m_objGlobalUserNamePassHolder.Columns.Clear();
                 {
                     var withBlock = new DataColumn("Chk", typeof(bool));
