@@ -371,11 +371,11 @@ namespace GoogleMailDownloaderDataSource.Classes
                             try
                             {
                                 DateTime objDatetimeBirthday = Convert.ToDateTime(dr["Birthday"]);
-                                // Only the month gets a leading zero, so 5 March 1990 becomes
-                                // "1990-03-5". The day is written unpadded. If the value cannot be
+                                // The month and day get a leading zero, so 5 March 1990 becomes
+                                // "1990-03-05". If the value cannot be
                                 // converted, the error is logged and the card simply has no BDAY
                                 // line.
-                                strExportString += System.Environment.NewLine + "BDAY:" + objDatetimeBirthday.Year + "-" + (objDatetimeBirthday.Month.ToString().Length == 2 ? objDatetimeBirthday.Month + "" : "0" + objDatetimeBirthday.Month) + "-" + objDatetimeBirthday.Day;
+                                strExportString += System.Environment.NewLine + "BDAY:" + objDatetimeBirthday.Year + "-" + (objDatetimeBirthday.Month.ToString().Length == 2 ? objDatetimeBirthday.Month + "" : "0" + objDatetimeBirthday.Month) + "-" + objDatetimeBirthday.Day.ToString("00");
                             }
                             catch (Exception ex)
                             {
@@ -390,7 +390,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                             try
                             {
                                 DateTime objDatetimeAnniversary = Convert.ToDateTime(dr["Anniversary"]);
-                                // This uses the same padding as BDAY: the month is padded to two
+                                // The month is padded to two
                                 // digits and the day is not.
                                 strExportString += System.Environment.NewLine + "X-MS-ANNIVERSARY:" + objDatetimeAnniversary.Year + "-" + (objDatetimeAnniversary.Month.ToString().Length == 2 ? objDatetimeAnniversary.Month + "" : "0" + objDatetimeAnniversary.Month) + "-" + objDatetimeAnniversary.Day;
                             }
@@ -405,9 +405,9 @@ namespace GoogleMailDownloaderDataSource.Classes
                         if (dr["Notes"].ToString() != "")
                         {
                             strTempString = dr["Notes"].ToString().TrimEnd('\0');
-                            // Notes must stay on one property line. Only the platform NewLine
-                            // sequence is replaced, so a lone '\n' or '\r' still breaks the line.
-                            strTempString = strTempString.Replace(System.Environment.NewLine, " ");
+                            // Notes must stay on one property line. The platform NewLine
+                            // sequence and any lone '\n' or '\r' are replaced with a space.
+                            strTempString = strTempString.Replace(System.Environment.NewLine, " ").Replace("\r", " ").Replace("\n", " ");
                             strExportString += System.Environment.NewLine + "NOTE;ENCODING=QUOTED-PRINTABLE:" + strTempString;
                         }
 
