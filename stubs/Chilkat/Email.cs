@@ -108,19 +108,25 @@ namespace Chilkat
         public string GetCC(int index) { return m_message.Cc.Mailboxes.ElementAt(index).ToString(); }
         public string GetBcc(int index) { return m_message.Bcc.Mailboxes.ElementAt(index).ToString(); }
 
+        /// <summary>The charset of the message's first text part, utf-8 when it names none.</summary>
+        public string Charset
+        {
+            get { return m_message.BodyParts.OfType<TextPart>().Select(p => p.ContentType.Charset).FirstOrDefault(c => c != null) ?? "utf-8"; }
+        }
+
         /// <summary>The HTML body in the charset named (UTF-8 when the name is not a charset).</summary>
         public byte[] GetMbHtmlBody(string charset)
         {
-            return m_message.HtmlBody == null ? null : Charset(charset).GetBytes(m_message.HtmlBody);
+            return m_message.HtmlBody == null ? null : EncodingNamed(charset).GetBytes(m_message.HtmlBody);
         }
 
         /// <summary>The plain-text body in the charset named (UTF-8 when the name is not a charset).</summary>
         public byte[] GetMbPlainTextBody(string charset)
         {
-            return m_message.TextBody == null ? null : Charset(charset).GetBytes(m_message.TextBody);
+            return m_message.TextBody == null ? null : EncodingNamed(charset).GetBytes(m_message.TextBody);
         }
 
-        private static Encoding Charset(string name)
+        private static Encoding EncodingNamed(string name)
         {
             try { return Encoding.GetEncoding(name); }
             catch (Exception) { return Encoding.UTF8; }

@@ -78,9 +78,9 @@ namespace GoogleMailDownloaderDataSource.Classes
                 objBCC[i].m_emailAddress = email.GetBccAddr(i);
             }          
 
-            m_htmlbody = email.GetMbHtmlBody(email.Body);
+            m_htmlbody = email.GetMbHtmlBody(email.Charset);
 
-            m_plaintextbody = email.GetMbPlainTextBody(email.Body);
+            m_plaintextbody = email.GetMbPlainTextBody(email.Charset);
 
             if (email.NumAttachments != 0)
                 objAttachment = new Attachment[email.NumAttachments];
