@@ -280,12 +280,7 @@ namespace GoogleMailDownloaderDataSource
                 }
 
                 Chilkat.Mailboxes mbxs = getAllFolders(imapClient, newPath);
-                // The mailbox-read event is raised twice in a row with the same list, so handlers
-                // see it two times.
-                if (bn != null)
-                {
-                    bn(this, new OnMailboxReadEventArgs(mbxs));
-                }
+                // The mailbox-read event is raised once with the listed mailboxes.
                 if (bn != null)
                 {
                     bn(this, new OnMailboxReadEventArgs(mbxs));
@@ -381,9 +376,9 @@ namespace GoogleMailDownloaderDataSource
                     }
                     if (bl != null)
                     {
-                        // The += doubles PercentageWhole before it is sent, so after the last
-                        // folder the value reported is 200.
-                        bl(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole += PercentageWhole));
+                        // PercentageWhole is sent as is, so after the last folder the value
+                        // reported is 100.
+                        bl(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole));
                     }
                 }
             }
