@@ -548,7 +548,7 @@ namespace GoogleMailDownloaderDataSource
                             try
                             {
                                 DateTime l_dtTemp = Convert.ToDateTime(dr["Birthday"]);
-                                m_strData = m_strData + Environment.NewLine + "BDAY:" + l_dtTemp.Year + "-" + (l_dtTemp.Month.ToString().Length == 2 ? string.Concat(l_dtTemp.Month) : ("0" + l_dtTemp.Month)) + "-" + l_dtTemp.Day;
+                                m_strData = m_strData + Environment.NewLine + "BDAY:" + l_dtTemp.Year + "-" + (l_dtTemp.Month.ToString().Length == 2 ? string.Concat(l_dtTemp.Month) : ("0" + l_dtTemp.Month)) + "-" + l_dtTemp.Day.ToString("00");
                             }
                             catch (Exception ex)
                             {
@@ -575,6 +575,7 @@ namespace GoogleMailDownloaderDataSource
                             //Adding 2 functions to formate the Noted
                             l_strTemp = l_strTemp.Replace(Environment.NewLine, " ");
                             l_strTemp = l_strTemp.Replace("\n", " ");
+                            l_strTemp = l_strTemp.Replace("\r", " ");
 
                             m_strData = m_strData + Environment.NewLine + "NOTE;ENCODING=QUOTED-PRINTABLE;CHARSET=utf-8:" + l_strTemp;
                         }
@@ -582,19 +583,19 @@ namespace GoogleMailDownloaderDataSource
                         if (dr["WebSite"].ToString() != "")
                         {
                             string l_strTemp = dr["WebSite"].ToString().TrimEnd('\0');
-                            m_strData = m_strData + Environment.NewLine + "TEL;ISDN;ENCODING=QUOTED-PRINTABLE;CHARSET=utf-8:" + l_strTemp;
+                            m_strData = m_strData + Environment.NewLine + "URL;ENCODING=QUOTED-PRINTABLE;CHARSET=utf-8:" + l_strTemp;
                         }
 
                         if (dr["Hobby"].ToString() != "")
                         {
                             string l_strTemp = dr["Hobby"].ToString().TrimEnd('\0');
-                            m_strData = m_strData + Environment.NewLine + "TEL;ISDN;ENCODING=QUOTED-PRINTABLE;CHARSET=utf-8:" + l_strTemp;
+                            m_strData = m_strData + Environment.NewLine + "X-MS-HOBBY;CHARSET=utf-8:" + l_strTemp;
                         }
 
                         if (dr["Messaging Id"].ToString() != "")
                         {
                             string l_strTemp = dr["Messaging Id"].ToString().TrimEnd('\0');
-                            m_strData = m_strData + Environment.NewLine + "TEL;ISDN;ENCODING=QUOTED-PRINTABLE;CHARSET=utf-8:" + l_strTemp;
+                            m_strData = m_strData + Environment.NewLine + "X-MS-IMADDRESS;CHARSET=utf-8:" + l_strTemp;
                         }
 
                         if (dr["Nickname"].ToString() != "")
@@ -634,6 +635,7 @@ namespace GoogleMailDownloaderDataSource
                         {
                             m_objExceptionLogger.LogError("FileWriterManager", "WriteContactEntry()", ex);
                         }
+                        m_objExceptionLogger.LogError("FileWriterManager", "WriteContactEntry()", ex);
 
                     }
                     if (String.IsNullOrEmpty(l_strFullName))
@@ -650,7 +652,9 @@ namespace GoogleMailDownloaderDataSource
                         folder.m_folderPath = "Contacts";
                         folder.m_strFolderName = "Contacts";
 
-                        TORTEZA.SysMessagingItems.ContactItem l_objContactItemObj = CreateContactItem(p_objOnWriteContactEntry.CONTACT_ENTRY_DATA);
+                        System.Data.DataTable l_objRowTable = l_ContactImportTable.Clone();
+                        l_objRowTable.ImportRow(dr);
+                        TORTEZA.SysMessagingItems.ContactItem l_objContactItemObj = CreateContactItem(l_objRowTable);
                         l_objContactItemObj.m_objIPMClassType = TORTEZA.SysMessagingItems.IPMClassType.Contact;
                         TORTEZA.Writer.CreateParams CreateParams = new CreateParams();
                         CreateParams.DestinationFileNameWithoutExtension = m_strFileName;
@@ -662,30 +666,31 @@ namespace GoogleMailDownloaderDataSource
                         writeFolder(folder);
                         ee.SYS_FOLDER = folder;
                         WriteEmailEntry(ee);
-                        return true;
+                        m_strData = "";
+                        continue;
 
                     }
                     SaveSingleVCard(m_strPath, m_strData, l_strFullName);
 
-                    // == IS .PST ==
-                    if(p_objOnWriteContactEntry.IsPSt)
-                    {
-                        try
-                        {
-                            if (File.Exists(m_strPath))
-                                File.Delete(m_strPath);
-                            if (Directory.Exists(m_strPath))
-                                Directory.Delete(m_strPath, true);
-                        }
-                        catch (Exception ex)
-                        {
-                            m_objExceptionLogger.LogError("FileWriterManager", "WriteContactEntry()", ex);
-                        }
-                    }
-                    // == IS .PST ==
-
                     m_strData = "";
                 }
+
+                // == IS .PST ==
+                if(p_objOnWriteContactEntry.IsPSt)
+                {
+                    try
+                    {
+                        if (File.Exists(m_strPath))
+                            File.Delete(m_strPath);
+                        if (Directory.Exists(m_strPath))
+                            Directory.Delete(m_strPath, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        m_objExceptionLogger.LogError("FileWriterManager", "WriteContactEntry()", ex);
+                    }
+                }
+                // == IS .PST ==
             }
             catch (System.Exception e)
             {
@@ -2955,7 +2960,7 @@ namespace GoogleMailDownloaderDataSource
                     else
                         l_strCalenderFileName = p_newPath + @"\" + "cal_Big_path" + ".ics";
 
-                    if ((p_newPath + @"\" + l_strCalenderFileName).Length > 244)
+                    if (l_strCalenderFileName.Length > 244)
                     {
                         l_strCalenderFileName = p_newPath + @"\" + "cal_Big_path" + ".ics";
                         this.m_objExceptionLogger.LogError(nameof(FileWriterManager), nameof(WriteCalenderEntry), " **********************longFilePath truncate**************************");
@@ -2963,7 +2968,7 @@ namespace GoogleMailDownloaderDataSource
 
                     while (File.Exists(l_strCalenderFileName))
                     {
-                        l_strFileName = l_strFileName + "_" + (tempcounter++);
+                        l_strFileName = RemoveInvalidChar(l_strFileName) + "_" + (tempcounter++);
                         l_strCalenderFileName = l_strFileName;
                         p_objWriteCalenderEntry.FILE_NAME = l_strCalenderFileName;
 
@@ -2972,11 +2977,11 @@ namespace GoogleMailDownloaderDataSource
                         if (!string.IsNullOrEmpty(l_strCalenderFileName) && l_strCalenderFileName.Length < 230)
                             l_strCalenderFileName = p_newPath + @"\" + l_strCalenderFileName + ".ics";
                         else
-                            l_strCalenderFileName = p_newPath + @"\" + "cal_Big_path" + ".ics";
+                            l_strCalenderFileName = p_newPath + @"\" + "cal_Big_path" + tempcounter + ".ics";
 
-                        if ((p_newPath + @"\" + l_strCalenderFileName).Length > 244)
+                        if (l_strCalenderFileName.Length > 244)
                         {
-                            l_strCalenderFileName = p_newPath + @"\" + "cal_Big_path" + ".ics";
+                            l_strCalenderFileName = p_newPath + @"\" + "cal_Big_path" + tempcounter + ".ics";
                             this.m_objExceptionLogger.LogError(nameof(FileWriterManager), nameof(WriteCalenderEntry), "\n **********************longFilePath truncate**************************");
                         }
                     }
