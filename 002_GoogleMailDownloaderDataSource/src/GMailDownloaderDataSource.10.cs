@@ -459,8 +459,7 @@ namespace GoogleMailDownloaderDataSource
                 if (cal_EventEntry.Start != null)
                 {
                     int iStartYear = 0, iStartMonth = 0, iStartDay = 0;
-                    // Timed starts are rebuilt from their calendar fields with the Google time
-                    // zone id as TZID. Sub-second precision is dropped.
+                    // Timed starts are written as the same instant in UTC, without a TZID.
                     if (cal_EventEntry.Start.DateTime != null)
                     {
                         DateTime dt = (DateTime)cal_EventEntry.Start.DateTime;
@@ -473,8 +472,8 @@ namespace GoogleMailDownloaderDataSource
                         iStartMin = ((DateTime)cal_EventEntry.Start.DateTime).Minute;
                         iStartSecond = ((DateTime)cal_EventEntry.Start.DateTime).Second;
 
-                        iCalEvent.Start = new iCalDateTime(iStartYear, iStartMonth, iStartDay, iStartHour, iStartMin, iStartSecond);
-                        iCalEvent.Start.TZID = cal_EventEntry.Start.TimeZone;
+                        iCalEvent.Start = new iCalDateTime(dt.ToUniversalTime());
+                        iCalEvent.Start.IsUniversalTime = true;
                     }
                     else if (cal_EventEntry.Start.Date != null)
                     {
@@ -503,8 +502,8 @@ namespace GoogleMailDownloaderDataSource
                         EndMin = ((DateTime)cal_EventEntry.End.DateTime).Minute;
                         EndSecond = ((DateTime)cal_EventEntry.End.DateTime).Second;
 
-                        iCalEvent.End = new iCalDateTime(EndYear, Endmonth, EndDay, EndHour, EndMin, EndSecond);
-                        iCalEvent.End.TZID = cal_EventEntry.End.TimeZone;           
+                        iCalEvent.End = new iCalDateTime(dt.ToUniversalTime());
+                        iCalEvent.End.IsUniversalTime = true;
                     }
                     else if (cal_EventEntry.End.Date != null)
                     {
@@ -571,8 +570,12 @@ namespace GoogleMailDownloaderDataSource
                                     _timings = item.Substring(item.IndexOf("UNTIL=") + 6, item.Length - item.IndexOf("UNTIL=") - 6);
                                     if (!string.IsNullOrEmpty(_timings))
                                     {
-                                        // A date-only UNTIL has no 'T', so IndexOf returns -1 and
-                                        // Substring throws. The catch then drops that whole rule.
+                                        // A date-only UNTIL has no 'T', so it is read as midnight
+                                        // on that date.
+                                        if (_timings.IndexOf('T') < 0)
+                                        {
+                                            _timings = _timings + "T000000";
+                                        }
                                         _timings_utc = _timings.Substring(0, _timings.IndexOf('T'));
                                         _year = _timings_utc.Substring(0, 4);
                                         _month = _timings_utc.Substring(4, 2);
@@ -648,9 +651,9 @@ namespace GoogleMailDownloaderDataSource
                                 if (iminutes.HasValue)
                                 {
                                     int _minutes = Convert.ToInt32(iminutes);
-                                    // The trigger is set to the override's minutes as a positive
-                                    // offset. For example, 10 gives a TimeSpan of 00:10:00.
-                                    ITrigger _objITriggerMinutes = new Trigger(new System.TimeSpan(0, _minutes, 0));
+                                    // The trigger is set to the override's minutes before the start
+                                    // as a negative offset. For example, 10 gives a TimeSpan of -00:10:00.
+                                    ITrigger _objITriggerMinutes = new Trigger(new System.TimeSpan(0, -_minutes, 0));
                                     _objIAlarm.Trigger = _objITriggerMinutes;
                                 }
 
@@ -774,13 +777,13 @@ namespace GoogleMailDownloaderDataSource
                     strFilePath = strPath + "\\" + "cal_Big_path" + ".ics";
                 }
 
-                // On a name clash, (1), (2) and so on are appended to the original, uncleaned name
-                // until an unused path is found. For example, Work becomes Work(1). If the
-                // fallback name cal_Big_path is already taken, the loop keeps arriving at that
-                // same path and never ends.
+                // On a name clash, (1), (2) and so on are appended to the cleaned name
+                // until an unused path is found. For example, Work becomes Work(1). When the
+                // name falls back to cal_Big_path, the same count is appended to that name.
                 while (File.Exists(strFilePath))
                 {
-                    var strLocalFileName = strFileName + "(" + iicsCount++ + ")";
+                    int iSuffix = iicsCount++;
+                    var strLocalFileName = removeInvalidChar(strFileName) + "(" + iSuffix + ")";
                     strFilePath = strLocalFileName;
                     p_objWriteCalenderEntry.m_strFileName = strFilePath;
                     strPath = strDestFolder;
@@ -791,12 +794,12 @@ namespace GoogleMailDownloaderDataSource
                     }
                     else
                     {
-                        strFilePath = strPath + "\\" + "cal_Big_path" + ".ics";
+                        strFilePath = strPath + "\\" + "cal_Big_path" + "(" + iSuffix + ")" + ".ics";
                     }
 
                     if (strFilePath.Length > 244)
                     {
-                        strFilePath = strPath + "\\" + "cal_Big_path" + ".ics";
+                        strFilePath = strPath + "\\" + "cal_Big_path" + "(" + iSuffix + ")" + ".ics";
                     }
                 }
                 try
@@ -872,9 +875,8 @@ namespace GoogleMailDownloaderDataSource
                                 paramFunc_item.DestinationFileNameWithoutExtension = strFileName;
                                 paramFunc_item.objGenericMsgItem = obj;
 
-                                // Only CSV and EML set a writer event. With another format,
-                                // onWriteEmailEntryEvent stays null on the first file and the next
-                                // line throws.
+                                // CSV and EML set their own writer event. Any other format passes
+                                // the configured output format.
                                 if (m_objClassDownLoadOptions.EMLFORMAT == OUTPUT_MAILSTORE_TYPE.CSV)
                                 {
                                     onWriteEmailEntryEvent = new OnWriteEmailEntry(obj, strDestFolder, OUTPUT_MAILSTORE_TYPE.CSV);
@@ -882,6 +884,10 @@ namespace GoogleMailDownloaderDataSource
                                 if (m_objClassDownLoadOptions.EMLFORMAT == OUTPUT_MAILSTORE_TYPE.EML)
                                 {
                                     onWriteEmailEntryEvent = new OnWriteEmailEntry(obj, strDestFolder, OUTPUT_MAILSTORE_TYPE.EML);
+                                }
+                                if (m_objClassDownLoadOptions.EMLFORMAT != OUTPUT_MAILSTORE_TYPE.CSV && m_objClassDownLoadOptions.EMLFORMAT != OUTPUT_MAILSTORE_TYPE.EML)
+                                {
+                                    onWriteEmailEntryEvent = new OnWriteEmailEntry(obj, strDestFolder, m_objClassDownLoadOptions.EMLFORMAT);
                                 }
 
                                 onWriteEmailEntryEvent.CREATE_PARAMS_FOR_SINGLE_ITEM = paramFunc_item;

@@ -79,6 +79,13 @@ namespace DDay.iCal
         public DateTime Value { get; private set; }
         public bool HasTime { get; private set; }
         public string TZID { get; set; }
+
+        /// <summary>Whether the value is in UTC, which the text marks with a trailing Z.</summary>
+        public bool IsUniversalTime
+        {
+            get { return Value.Kind == DateTimeKind.Utc; }
+            set { Value = DateTime.SpecifyKind(Value, value ? DateTimeKind.Utc : DateTimeKind.Local); }
+        }
     }
 
     public enum FrequencyType { None, Secondly, Minutely, Hourly, Daily, Weekly, Monthly, Yearly }
