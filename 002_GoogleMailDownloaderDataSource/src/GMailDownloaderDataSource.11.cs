@@ -277,6 +277,10 @@ namespace GoogleMailDownloaderDataSource
 
                                     for (int i = 0; i < recpat.ByDay.Count; i++)
                                     {
+                                        if (objCalRecurrence.WeeklyRecurrence == null)
+                                        {
+                                            objCalRecurrence.WeeklyRecurrence = new TORTEZA.SysMessagingItems.Weekly();
+                                        }
                                         objCalRecurrence.WeeklyRecurrence.WeekDays = objCalRecurrence.WeeklyRecurrence.WeekDays + ((DayOfWeek)recpat.ByDay[i].DayOfWeek).ToString() + ";";
                                     }
 
@@ -385,7 +389,7 @@ namespace GoogleMailDownloaderDataSource
                                     {
                                         int intMin = 0;
                                         intMin = Convert.ToInt32(min);
-                                        DDay.iCal.ITrigger trig = new DDay.iCal.Trigger(new TimeSpan(0, intMin, 0));
+                                        DDay.iCal.ITrigger trig = new DDay.iCal.Trigger(new TimeSpan(0, -intMin, 0));
                                         alarm.Trigger = trig;
                                         objAppointmentItem.ReminderMinutesBeforeStart = intMin;
                                     }
