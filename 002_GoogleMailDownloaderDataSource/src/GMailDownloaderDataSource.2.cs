@@ -325,10 +325,10 @@ namespace GoogleMailDownloaderDataSource
                 //additional for filter
                 if ((m_From != null) && (m_To != null))
                 {
-                    // Split() with no arguments breaks on whitespace, and the time part is
+                    // Split on whitespace with empty entries dropped, and the time part is
                     // expected at index 1, so the value needs at least a date and a time token.
-                    string[] emailfromarray = m_From.Split();
-                    string[] emailtoarray = m_To.Split();
+                    string[] emailfromarray = m_From.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    string[] emailtoarray = m_To.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                     // The time is forced to midnight so the filter covers whole days, e.g.
                     // "3/5/2020 14:30:00" is rebuilt as " 3/5/2020 00:00:00", with a leading space
                     // left by the join below.
@@ -564,7 +564,7 @@ namespace GoogleMailDownloaderDataSource
                     l_RootPath = l_RootPath + l_originalpath.Substring(l_originalpath.IndexOf(p_UserName) + p_UserName.Length, (l_originalpath.Length - l_originalpath.IndexOf(p_UserName)) - p_UserName.Length);
                     if (fileName != p_OriFileName)
                     {
-                        fileName = Path.GetDirectoryName(l_RootPath) + "\\" + p_OriFileName;
+                        l_RootPath = Path.GetDirectoryName(l_RootPath) + "\\" + p_OriFileName;
                     }
                     // Paths of 255 characters or more are shortened before the existence check and
                     // the move, since longer names would fail in File.Move.
