@@ -266,21 +266,17 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 else if (fetchBundleRetries < 5)
                                 {
-                                    // Moves the window forward a second time, on top of the move
-                                    // made after the fetch. For example, with downloadGroupCount
-                                    // 100 and the window at 0-100, the fetch moves it to 100-200
-                                    // and this line moves it to 200-300.
-                                    startIndex += downloadGroupCount;
-                                    endIndex += downloadGroupCount;
+                                    // The window was already moved forward after the fetch, so
+                                    // the next pass of the for loop takes the following batch.
                                     if (bk != null)
                                     {
                                         try
                                         {
                                             m_objExceptionLogger.LogError("GMailDownloaderDataSource", "IterateMails", "IN -> bundle.MessageCount == 0");
                                             // Raises one "NetworkInterrupt" read event for each
-                                            // message given up in this window. x is 1 at this
-                                            // point, so downloadGroupCount - 1 events are raised.
-                                            for (int i2 = x; i2 < downloadGroupCount; ++i2)
+                                            // message given up in this window, so
+                                            // downloadGroupCount events are raised.
+                                            for (int i2 = 0; i2 < downloadGroupCount; ++i2)
                                             {
                                                 bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, null, counter, "NetworkInterrupt"));
                                             }
@@ -292,8 +288,8 @@ namespace GoogleMailDownloaderDataSource
                                     }
                                     // Takes the abandoned messages off the remaining count so the
                                     // outer while can still end. This uses the same
-                                    // downloadGroupCount - x figure as the event loop above.
-                                    MesSetCount -= downloadGroupCount - x;
+                                    // downloadGroupCount figure as the event loop above.
+                                    MesSetCount -= downloadGroupCount;
                                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "IterateMails", "fetchBundleRetries" + fetchBundleRetries);
                                     impClient.Connect("imap.gmail.com");
                                     impClient.Login(UName, PassWord);
@@ -648,11 +644,11 @@ namespace GoogleMailDownloaderDataSource
                     else
                     {
                         int index = 0;
+                        // from and to carry across passes, so each group asks for the next 50
+                        // indexes of ms.
+                        int from = 0, to = 49;
                         for (int chunkSize = 1; chunkSize <= groupCount; chunkSize++)
                         {
-                            // from and to are reset on every pass, so each group asks for indexes
-                            // 0 to 100. That is 101 IDs, taken from the start of ms each time.
-                            int from = 0, to = 100;
                             MessageSet group = new MessageSet();
                             for (int z = from; z <= to; z++)
                             {
@@ -679,12 +675,12 @@ namespace GoogleMailDownloaderDataSource
                             {
                                 bl(this, new OnProgressEventArgs(m_UserName, Message, i2));
                             }
-                            from = from + 100;
-                            to = to + 100;
+                            from = from + 50;
+                            to = to + 50;
                         }
-                        // Marks groupCount * 100 messages as done, even though the groups were
-                        // planned at 50 each.
-                        dif = groupCount * 100;
+                        // Marks groupCount * 50 messages as done, matching the groups planned
+                        // at 50 each.
+                        dif = groupCount * 50;
                     }
                     // When this is zero, the final progress is raised and the method returns.
                     // istatus is still false at that point, so that return reports false.
@@ -725,7 +721,7 @@ namespace GoogleMailDownloaderDataSource
                 if (eBundle.MessageCount != 0)
                 {
                     // Message numbers here start at 1 and run up to and including MessageCount.
-                    // The same number i is passed to FetchSingle.
+                    // The ID at position i - 1 in mSet is passed to FetchSingle.
                     for (int i = startpoint; i <= eBundle.MessageCount; i++)
                     {
                         try
@@ -739,13 +735,13 @@ namespace GoogleMailDownloaderDataSource
                             {
 
                             }
-                            // FetchSingle is called with its second argument false. Each message
-                            // is fetched on its own, separately from eBundle.
-                            email = ImapClient.FetchSingle(i, false);
+                            // Each message is fetched on its own by its ID in mSet, separately
+                            // from eBundle.
+                            email = ImapClient.FetchSingle(mSet.GetId(i - 1), mSet.HasUids);
                             EmailClass ecObj = new EmailClass(email);
                             // A null fetch is treated as a dropped connection: disconnect,
-                            // reconnect, log in, then go on to the next number. The failed message
-                            // is not retried, and no mailbox is selected again on this path.
+                            // reconnect, log in, select the mailbox, then go on to the next
+                            // number. The failed message is not retried.
                             if (email == null)
                             {
                                 try
@@ -759,6 +755,7 @@ namespace GoogleMailDownloaderDataSource
                                 startpoint = i + 1;
                                 ImapClient.Connect("imap.gmail.com");
                                 ImapClient.Login(userName, passWord);
+                                ImapClient.SelectMailbox(FolderName);
                                 continue;
 
                             }
@@ -837,16 +834,23 @@ namespace GoogleMailDownloaderDataSource
                 Path = System.IO.Path.Combine(Path, newFileName);
                 Directory.CreateDirectory(Path);
                 // The file name is the subject with every invalid file-name character replaced by
-                // '_'. Messages with the same subject go to the same file.
+                // '_'. A numbered suffix is added when a file with that name already exists.
                 newFileName = email.Subject.ToString();
                 foreach (char invalidChar in System.IO.Path.GetInvalidFileNameChars())
                 {
                     newFileName = newFileName.Replace(invalidChar, '_');
                 }
-                newFileName = newFileName + ".eml";
+                string baseFileName = newFileName;
+                newFileName = baseFileName + ".eml";
+                int copyNumber = 1;
+                while (File.Exists(System.IO.Path.Combine(Path, newFileName)))
+                {
+                    newFileName = baseFileName + "_" + copyNumber + ".eml";
+                    copyNumber++;
+                }
                 Path = System.IO.Path.Combine(Path, newFileName);
-                // The StreamWriter is opened in append mode, so a message with a duplicate subject
-                // adds its MIME to the end of an existing .eml file instead of replacing it.
+                // The StreamWriter is opened in append mode; each message has its own file name,
+                // so messages with the same subject are kept in separate .eml files.
                 StreamWriter sw = new StreamWriter(Path, true);
                 sw.WriteLine(email.GetMime());
                 sw.Close();
@@ -1016,9 +1020,9 @@ namespace GoogleMailDownloaderDataSource
                     if (bi != null)
                     {
                         var objMessage = new BackupErrorMessages();
-                        // The connection-failure event is sent with code 3 and the
-                        // connection-success text.
-                        bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        // The connection-failure event is sent with the connection event code 3
+                        // and the connection-failure text.
+                        bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");
 
