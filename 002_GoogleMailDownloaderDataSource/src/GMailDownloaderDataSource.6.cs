@@ -278,7 +278,7 @@ namespace GoogleMailDownloaderDataSource
                     if (this.bi != null)
                     {
                         BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                        this.bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        this.bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "AuthenticateSourceUser", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }
@@ -299,6 +299,9 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
+                // A completed mailbox-file run releases the writer, so the next user gets a new one.
+                if (m_objFileWriteManager == null)
+                    m_objFileWriteManager = new FileWriterManager();
                 m_objFileWriteManager.m_IsDemoVersion = m_bISDemoVersion;
                 DataSourceCommon.ClsGetFileParam objFileParam = (DataSourceCommon.ClsGetFileParam)p_FlieParams;
                 // sDestination is static, so threads running at the same time for different users
