@@ -579,6 +579,7 @@ namespace GoogleMailDownloaderDataSource
                                 // the progress number and the trial cap count only contacts that
                                 // were actually written.
                                 iContctCount--;
+                                dataTable.Rows.Clear();
                                 try
                                 {
                                     // This log line may itself throw, for example when the contact
@@ -612,6 +613,7 @@ namespace GoogleMailDownloaderDataSource
                         {
                             MessageClass.m_objLogFile.Error("Contacts Class -> CreateVCard() next feed :: " + exp.Message);
                             MessageClass.m_objLogFile.Error("Stack Strace :: " + exp.StackTrace);
+                            break;
                         }
                     }
                     else 
@@ -748,13 +750,14 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
-                // Errors from the writer are logged and not passed on, so the caller still counts
+                // Errors from the writer are logged and passed on, so the caller does not count
                 // the contact as saved.
                 m_objFileWriteManager.WriteContactEntry(p_objWriteCalenderEntry);
             }
             catch (Exception ex)
             {
                 m_objExceptionLogger.LogError("GMailDownloaderDataSource", "WriteContactEntry", ex);
+                throw;
             }
         }
 
