@@ -657,7 +657,7 @@ namespace GoogleMailDownloaderDataSource
                         files = request.Execute();
 
                     // The loop ends on a null page, a null item list, a missing next-page token, a
-                    // pause, or the network check failing.
+                    // pause, an error while handling a page, or the network check failing.
                     while (files != null && files.Items != null)
                     {
                         try
@@ -769,6 +769,7 @@ namespace GoogleMailDownloaderDataSource
                                 "GMailDownloaderDataSource", "readDriveDocuments() : While Loop ::  ", Ex);
                             m_objExceptionLogger.LogError(
                                 null, "Stack Trace : ", Ex.StackTrace);
+                            break;
                         }
                     }
                 }
