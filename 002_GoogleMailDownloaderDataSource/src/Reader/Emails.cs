@@ -66,9 +66,9 @@ namespace GoogleMailDownloaderDataSource.Reader
         private ICloudReader m_Reader2Obj;
         private int m_count;
         /// <summary>
-        /// Both date bounds start at DateTime.MaxValue and no code in this class changes them.
-        /// CreateReader and DownloadEmails(OUTPUT_MAILSTORE_TYPE) therefore always pass MaxValue's
-        /// short date as both filter dates, whatever range the options hold.
+        /// Both date bounds start at DateTime.MaxValue and are set from the download range by the
+        /// options constructor. CreateReader and DownloadEmails(OUTPUT_MAILSTORE_TYPE) pass their
+        /// short dates as the filter dates.
         /// </summary>
         private DateTime m_fromDate = DateTime.MaxValue;
         private DateTime m_ToDate = DateTime.MaxValue;
@@ -127,6 +127,8 @@ namespace GoogleMailDownloaderDataSource.Reader
                 ObjectHolder.m_bDeleteAfterDownload = p_objDownLoadOption.DELETE_AFTER_DOWNLOAD;
                 var FROM_DATE = p_objDownLoadOption.DOWN_LOAD_START_DATE_TIME;
                 var TO_DATE = p_objDownLoadOption.DOWN_LOAD_END_DATE_TIME;
+                m_fromDate = FROM_DATE;
+                m_ToDate = TO_DATE;
 
                 // The dates are stored as text in the current culture and parsed again with
                 // Convert.ToDateTime. The round trip only works if the culture stays the same
@@ -465,8 +467,8 @@ namespace GoogleMailDownloaderDataSource.Reader
         /// <summary>
         /// Creates the output file for the user first, then, only when ISEMAIL is set, scans the
         /// mailbox through the cloud reader. Each mail then reaches f_Reader2Obj_eGetMail and is
-        /// converted to the format in EMLFORMAT, not the parameter's format. Every failure in here
-        /// is swallowed with no log entry.
+        /// converted to the format in EMLFORMAT, not the parameter's format. Failures in here are
+        /// swallowed; only a reader load or scan failure is logged.
         /// </summary>
         internal void DownloadEmails(OUTPUT_MAILSTORE_TYPE p_obj_OUTPUT_MAILSTORE_TYPE)
         {
@@ -585,6 +587,9 @@ namespace GoogleMailDownloaderDataSource.Reader
                     }
                     catch (Exception ex)
                     {
+                        MessageClass.m_objLogFile.Error("CLASS : " + CLASS_NAME + "Method Name:" +
+                                                        "DownloadEmails(OUTPUT_MAILSTORE_TYPE)" + ex.Message);
+                        MessageClass.m_objLogFile.Error("Stack Strace :: " + ex.StackTrace);
                     }
                 }
             }
