@@ -15,7 +15,7 @@ namespace IMAPWriter
 {
     /// <summary>
     /// Writes messages into one user's IMAP mailbox over a single Chilkat session, reconnecting
-    /// with the shared Constants values when an append fails.
+    /// with this writer's own connection values when an append fails.
     /// </summary>
     internal class IMAPWriter : TORTEZA.Writer.IMailboxWriter.IMailboxWriter
     {
@@ -34,6 +34,10 @@ namespace IMAPWriter
         internal ManualResetEvent m_ManualResetEvent;
         internal int m_ThreadCounter;
         private object LockObject = new object();
+        private int m_PortNumber;
+        private string m_Password;
+        private string m_IMAPServerName;
+        private string m_UserID;
 
         #endregion
 
@@ -73,9 +77,8 @@ namespace IMAPWriter
 
             m_TmpFolderPath = p_TempPath;
 
-            // The values are also stored in the static Constants because the retry path rebuilds
-            // the client from them, so a second writer instance overwrites the first one's
-            // settings.
+            // The values are also stored in the static Constants; the retry path rebuilds the
+            // client from this instance's own copies, so other writer instances do not affect it.
             Constants.PortNumber = m_ObjIMAPClient.Port = p_PortNumber;
 
             Constants.Password = p_Password;
@@ -83,6 +86,14 @@ namespace IMAPWriter
             Constants.IMAPServerName = p_IMapServerName;
 
             Constants.UserID = p_UserName;
+
+            m_PortNumber = p_PortNumber;
+
+            m_Password = p_Password;
+
+            m_IMAPServerName = p_IMapServerName;
+
+            m_UserID = p_UserName;
 
             m_FolderIDCollection = new Dictionary<String, TORTEZA.SysMessagingItems.FolderID>();
 
@@ -103,7 +114,7 @@ namespace IMAPWriter
 
                 else
                 {
-                    // On a failed login the other of the two hosts is tried once, and Constants
+                    // On a failed login the other of the two hosts is tried once, and this writer
                     // keeps that host for later reconnects.
                     if (Constants.IMAPServerName.ToLower().Contains(Constants.IBMVerseAPServer))
                     {
@@ -114,6 +125,8 @@ namespace IMAPWriter
                     {
                         Constants.IMAPServerName = Constants.IBMVerseAPServer;
                     }
+
+                    m_IMAPServerName = Constants.IMAPServerName;
 
                     // A fresh client replaces the old one before connecting to the second host,
                     // and it gets the same SSL, peek and port settings.
@@ -383,7 +396,13 @@ namespace IMAPWriter
             {
                 objEmail = new Email();
 
-                objEmail.LoadEml(p_TmpEmlPath);
+                // A mail that cannot be loaded is reported as failed instead of appended empty.
+                if (!objEmail.LoadEml(p_TmpEmlPath))
+                {
+                    MessageConst.m_ExceptionLogger.LogError("IMAPWriter", m, objEmail.LastErrorText);
+                    this.RaiseOnExportFailure(new ItemInfo { Type = TORTEZA.Writer.ItemType.Mail, FolderPath = p_Destipath });
+                    return;
+                }
 
                 if (objEmail != null)
                 {
@@ -441,15 +460,15 @@ namespace IMAPWriter
 
                                     m_ObjIMAPClient.PeekMode = true;
 
-                                    m_ObjIMAPClient.Port = Constants.PortNumber;
+                                    m_ObjIMAPClient.Port = m_PortNumber;
 
                                     m_ObjIMAPClient.UnlockComponent("CHILKAT_UNLOCK_CODE");
 
-                                    if (m_ObjIMAPClient.Connect(Constants.IMAPServerName))
+                                    if (m_ObjIMAPClient.Connect(m_IMAPServerName))
                                     {
                                         // The login result is not checked; a failed login simply
                                         // shows up as a failed append in the recursive call.
-                                        m_ObjIMAPClient.Login(Constants.UserID, Constants.Password);
+                                        m_ObjIMAPClient.Login(m_UserID, m_Password);
                                     }
                                     SaveEmlToFolder(p_TmpEmlPath, p_Destipath, p_Unread, out IsSucess);
                                 }

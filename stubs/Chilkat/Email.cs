@@ -27,6 +27,9 @@ namespace Chilkat
         internal MailKit.MessageFlags Flags { get; private set; }
         public int Size { get; private set; }
 
+        /// <summary>Why the last load failed.</summary>
+        public string LastErrorText { get; private set; } = "";
+
         public bool LoadEml(string mimePath)
         {
             try
@@ -36,10 +39,12 @@ namespace Chilkat
                 byte[] data = File.ReadAllBytes(mimePath);
                 int start = data.Length > 1 && data[0] == '*' && data[1] == ' ' ? Array.IndexOf(data, (byte)'\n') + 1 : 0;
                 m_message = MimeMessage.Load(new MemoryStream(data, start, data.Length - start));
+                LastErrorText = "";
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LastErrorText = ex.GetType().Name + ": " + ex.Message;
                 return false;
             }
         }
