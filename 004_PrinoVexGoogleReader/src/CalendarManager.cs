@@ -386,17 +386,15 @@ namespace PrinoVex.GoogleReader
                         int hour = 0;
                         int min = 0;
                         int sec = 0;
-                        // The time is copied field by field into a new iCalDateTime, so fractional
-                        // seconds are dropped. The zone is carried only by TZID, taken from
-                        // Start.TimeZone, which may be null.
+                        // The time is written as the same instant in UTC, without a TZID.
                         year = ((DateTime)cal_EventEntry.Start.DateTime).Year;
                         month = ((DateTime)cal_EventEntry.Start.DateTime).Month;
                         day = ((DateTime)cal_EventEntry.Start.DateTime).Day;
                         hour = ((DateTime)cal_EventEntry.Start.DateTime).Hour;
                         min = ((DateTime)cal_EventEntry.Start.DateTime).Minute;
                         sec = ((DateTime)cal_EventEntry.Start.DateTime).Second;
-                        iCalEvent.Start = new iCalDateTime(year, month, day, hour, min, sec);
-                        iCalEvent.Start.TZID = cal_EventEntry.Start.TimeZone;
+                        iCalEvent.Start = new iCalDateTime(((DateTime)cal_EventEntry.Start.DateTime).ToUniversalTime());
+                        iCalEvent.Start.IsUniversalTime = true;
                     }
                     else if (cal_EventEntry.Start.Date != null)
                     {
@@ -427,8 +425,8 @@ namespace PrinoVex.GoogleReader
                         hour = ((DateTime)cal_EventEntry.End.DateTime).Hour;
                         min = ((DateTime)cal_EventEntry.End.DateTime).Minute;
                         sec = ((DateTime)cal_EventEntry.End.DateTime).Second;
-                        iCalEvent.End = new iCalDateTime(year, month, day, hour, min, sec);
-                        iCalEvent.End.TZID = cal_EventEntry.End.TimeZone;
+                        iCalEvent.End = new iCalDateTime(((DateTime)cal_EventEntry.End.DateTime).ToUniversalTime());
+                        iCalEvent.End.IsUniversalTime = true;
                     }
                     else if (cal_EventEntry.End.Date != null)
                     {
@@ -545,9 +543,9 @@ namespace PrinoVex.GoogleReader
                                 if (rem.Minutes != null)
                                 {
                                     int min = Convert.ToInt32(rem.Minutes);
-                                    // The trigger offset is positive. For example, 10 minutes
-                                    // gives a span of 00:10:00.
-                                    DDay.iCal.ITrigger trgr = new DDay.iCal.Trigger(new TimeSpan(0, min, 0));
+                                    // The trigger offset is negative, so the alarm fires before
+                                    // the start. For example, 10 minutes gives a span of -00:10:00.
+                                    DDay.iCal.ITrigger trgr = new DDay.iCal.Trigger(new TimeSpan(0, -min, 0));
                                     alrm.Trigger = trgr;
                                 }
 
@@ -646,13 +644,24 @@ namespace PrinoVex.GoogleReader
                                         {
                                             EventsResource.ListRequest listRequest = serviceObj.Events.List(cal.Id);
                                             Events objevents = listRequest.Execute();
+                                            // The events of later pages are added to the first
+                                            // page's list, which the listener receives.
+                                            string pageToken = objevents.NextPageToken;
+                                            while (!String.IsNullOrEmpty(pageToken))
+                                            {
+                                                listRequest.PageToken = pageToken;
+                                                Events nextPage = listRequest.Execute();
+                                                if (nextPage.Items != null)
+                                                    foreach (Google.Apis.Calendar.v3.Data.Event pageItem in nextPage.Items)
+                                                        objevents.Items.Add(pageItem);
+                                                pageToken = nextPage.NextPageToken;
+                                            }
                                             iCalendar ical = new iCalendar();
                                             // Recorded before the events are converted, so it
                                             // names the calendar in progress even if a return
                                             // happens partway through its events.
                                             m_CalendarEntryID = item.Id;
-                                            // Only the first page that Events.List returns is read
-                                            // here.
+                                            // Every page that Events.List returns is read here.
                                             foreach (Google.Apis.Calendar.v3.Data.Event eventitem in objevents.Items)
                                             {
                                                 if (m_StopProcess)
@@ -955,20 +964,19 @@ namespace PrinoVex.GoogleReader
                     tempConName = cName + "\\cal_Big_path.ics";
                 }
 
-                // The test prefixes destPath a second time to a value that already contains it, so
-                // its length counts the folder twice.
-                if ((cName + "\\" + tempConName).Length > 244)
+                // The test measures the full path, which already contains destPath.
+                if (tempConName.Length > 244)
                 {
                     tempConName = cName + "\\cal_Big_path.ics";
                 }
 
                 // Appends a counter to the accumulated name until no file exists. For example,
-                // "Work" becomes "Work_0", then "Work_0_1", then "Work_0_1_2". The suffixed names
-                // are not passed through RemoveInvalidChar again. When the fallback name is in
-                // use, every attempt builds the same path, so the loop never ends.
+                // "Work" becomes "Work_0", then "Work_0_1", then "Work_0_1_2". The accumulated
+                // name is passed through RemoveInvalidChar before each suffix. When the fallback
+                // name is in use, each attempt adds the counter to it.
                 while (File.Exists(tempConName))
                 {
-                    contactName = contactName + "_" + inc++;
+                    contactName = RemoveInvalidChar(contactName) + "_" + inc++;
                     string tempconName = contactName;
                     tempConName = tempconName;
                     p_objWriteCalenderEntry.m_strFileName = tempConName;
@@ -979,12 +987,12 @@ namespace PrinoVex.GoogleReader
                     }
                     else
                     {
-                        tempConName = cName + "\\cal_Big_path.ics";
+                        tempConName = cName + "\\cal_Big_path_" + inc + ".ics";
                     }
 
-                    if ((cName + "\\" + tempConName).Length > 244)
+                    if (tempConName.Length > 244)
                     {
-                        tempConName = cName + "\\cal_Big_path.ics";
+                        tempConName = cName + "\\cal_Big_path_" + inc + ".ics";
                     }
                 }
                 try

@@ -94,6 +94,9 @@ namespace Google.Apis.Calendar.v3
             private readonly string m_folder, m_calendarId;
             internal ListRequest(string folder, string calendarId) { m_folder = folder; m_calendarId = calendarId; }
 
+            /// <summary>The page to list; a calendar file is listed whole, as one page.</summary>
+            public string PageToken { get; set; }
+
             public Events Execute()
             {
                 Events events = DomainFolder.ReadJson<Events>(CalendarService.CalendarFile(m_folder, m_calendarId));
@@ -125,6 +128,7 @@ namespace Google.Apis.Calendar.v3.Data
     public class Events
     {
         public string Summary { get; set; }
+        public string NextPageToken { get; set; }
         public IList<Event> Items { get; set; }
     }
 
