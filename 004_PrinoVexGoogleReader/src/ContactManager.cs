@@ -808,6 +808,7 @@ internal class ContactManager
                 }
                 catch (Exception)
                 {
+                    return;
                 }
             }
             //----------------------------------------------------------------------
@@ -1560,9 +1561,9 @@ internal class ContactManager
                             // Convert.ToDateTime parses with the current culture. A value that
                             // will not parse only leaves out the BDAY line.
                             DateTime birthday = Convert.ToDateTime(datarow["Birthday"]);
-                            // The month is padded to two digits but the day is not, so 5 March
-                            // 2001 is written as "2001-03-5".
-                            return_value = return_value + Environment.NewLine + "BDAY:" + birthday.Year + "-" + ((birthday.Month.ToString().Length == 2) ? birthday.Month.ToString() : "0" + birthday.Month) + "-" + birthday.Day;
+                            // The month and the day are padded to two digits, so 5 March
+                            // 2001 is written as "2001-03-05".
+                            return_value = return_value + Environment.NewLine + "BDAY:" + birthday.Year + "-" + ((birthday.Month.ToString().Length == 2) ? birthday.Month.ToString() : "0" + birthday.Month) + "-" + ((birthday.Day.ToString().Length == 2) ? birthday.Day.ToString() : "0" + birthday.Day);
 
                         }
                         catch (Exception)
@@ -1574,7 +1575,7 @@ internal class ContactManager
                         try
                         {
                             DateTime Anniversary = Convert.ToDateTime(datarow["Anniversary"]);
-                            // Same format as BDAY; for example 9 November 2010 gives "2010-11-9".
+                            // Only the month is padded here; for example 9 November 2010 gives "2010-11-9".
                             return_value = return_value + Environment.NewLine + "X-MS-ANNIVERSARY:" + Anniversary.Year + "-" + ((Anniversary.Month.ToString().Length == 2) ? Anniversary.Month.ToString() : "0" + Anniversary.Month) + "-" + Anniversary.Day;
                         }
                         catch (Exception)
@@ -1584,9 +1585,9 @@ internal class ContactManager
                     if (datarow["Notes"].ToString() != "")
                     {
                         text_data = datarow["Notes"].ToString().TrimEnd(new char[1]);
-                        // Only Environment.NewLine pairs become spaces, so the note stays on one
-                        // line. A bare '\n' is left in place.
-                        text_data = text_data.Replace(Environment.NewLine, " ");
+                        // Environment.NewLine pairs and any lone '\n' or '\r' become spaces, so
+                        // the note stays on one line.
+                        text_data = text_data.Replace(Environment.NewLine, " ").Replace("\r", " ").Replace("\n", " ");
                         return_value = return_value + Environment.NewLine + "NOTE;ENCODING=QUOTED-PRINTABLE:" + text_data;
                     }
                     if (datarow["Nickname"].ToString() != "")
