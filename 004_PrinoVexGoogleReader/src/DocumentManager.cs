@@ -247,7 +247,7 @@ namespace PrinoVex.GoogleReader
                 m_UserCredentials = GoogleWebAuthorizationBroker.AuthorizeAsync(cs, l_Scope, p_strUserName, CancellationToken.None, dataStore).Result;
                
             
-                    if (m_ServiceCredential != null)
+                    if (m_UserCredentials != null)
                     {
                         if (m_UserCredentials.RefreshTokenAsync(CancellationToken.None).Result)
                         {
@@ -392,7 +392,7 @@ namespace PrinoVex.GoogleReader
                                         {
                                             if (eveCheckPreviousDownload(_docItem.Id) == true)
                                             {
-                                                m_objiDocCount++;
+                                                Interlocked.Increment(ref m_objiDocCount);
                                                 continue;
                                             }
                                         }
@@ -473,6 +473,7 @@ namespace PrinoVex.GoogleReader
                         {
                             m_objLogFile.LogError(CLASS_NAME, "readDriveDocuments() : While Loop ::  ", ex);
                             m_objLogFile.LogError(null, "Stack Trace : ", ex.StackTrace);
+                            break;
                         }
 
                     }
@@ -638,7 +639,7 @@ namespace PrinoVex.GoogleReader
                                 if (!MessageClass.CheckInternetConnection())
                                 {
                                     m_IsNetConnectionNotAvailable = true;
-                                    m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
+                                    lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
                                     LastErrorCode = ErrorCode_Messages.No_Internet_Connection;
                                     return;
                                 }
@@ -649,7 +650,7 @@ namespace PrinoVex.GoogleReader
                         }
                         if (!MessageClass.CheckInternetConnection())
                         {
-                            m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
+                            lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
                             m_IsNetConnectionNotAvailable = true;
                             LastErrorCode = ErrorCode_Messages.No_Internet_Connection;
                             return;
@@ -665,7 +666,7 @@ namespace PrinoVex.GoogleReader
                             {
                                 return;
                             }
-                            m_objiDocCount++;
+                            Interlocked.Increment(ref m_objiDocCount);
                             eveOnDocumentDownload(f_File_Desti_Path, p_FileItem.Id, m_USerName, p_FileItem.Title);
                         }
                         fileData = null;
@@ -676,7 +677,7 @@ namespace PrinoVex.GoogleReader
                         if (!MessageClass.CheckInternetConnection())
                         {
                             m_IsNetConnectionNotAvailable = true;
-                            m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
+                            lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
                             LastErrorCode = ErrorCode_Messages.No_Internet_Connection;
                             return;
                         }
@@ -899,7 +900,7 @@ namespace PrinoVex.GoogleReader
                         if (!MessageClass.CheckInternetConnection())
                         {
                             m_IsNetConnectionNotAvailable = true;
-                            m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
+                            lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
                             LastErrorCode = ErrorCode_Messages.No_Internet_Connection;
                             return;
                         }
@@ -911,7 +912,7 @@ namespace PrinoVex.GoogleReader
                 if (!MessageClass.CheckInternetConnection())
                 {
                     m_IsNetConnectionNotAvailable = true;
-                    m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
+                    lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, -1);
                     LastErrorCode = ErrorCode_Messages.No_Internet_Connection;
                     return;
                 }
@@ -924,7 +925,7 @@ namespace PrinoVex.GoogleReader
                 {
                     eveOnDocumentDownload(f_File_Desti_Path, p_FileItem.Id, m_USerName, p_FileItem.Title);
                 }
-                m_objiDocCount++;
+                Interlocked.Increment(ref m_objiDocCount);
 
             }
             catch (Exception ex)
@@ -1009,7 +1010,7 @@ namespace PrinoVex.GoogleReader
                     if (!readValue)
                     {
                         RangeTO = 0;
-                        m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
+                        lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
                     }
                     m_IsNetConnectionNotAvailable = true;
                     if (eveLastDownloadStatus != null)
@@ -1071,7 +1072,7 @@ namespace PrinoVex.GoogleReader
                             if (!readValue)
                             {
                                 RangeTO = 0;
-                                m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
+                                lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
                             }
                             m_IsNetConnectionNotAvailable = true;
                             if (eveLastDownloadStatus != null)
@@ -1107,7 +1108,7 @@ namespace PrinoVex.GoogleReader
                                     if (!readValue)
                                     {
                                         RangeTO = 0;
-                                        m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
+                                        lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
                                     }
                                     if (eveLastDownloadStatus != null)
                                     {
@@ -1123,13 +1124,16 @@ namespace PrinoVex.GoogleReader
                                 //write to file
                                 objCurrstream.Write(dataBytes, 0, dataBytes.Length);
                                 //Keep the resume data
-                                if (!m_LastDownloadedBytes.ContainsKey(p_FileItem.Id))
+                                lock (m_LastDownloadedBytes)
                                 {
-                                    m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
-                                }
-                                else
-                                {
-                                    m_LastDownloadedBytes[p_FileItem.Id] = RangeTO;
+                                    if (!m_LastDownloadedBytes.ContainsKey(p_FileItem.Id))
+                                    {
+                                        m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
+                                    }
+                                    else
+                                    {
+                                        m_LastDownloadedBytes[p_FileItem.Id] = RangeTO;
+                                    }
                                 }
                                 dataBytes = null;
                                 objDownloadResponse = null;
@@ -1167,7 +1171,7 @@ namespace PrinoVex.GoogleReader
                             if (!readValue)
                             {
                                 RangeTO = 0;
-                                m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
+                                lock (m_LastDownloadedBytes) m_LastDownloadedBytes.Add(p_FileItem.Id, RangeTO);
                             }
                             if (eveLastDownloadStatus != null)
                             {
@@ -1187,9 +1191,12 @@ namespace PrinoVex.GoogleReader
                     objCurrstream.Close();
                     objCurrstream = null;
                     //Remove Entry from Dictionary
-                    if (m_LastDownloadedBytes.ContainsKey(p_FileItem.Id))
+                    lock (m_LastDownloadedBytes)
                     {
-                        m_LastDownloadedBytes.Remove(p_FileItem.Id);
+                        if (m_LastDownloadedBytes.ContainsKey(p_FileItem.Id))
+                        {
+                            m_LastDownloadedBytes.Remove(p_FileItem.Id);
+                        }
                     }
 
                     if (eveOnDocumentDownload != null)
@@ -1198,7 +1205,7 @@ namespace PrinoVex.GoogleReader
                         {
                             return;
                         }
-                        m_objiDocCount++;
+                        Interlocked.Increment(ref m_objiDocCount);
                         eveOnDocumentDownload(f_File_Desti_Path, p_FileItem.Id, m_USerName, p_FileItem.Title);
                     }
                 }
