@@ -99,6 +99,8 @@ namespace TORTEZA.WebMailReader
                         p_params = new ReceiveResponseParams();
                         p_params.command = "$ SELECT " + folderEntry.DownloadFolderName + "\r\n";
                         p_params.ssl = sslStream;
+                        p_params.bAppendDataTofile = false;
+                        receiveResponse(p_params);
                         if (p_params.result == true)
                         {
                             Uid_InTrashList = new ArrayList();
@@ -711,6 +713,7 @@ namespace TORTEZA.WebMailReader
                             {
                                 m_objLogFile.LogInformation("downloadInvalidMails() ::::Error Set as : :: DownloadingStopExplicitly");
                                 LastErrorCode = ErrorCode_Messages.DownloadingStopExplicitly;
+                                Interlocked.Decrement(ref m_intThreadCounter);
                                 break;
                             }
                             ThreadData thData = new ThreadData();
