@@ -67,7 +67,7 @@ namespace TORTEZA.WebMailReader
 
                 // A socket that is not connected goes through the retry path. A connected one is
                 // wrapped in SSL and logged in here with a two-minute read timeout.
-                if (!p_tcpClient.Connected)
+                if (p_tcpClient == null || !p_tcpClient.Connected)
                 {
                     retryTCPConnectionEmail(ref p_tcpClient, ref ssl);
                 }
@@ -75,7 +75,8 @@ namespace TORTEZA.WebMailReader
                 {
                     ssl = new SslStream(p_tcpClient.GetStream());
                     ssl.ReadTimeout = 120000;
-                    AuthenticateAndLoginforEmail(ref p_tcpClient, ref ssl);
+                    if (!AuthenticateAndLoginforEmail(ref p_tcpClient, ref ssl))
+                        return;
                 }
                 if (m_bStopProcess)
                 {
@@ -90,7 +91,7 @@ namespace TORTEZA.WebMailReader
                     LastErrorCode = ErrorCode_Messages.NO_INTERNET_CONNECTION;
                     return;
                 }
-                if (!p_tcpClient.Connected)
+                if (p_tcpClient == null || !p_tcpClient.Connected)
                 {
                     // The later checks read ssl.CanRead, so when the retry cannot produce a
                     // readable stream on a connected socket the method returns at once.
@@ -100,8 +101,8 @@ namespace TORTEZA.WebMailReader
                 if (p_tcpClient.Connected && ssl.CanRead)
                 {
                     objParam = new ReceiveResponseParams();
-                    // The folder name goes into the command as it stands, with no quoting, so a
-                    // name containing spaces or quotes is sent unescaped.
+                    // The folder name arrives quoted (FolderContainEntry.DownloadFolderName), so it
+                    // goes into the command as it stands.
                     objParam.command = "$ SELECT " + folderName + "\r\n";
                     objParam.ssl = ssl;
                     objParam.bAppendDataTofile = false;
@@ -310,13 +311,13 @@ namespace TORTEZA.WebMailReader
                                             return;
                                         }
                                         retryCount++;
-                                        if (retryCount > RETRY_DOWNLOADING_COUNT && !objParam.result && m_folderList != null)
+                                        if (retryCount > RETRY_DOWNLOADING_COUNT)
                                         {
-                                            if (m_folderList[objNewFolder.m_strFolderID].SkippedUids != null)
+                                            if (!objParam.result && m_folderList != null && m_folderList[objNewFolder.m_strFolderID].SkippedUids != null)
                                             {
                                                 m_folderList[objNewFolder.m_strFolderID].SkippedUids.Add(UID);
-                                                break;
                                             }
+                                            break;
                                         }
                                         resRCV_AfterDownload = retryDownloading(UID, folderName, strConnectionLog, ref p_tcpClient, ref ssl);
                                         if (resRCV_AfterDownload != null)
@@ -724,7 +725,7 @@ namespace TORTEZA.WebMailReader
         /// </summary>
         /// <param name="p_tcpClient">Tcp connection to the server</param>
         /// <param name="p_SslStream">SslStream over the connection</param>
-        /// <returns>True when the SSL authentication succeeded</returns>
+        /// <returns>True when the SSL authentication and the login succeeded</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AuthenticateAndLoginforEmail(ref TcpClient p_tcpClient, ref SslStream p_SslStream)
         {
@@ -743,8 +744,8 @@ namespace TORTEZA.WebMailReader
                     LastErrorCode = ErrorCode_Messages.NO_INTERNET_CONNECTION;
                     return loggedIn; 
                 }
-                // The method returns authenticated, not loggedIn. A login failure is only logged,
-                // and the caller sees true whenever the handshake succeeded.
+                // The method returns loggedIn, so the caller sees false when either the handshake
+                // or the login fails.
                 authenticated = AuthenticateASClient(ref p_SslStream, 1);
 
                 if (!authenticated)
@@ -790,7 +791,7 @@ namespace TORTEZA.WebMailReader
                 m_objLogFile.LogError(CLASS_NAME, "AuthenticateAndLoginforEmail", ex);
                 m_objLogFile.LogError(CLASS_NAME, "StackTrace :: ", ex.StackTrace);
             }
-            return authenticated;
+            return loggedIn;
         }
 
         #endregion AuthenticateAndLoginforEmail
@@ -964,11 +965,11 @@ namespace TORTEZA.WebMailReader
 
                     if (readBytes > 0)
                     {
-                        replyString = Encoding.ASCII.GetString(bytes, 0, readBytes);
+                        replyString = Encoding.GetEncoding("ISO-8859-1").GetString(bytes, 0, readBytes);
                         strBuilder.Append(replyString);
                         // The tag "$" is matched as plain text. A message body that contains "$
                         // OK" or "$ BAD" can end the read early.
-                        if (replyString.Contains("$ OK"))
+                        if (strBuilder.ToString(Math.Max(0, strBuilder.Length - readBytes - 3), Math.Min(strBuilder.Length, readBytes + 3)).Contains("$ OK"))
                         {
                             break;
                         }
@@ -1090,7 +1091,7 @@ namespace TORTEZA.WebMailReader
                     }
                     // The file is opened for append, which is why the caller deletes any existing
                     // copy before downloading.
-                    sw = new StreamWriter(p_param.fileName, true);
+                    sw = new StreamWriter(p_param.fileName, true, Encoding.GetEncoding("ISO-8859-1"));
                     sw.Write(strBuilder.ToString());
                     sw.Flush();
                     sw.BaseStream.Flush();
