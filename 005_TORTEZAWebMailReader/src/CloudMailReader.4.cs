@@ -452,12 +452,17 @@ namespace TORTEZA.WebMailReader
                             //we will contniues to execute below block until the tcp connection is opened and the message is downloaded 
                             int tryCount = 0;
                             ReceiveResponseParams resultResponseParams = null;
-                            // The server closed the connection during the fetch.
-                            // resultResponseParams is never assigned, so only RetryDownloading is
-                            // set here, and that drives the loop below.
+                            // The server closed the connection during the fetch. The partial file
+                            // is removed and the mail is fetched again. If that gives no result,
+                            // only RetryDownloading is set here, and that drives the loop below.
                             if (responseParams.isForceFullyCloseConnection)
                             {
                                 retryConnection(folderName, ref sslStream);
+                                if (File.Exists(EmlFileName) == true)
+                                {
+                                    File.Delete(EmlFileName);
+                                }
+                                resultResponseParams = retryDownloading(uid, folderName, EmlFileName, ref m_tcpClient, ref sslStream);
 
                                 if (resultResponseParams != null)
                                 {
@@ -470,9 +475,9 @@ namespace TORTEZA.WebMailReader
 
                             }
                             // Loops only while the connection is down, a retry was requested, the
-                            // network is up and no stop was asked for. Nothing in the body
-                            // re-downloads, so the loop only counts tries up to
-                            // RETRY_DOWNLOADING_COUNT and then adds the uid to SkippedUids if the
+                            // network is up and no stop was asked for. Each pass fetches the mail
+                            // again, with tries counted up to
+                            // RETRY_DOWNLOADING_COUNT, and then adds the uid to SkippedUids if the
                             // last result failed. With a count of 3, the fourth pass adds it and
                             // breaks.
                             while (m_tcpClient.Connected == false && responseParams.RetryDownloading == true && InternetConnectionCheck() == true && m_bStopProcess == false)
@@ -487,6 +492,12 @@ namespace TORTEZA.WebMailReader
                                     }
                                     break;
                                 }
+
+                                if (File.Exists(EmlFileName) == true)
+                                {
+                                    File.Delete(EmlFileName);
+                                }
+                                resultResponseParams = retryDownloading(uid, folderName, EmlFileName, ref m_tcpClient, ref sslStream);
 
                                 if (resultResponseParams != null)
                                 {
@@ -528,13 +539,12 @@ namespace TORTEZA.WebMailReader
                             // its read state.
                             if (m_UidList[uid].Equals(Flags.Unread.ToString()))
                             {
-                                responseParams = null;
-                                responseParams = new ReceiveResponseParams();
-                                responseParams.command = "$ UID STORE " + uid + " -FLAGS (\\Seen)\r\n";
-                                responseParams.ssl = sslStream;
-                                responseParams.bAppendDataTofile = false;
-                                responseParams.fileName = EmlFileName;
-                                receiveResponse(responseParams);
+                                ReceiveResponseParams storeParams = new ReceiveResponseParams();
+                                storeParams.command = "$ UID STORE " + uid + " -FLAGS (\\Seen)\r\n";
+                                storeParams.ssl = sslStream;
+                                storeParams.bAppendDataTofile = false;
+                                storeParams.fileName = EmlFileName;
+                                receiveResponse(storeParams);
                             }
 
                             if (m_UidList[uid].Equals(Flags.Read.ToString()))
@@ -608,11 +618,14 @@ namespace TORTEZA.WebMailReader
                                     info.FolderId = folderId;
                                     info.FolderPath = mail.m_strFolderPath;
                                     p_UniqueID = mailId.GetUniqueID();
-                                    if (m_InvalidMailList.ContainsKey(p_UniqueID) == false)
+                                    lock (m_InvalidMailList)
                                     {
-                                        m_objLogFile.LogError("Add mail to error list :: " + p_UniqueID, "", "From folder :: " + folderName);
-                                        m_InvalidMailList.Add(p_UniqueID, info);
-                                        p_UniqueID = null;
+                                        if (m_InvalidMailList.ContainsKey(p_UniqueID) == false)
+                                        {
+                                            m_objLogFile.LogError("Add mail to error list :: " + p_UniqueID, "", "From folder :: " + folderName);
+                                            m_InvalidMailList.Add(p_UniqueID, info);
+                                            p_UniqueID = null;
+                                        }
                                     }
                                 }
                                 catch (Exception ex)
