@@ -141,9 +141,9 @@ namespace TORTEZA.WebMailReader
                             str_MsgOut = str_MsgOut.Replace("* SEARCH ", "").Trim();
                         }
 
-                        if (str_MsgOut.Contains("$ OK SEARCH completed (Success)"))
+                        if (str_MsgOut.Contains("$ OK"))
                         {
-                            str_MsgOut = str_MsgOut.Replace("$ OK SEARCH completed (Success)", "").Trim();
+                            str_MsgOut = System.Text.RegularExpressions.Regex.Replace(str_MsgOut, @"\$ OK[^\n]*", "").Trim();
                         }
 
                         str_MsgOut = str_MsgOut.Trim();
@@ -385,15 +385,15 @@ namespace TORTEZA.WebMailReader
             {
                 m_objLogFile.LogInformation(CLASS_NAME + " getMailFlag In getMailFlag Method.");
 
-                // Both checks are the same and set "read" when \Seen is absent. Otherwise the
+                // Both checks are the same and set "read" when \Seen is present. Otherwise the
                 // result stays null.
-                if (!ResultString.Contains(@"\Seen"))
+                if (ResultString.Contains(@"\Seen"))
                 {
                     flag = "read";
                 }
 
 
-                if (!ResultString.Contains(@"\Seen"))
+                if (ResultString.Contains(@"\Seen"))
                 {
                     flag = "read";
                 }
@@ -432,10 +432,10 @@ namespace TORTEZA.WebMailReader
                 }
 
                 Chilkat.Email mimeMsg = new Chilkat.Email();
-                // The message is loaded and saved back to the same file, so the EML on disk is
+                // When it loads, the message is saved back to the same file, so the EML on disk is
                 // rewritten in Chilkat's output form before the mapping below reads it.
-                mimeMsg.LoadEml(emlFileName);
-                mimeMsg.SaveEml(emlFileName);
+                if (mimeMsg.LoadEml(emlFileName))
+                    mimeMsg.SaveEml(emlFileName);
 
                 mimeMsg.Dispose();
                 mimeMsg = null;
@@ -561,7 +561,7 @@ namespace TORTEZA.WebMailReader
                         {
                             // A run of non-printable characters is encoded with .NET UTF-7 and
                             // mapped to the modified form, where '+' becomes '&' and '/' becomes
-                            // ','. A run still held in buf when the loop ends is never appended.
+                            // ','. A run still held in buf when the loop ends is appended after it.
                             result.Append(System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF7.GetBytes(buf.ToString())).Replace('/', ',').Replace('+', '&'));
                             buf = new System.Text.StringBuilder();
                         }
@@ -575,6 +575,10 @@ namespace TORTEZA.WebMailReader
                     {
                         buf.Append(ch);
                     }
+                }
+                if (buf.Length > 0)
+                {
+                    result.Append(System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF7.GetBytes(buf.ToString())).Replace('/', ',').Replace('+', '&'));
                 }
             }
             catch (Exception)
