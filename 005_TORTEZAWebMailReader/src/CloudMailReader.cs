@@ -133,8 +133,7 @@ namespace TORTEZA.WebMailReader
         /// <summary>
         /// Two-argument constructor for a fresh session. The key must match the literal exactly,
         /// and host name, user name and password must all be non-empty. Any exception, including
-        /// these checks, is only logged and not rethrown, so the object can come back without its
-        /// lists, credentials or mailbox.
+        /// these checks, is logged and then rethrown to the caller.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public CloudMailReader(CreateCloudParams p_oParams, string p_strkey)
         {
@@ -183,11 +182,12 @@ namespace TORTEZA.WebMailReader
             catch (Exception ex)
             {
                 m_objLogFile.LogError("--Error", "", ex);
+                throw;
             }
         }
 
         /// <summary>
-        /// Constructor that restores a saved session from a file. Unlike the other constructor, its
+        /// Constructor that restores a saved session from a file. Like the other constructor, its
         /// validation exceptions reach the caller.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public CloudMailReader(CreateParam p_oParams, string p_strkey)
