@@ -2182,7 +2182,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                     if (ConnectionFailureEvent != null)
                     {
                         BackupErrorMessages imerr = new BackupErrorMessages();
-                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", ConnectionFailureEventArgs.ConnectionFailureErrorCodes.CONNECTION_SUCCESSFU, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", ConnectionFailureEventArgs.ConnectionFailureErrorCodes.CONNECTION_SUCCESSFU, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
                     m_objLogFile.Error("CONNECTION TO THE IMAP SERVER FAILED.");
                 }
