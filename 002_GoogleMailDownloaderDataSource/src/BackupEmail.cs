@@ -712,15 +712,14 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 else if (fetchBundleRetries < 5)
                                 {
-                                    startIndex = startIndex + downloadGroupCount;
-                                    endIndex = endIndex + downloadGroupCount;
-
+                                    // The window was already moved forward after the fetch, so
+                                    // the next pass of the for loop takes the following group.
                                     if (OnMailReadEvent != null)
                                     {
                                         try
                                         {
                                             m_objLogFile.Debug("IN -> bundle.MessageCount == 0");
-                                            for (int jIndex = fetchBundleCount; jIndex < downloadGroupCount; jIndex++)
+                                            for (int jIndex = 0; jIndex < downloadGroupCount; jIndex++)
                                             {
                                                 OnMailReadEvent(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, m_strNewPath, null, perCount, "NetworkInterrupt"));
                                             }
@@ -729,9 +728,8 @@ namespace GoogleMailDownloaderDataSource
                                         { }
                                     }
                                     // Subtracts the skipped group from the remaining count so the
-                                    // outer loop can still end. The fetchBundleCount term adds
-                                    // back the one fetch made in this iteration.
-                                    noOfMessages = noOfMessages - downloadGroupCount + fetchBundleCount;
+                                    // outer loop can still end.
+                                    noOfMessages = noOfMessages - downloadGroupCount;
                                     m_objLogFile.Debug("fetchBundleRetries" + fetchBundleRetries);
 
                                     impClient.Connect(Message.IMAP_SERVER_NAME);
@@ -1118,13 +1116,12 @@ namespace GoogleMailDownloaderDataSource
                     else
                     {
                         int perI = 0;
+                        // The range carries across passes, so each part fetches the next 50
+                        // indexes of ms.
+                        int m_iMinRange = 0;
+                        int m_iMaxRange = 49;
                         for (int j = 1; j <= count; j++)
                         {
-                            // The range is reset on every pass, so each part fetches indexes 0 to
-                            // 100, which is 101 UIDs. The range update at the end of the loop has
-                            // no effect on later passes.
-                            int m_iMinRange = 0;
-                            int m_iMaxRange = 100;
                             MessageSet m_MilSet = new MessageSet();
                             for (int k = m_iMinRange; k <= m_iMaxRange; k++)
                             {
@@ -1153,14 +1150,12 @@ namespace GoogleMailDownloaderDataSource
                             {
                                 OnProgressEvent(this, new OnProgressEventArgs(m_strUserName, m_strMessage, peritems));
                             }
-                            m_iMinRange = m_iMinRange + 100;
-                            m_iMaxRange = m_iMaxRange + 100;
+                            m_iMinRange = m_iMinRange + 50;
+                            m_iMaxRange = m_iMaxRange + 50;
                         }
-                        // Counts 100 records per part, although parts are sized from groups of 50.
-                        // Worked example: 230 messages give count = 4, records = 400 and a
-                        // remaining count of -170. That ends the outer loop, and the method
-                        // returns true.
-                        records = count * 100;
+                        // Counts 50 records per part, as the parts are sized. Worked example:
+                        // 230 messages give count = 4, records = 200 and a remaining count of 30.
+                        records = count * 50;
                     }
                     noOfMessages = msgCount - records;
                     noOfRecords = noOfMessages;
@@ -1234,6 +1229,7 @@ namespace GoogleMailDownloaderDataSource
                                 //Retry Login and Get the Object
                                 ImapClient.Connect(Message.IMAP_SERVER_NAME);
                                 ImapClient.Login(userName, passWord);
+                                ImapClient.SelectMailbox(m_strFolderName);
                                 reconnected = true;
                                 break;
                             }
