@@ -76,6 +76,17 @@ namespace GMailBackup.Tests.WebMailReaderTests
         }
 
         [Fact]
+        public void Scan_KeepsAMailsEightBitBodyAsItWasSent()
+        {
+            TestImap.Clear(User, Password);
+            TestImap.Seed(User, Password, "INBOX", "Café menu");
+
+            Scan(Password, false);
+
+            Assert.Contains("Body of Café menu", File.ReadAllText(Assert.Single(m_mails).m_strEMLFilePath, System.Text.Encoding.UTF8));
+        }
+
+        [Fact]
         public void Scan_WithAWrongPassword_EndsWithBadCredentials()
         {
             ICloudReader reader = Scan("wrong", false);
