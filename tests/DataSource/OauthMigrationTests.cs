@@ -102,6 +102,22 @@ namespace GMailBackup.Tests.DataSourceTests
     
 
         [Fact]
+        public void MigrateOauthUsers_SavesATimedEventAtItsInstant_WithItsReminderBeforeTheStart()
+        {
+            File.WriteAllText(Path.Combine(TestGoogleDomain.Root, TestGoogleDomain.Alice, "calendars", "primary.json"),
+                "{\"summary\":\"Alice's calendar\",\"items\":[{\"summary\":\"Berlin call\",\"status\":\"confirmed\",\"htmlLink\":\"https://calendar.google.com/event?eid=berlin\"," +
+                "\"start\":{\"dateTime\":\"2026-04-02T10:00:00+02:00\",\"timeZone\":\"Europe/Berlin\"},\"end\":{\"dateTime\":\"2026-04-02T11:00:00+02:00\",\"timeZone\":\"Europe/Berlin\"}," +
+                "\"reminders\":{\"overrides\":[{\"method\":\"popup\",\"minutes\":10}]}}]}");
+
+            Migrate(false, new[] { TestGoogleDomain.Alice, Verse1, Verse1Password });
+
+            string ics = string.Concat(Directory.GetFiles(Path.Combine(m_destination, TestGoogleDomain.Alice), "*.ics", SearchOption.AllDirectories).Select(File.ReadAllText));
+            Assert.Contains("DTSTART:20260402T080000Z", ics);
+            Assert.Contains("DTEND:20260402T090000Z", ics);
+            Assert.Contains("TRIGGER:-PT0H10M0S", ics);
+        }
+
+        [Fact]
         public void MigrateOauthUsers_WithoutAWorkingImapLogin_WritesNoMailAndStillEnds()
         {
             Migrate(false, new[] { TestGoogleDomain.Alice, Verse1, "wrong" });
