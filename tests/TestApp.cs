@@ -12,7 +12,7 @@ namespace GMailBackup.Tests
     /// </summary>
     internal sealed class TestApp : IDisposable
     {
-        private static readonly string s_built = Path.GetFullPath(Path.Combine("..", "..", "..", "..", "001_GMailBackup", "bin", "Debug", "net48"));
+        private static readonly string s_built = Path.GetFullPath(Path.Combine("..", "..", "..", "..", "GMailBackup", "bin", "Debug", "net48"));
         private readonly Process m_process;
 
         public string Folder { get; private set; }
