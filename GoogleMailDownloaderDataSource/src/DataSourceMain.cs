@@ -25,41 +25,41 @@ namespace GoogleMailDownloaderDataSource
     public partial class GMailDownloaderDataSource : IGMailDownloaderDataSource, IDataSource
     {
         /// <summary>
-        /// Event accessors route subscriptions to the backing delegate bq, so raising the event
-        /// elsewhere goes through bq rather than a compiler field.
+        /// Event accessors route subscriptions to the backing delegate m_FolderItemsCompletion, so raising the event
+        /// elsewhere goes through m_FolderItemsCompletion rather than a compiler field.
         /// </summary>
         public event DataSource.FolderItemsCompletion eFolderItemsCompletion
         {
-            add { bq += value; }
-            remove { bq -= value; }
+            add { m_FolderItemsCompletion += value; }
+            remove { m_FolderItemsCompletion -= value; }
         }
 
         /// <summary>
-        /// Subscribers are stored on br; the accessor does no null or duplicate check, so adding
+        /// Subscribers are stored on m_FileFound; the accessor does no null or duplicate check, so adding
         /// the same handler twice makes it run twice.
         /// </summary>
         public event DataSource.FileFound eGetFile
         {
-            add { br += value; }
-            remove { br -= value; }
+            add { m_FileFound += value; }
+            remove { m_FileFound -= value; }
         }
 
         /// <summary>
-        /// Subscribers are stored on bs, following the same pattern as the other events.
+        /// Subscribers are stored on m_FolderFound, following the same pattern as the other events.
         /// </summary>
         public event DataSource.FolderFound eGetFolder
         {
-            add { bs += value; }
-            remove { bs -= value; }
+            add { m_FolderFound += value; }
+            remove { m_FolderFound -= value; }
         }
 
         /// <summary>
-        /// Subscribers are stored on bt, which is the delegate raised for percentage updates.
+        /// Subscribers are stored on m_UpdatePercentage, which is the delegate raised for percentage updates.
         /// </summary>
         public event DataSource.UpdatePercentage eGetPercentage
         {
-            add { bt += value; }
-            remove { bt -= value; }
+            add { m_UpdatePercentage += value; }
+            remove { m_UpdatePercentage -= value; }
         }
 
         public delegate void ExportStatus(TORTEZA.Writer.ItemInfo p_Iteminfo, bool status, int count);
@@ -170,10 +170,10 @@ namespace GoogleMailDownloaderDataSource
 
                 if (isSuccess)
                 {
-                    if (bh != null)
+                    if (m_ConnectionSuccess != null)
                     {
                         BackupErrorMessages objBackupError = new BackupErrorMessages();
-                        bh(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_SUCCESS));
+                        m_ConnectionSuccess(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_SUCCESS));
                     }
                     // A null user name or password skips login but still returns the successful
                     // connect result, so true here does not prove a login.
@@ -186,16 +186,16 @@ namespace GoogleMailDownloaderDataSource
 
                         if (isSuccess)
                         {
-                            if (bf != null)
+                            if (m_LoginSuccess != null)
                             {
                                 BackupErrorMessages objBackupError = new BackupErrorMessages();
-                                bf(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, BackupErrorMessages.AUTHENTICATION_SUCCESS));
+                                m_LoginSuccess(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, BackupErrorMessages.AUTHENTICATION_SUCCESS));
                             }
                         }
-                        else if (bg != null)//login failed because of incorrect username and password.
+                        else if (m_LoginFailure != null)//login failed because of incorrect username and password.
                         {
                             BackupErrorMessages objBackupError = new BackupErrorMessages();
-                            bg(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, BackupErrorMessages.AUTHENTICATION_FAILED));
+                            m_LoginFailure(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, BackupErrorMessages.AUTHENTICATION_FAILED));
                         }
                     }
 
@@ -206,11 +206,11 @@ namespace GoogleMailDownloaderDataSource
                     // Keeps the library's error text so callers can show why the connect failed
                     // after this method returns false.
                     m_ErrorMessage = imapClient.LastErrorText;
-                    if (bi != null)
+                    if (m_ConnectionFailure != null)
                     {
                         BackupErrorMessages objBackupError = new BackupErrorMessages();
                         // The failure event carries the connection-failure message with code 3.
-                        bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_FAILED));
+                        m_ConnectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_FAILED));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }
@@ -281,9 +281,9 @@ namespace GoogleMailDownloaderDataSource
 
                 Chilkat.Mailboxes mbxs = getAllFolders(imapClient, newPath);
                 // The mailbox-read event is raised once with the listed mailboxes.
-                if (bn != null)
+                if (m_MailboxRead != null)
                 {
-                    bn(this, new OnMailboxReadEventArgs(mbxs));
+                    m_MailboxRead(this, new OnMailboxReadEventArgs(mbxs));
                 }
 
 
@@ -312,9 +312,9 @@ namespace GoogleMailDownloaderDataSource
                                 continue;
                             }
 
-                            if (bj != null)
+                            if (m_FolderRead != null)
                             {
-                                bj(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbxs.Count, subfolderCount, Message, PercentageFolder));
+                                m_FolderRead(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbxs.Count, subfolderCount, Message, PercentageFolder));
                             }
                             // Integer share of folders processed so far, for example with 8
                             // folders the 3rd gives 100*3/8 = 37.
@@ -352,10 +352,10 @@ namespace GoogleMailDownloaderDataSource
                             {
                                 // A null or empty result counts as an empty folder, and the folder
                                 // is then still reported as completed.
-                                if (bm != null)
+                                if (m_EmptyFolderRead != null)
                                 {
 
-                                    bm(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbxs.Count, subfolderCount, Message, PercentageFolder));
+                                    m_EmptyFolderRead(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbxs.Count, subfolderCount, Message, PercentageFolder));
                                 }
                             }
 
@@ -363,9 +363,9 @@ namespace GoogleMailDownloaderDataSource
                             // true if at least one folder got this far.
                             isSelected = true;
                             // Completion is not reported once a stop has been requested.
-                            if (bj != null && (!m_stopDownLoading))
+                            if (m_FolderRead != null && (!m_stopDownLoading))
                             {
-                                bj(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbxs.Count, subfolderCount, "Completed", PercentageFolder));
+                                m_FolderRead(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbxs.Count, subfolderCount, "Completed", PercentageFolder));
                             }
 
                         }
@@ -374,11 +374,11 @@ namespace GoogleMailDownloaderDataSource
                             m_objExceptionLogger.LogError("GMailDownloaderDataSource", "StartDownladingMails", ex);
                         }
                     }
-                    if (bl != null)
+                    if (m_Progress != null)
                     {
                         // PercentageWhole is sent as is, so after the last folder the value
                         // reported is 100.
-                        bl(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole));
+                        m_Progress(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole));
                     }
                 }
             }

@@ -722,14 +722,14 @@ namespace GoogleMailDownloaderDataSource
                         {
                         DriveInfo d = new DriveInfo(Path.GetPathRoot(f_File_Desti_Path));
                         // This is integer division, so the value is whole megabytes rounded down.
-                        // For example, 15,728,639 free bytes gives 14. Below 10 MB the bc callback
+                        // For example, 15,728,639 free bytes gives 14. Below 10 MB the m_DriveFull callback
                         // is told, with the user name.
                         float availble_space_in_MB = d.AvailableFreeSpace / 1048576;
                         if (availble_space_in_MB < 10)
                         {
-                            if (bc != null)
+                            if (m_DriveFull != null)
                             {
-                                bc(this.m_UserName);
+                                m_DriveFull(this.m_UserName);
                             }
 
                         }
@@ -923,10 +923,10 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
-                if (bo != null)
+                if (m_EntryFound != null)
                 {
                     GoogleMailDownloaderDataSource.Events.OnEntryFoundEventArgs DownloadEntryFoundEvent = new GoogleMailDownloaderDataSource.Events.OnEntryFoundEventArgs(iCount, (DataSourceCommon.DOWNLOAD_TYPE)DOWNLOAD_TYPE.GMAIL_DOCUMENTS, this.m_UserName);
-                    bo(this, DownloadEntryFoundEvent);
+                    m_EntryFound(this, DownloadEntryFoundEvent);
                 }
             }
             catch (Exception)

@@ -923,16 +923,16 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception ex)
             {
-                // When less than 10 MB is free on the destination drive after a failure, the bc
+                // When less than 10 MB is free on the destination drive after a failure, the m_DriveFull
                 // callback is told which user was affected. The division is integer division, so
                 // the value is whole megabytes.
                 DriveInfo d = new DriveInfo(Path.GetPathRoot(strDestFolder));
                 float fsize = d.AvailableFreeSpace / (1024 * 1024);
                 if (fsize < 10)
                 {
-                    if (bc != null)
+                    if (m_DriveFull != null)
                     {
-                        bc(this.m_UserName);
+                        m_DriveFull(this.m_UserName);
                     }
                 }
                 m_objExceptionLogger.LogError("GMailDownloaderDataSource", "WriteCalenderEntry", ex.Message + ex.StackTrace + "\n");

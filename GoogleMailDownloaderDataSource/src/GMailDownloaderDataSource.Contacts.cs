@@ -623,9 +623,9 @@ namespace GoogleMailDownloaderDataSource
                         m_ISNetworkNotAvailable = true;
                         m_bPause = true;
                         m_bIsCompleteUser = false;
-                        if (ay != null)
+                        if (m_NetworkFail != null)
                         {
-                            ay(m_objClassSourceCredentials.STR_USER_NAME, "Network Failure");
+                            m_NetworkFail(m_objClassSourceCredentials.STR_USER_NAME, "Network Failure");
                         }
                         break;
                     }
@@ -768,10 +768,10 @@ namespace GoogleMailDownloaderDataSource
             {
                 // The progress event is raised only when a handler is attached, and handler errors
                 // are logged and not passed on.
-                if (bo != null)
+                if (m_EntryFound != null)
                 {
                     Events.OnEntryFoundEventArgs eav = new Events.OnEntryFoundEventArgs(iCount, DataSourceCommon.DOWNLOAD_TYPE.Contact, m_UserName);
-                    bo(this, eav);
+                    m_EntryFound(this, eav);
                 }
             }
             catch (Exception ex)

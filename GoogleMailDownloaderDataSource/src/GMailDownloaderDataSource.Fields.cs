@@ -24,30 +24,30 @@ namespace GoogleMailDownloaderDataSource
     public partial class GMailDownloaderDataSource
     {
         #region Event Stores
-        private ExportStatus ar;
-        private OnWiteFileTypeEventHandler av;
-        private OnInvalidLogin ax;
-        private NetworkFailure ay;
-        private Status az;
-        private OnFileNameChanged bb;
-        private OnDriveFull bc;
-        private OnMailboxFound bd;
-        private dAllUsersCompleted be;
-        private OnLoginSuccessEventHandler bf;
-        private OnLoginFailureEventHandler bg;
-        private ConnectionSuccessEventHandler bh;
-        private ConnectionFailureEventHandler bi;
-        private OnFolderReadEventHandler bj;
-        private OnMailReadEventHandler bk;
-        private OnProgressEventHandler bl;
-        private OnEmptyFolderReadEventHandler bm;
-        private OnMailboxReadEventHandler bn;
-        private OnEntryFoundEventHandler bo;
-        private OnUserDownloadingCompltion bp;
-        private DataSource.FolderItemsCompletion bq;
-        private DataSource.FileFound br;
-        private DataSource.FolderFound bs;
-        private DataSource.UpdatePercentage bt;
+        private ExportStatus m_ExportStatus;
+        private OnWiteFileTypeEventHandler m_WriteFileType;
+        private OnInvalidLogin m_LoginFailed;
+        private NetworkFailure m_NetworkFail;
+        private Status m_Status;
+        private OnFileNameChanged m_FileNameChanged;
+        private OnDriveFull m_DriveFull;
+        private OnMailboxFound m_MailboxFound;
+        private dAllUsersCompleted m_AllUsersCompleted;
+        private OnLoginSuccessEventHandler m_LoginSuccess;
+        private OnLoginFailureEventHandler m_LoginFailure;
+        private ConnectionSuccessEventHandler m_ConnectionSuccess;
+        private ConnectionFailureEventHandler m_ConnectionFailure;
+        private OnFolderReadEventHandler m_FolderRead;
+        private OnMailReadEventHandler m_MailRead;
+        private OnProgressEventHandler m_Progress;
+        private OnEmptyFolderReadEventHandler m_EmptyFolderRead;
+        private OnMailboxReadEventHandler m_MailboxRead;
+        private OnEntryFoundEventHandler m_EntryFound;
+        private OnUserDownloadingCompltion m_DownloadSuccess;
+        private DataSource.FolderItemsCompletion m_FolderItemsCompletion;
+        private DataSource.FileFound m_FileFound;
+        private DataSource.FolderFound m_FolderFound;
+        private DataSource.UpdatePercentage m_UpdatePercentage;
         #endregion
     }
 }

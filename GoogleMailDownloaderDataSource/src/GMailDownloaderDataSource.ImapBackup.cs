@@ -17,25 +17,25 @@ namespace GoogleMailDownloaderDataSource
         {
             add
             {
-                var handler = bf;
+                var handler = m_LoginSuccess;
                 OnLoginSuccessEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     OnLoginSuccessEventHandler value2 = (OnLoginSuccessEventHandler)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bf, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_LoginSuccess, value2, comparand);
                 }
                 while (handler != comparand);
             }
             remove
             {
-                var handler = bf;
+                var handler = m_LoginSuccess;
                 OnLoginSuccessEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     OnLoginSuccessEventHandler value2 = (OnLoginSuccessEventHandler)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bf, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_LoginSuccess, value2, comparand);
                 }
                 while (handler != comparand);
             }
@@ -45,25 +45,25 @@ namespace GoogleMailDownloaderDataSource
         {
             add
             {
-                var handler = bg;
+                var handler = m_LoginFailure;
                 OnLoginFailureEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     OnLoginFailureEventHandler value2 = (OnLoginFailureEventHandler)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bg, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_LoginFailure, value2, comparand);
                 }
                 while (handler != comparand);
             }
             remove
             {
-                var handler = bg;
+                var handler = m_LoginFailure;
                 OnLoginFailureEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     OnLoginFailureEventHandler value2 = (OnLoginFailureEventHandler)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bg, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_LoginFailure, value2, comparand);
                 }
                 while (handler != comparand);
             }
@@ -74,25 +74,25 @@ namespace GoogleMailDownloaderDataSource
         {
             add
             {
-                var handler = bh;
+                var handler = m_ConnectionSuccess;
                 ConnectionSuccessEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     ConnectionSuccessEventHandler value2 = (ConnectionSuccessEventHandler)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bh, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_ConnectionSuccess, value2, comparand);
                 }
                 while (handler != comparand);
             }
             remove
             {
-                var handler = bh;
+                var handler = m_ConnectionSuccess;
                 ConnectionSuccessEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     ConnectionSuccessEventHandler value2 = (ConnectionSuccessEventHandler)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bh, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_ConnectionSuccess, value2, comparand);
                 }
                 while (handler != comparand);
             }
@@ -104,25 +104,25 @@ namespace GoogleMailDownloaderDataSource
         {
             add
             {
-                var handler = bi;
+                var handler = m_ConnectionFailure;
                 ConnectionFailureEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     ConnectionFailureEventHandler value2 = (ConnectionFailureEventHandler)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bi, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_ConnectionFailure, value2, comparand);
                 }
                 while (handler != comparand);
             }
             remove
             {
-                var handler = bi;
+                var handler = m_ConnectionFailure;
                 ConnectionFailureEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     ConnectionFailureEventHandler value2 = (ConnectionFailureEventHandler)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bi, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_ConnectionFailure, value2, comparand);
                 }
                 while (handler != comparand);
             }
@@ -133,25 +133,25 @@ namespace GoogleMailDownloaderDataSource
         {
             add
             {
-                var handler = bj;
+                var handler = m_FolderRead;
                 OnFolderReadEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     OnFolderReadEventHandler value2 = (OnFolderReadEventHandler)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bj, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_FolderRead, value2, comparand);
                 }
                 while (handler != comparand);
             }
             remove
             {
-                var handler = bj;
+                var handler = m_FolderRead;
                 OnFolderReadEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     OnFolderReadEventHandler value2 = (OnFolderReadEventHandler)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref bj, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_FolderRead, value2, comparand);
                 }
                 while (handler != comparand);
             }
@@ -268,7 +268,7 @@ namespace GoogleMailDownloaderDataSource
                                 {
                                     // The window was already moved forward after the fetch, so
                                     // the next pass of the for loop takes the following batch.
-                                    if (bk != null)
+                                    if (m_MailRead != null)
                                     {
                                         try
                                         {
@@ -278,7 +278,7 @@ namespace GoogleMailDownloaderDataSource
                                             // downloadGroupCount events are raised.
                                             for (int i2 = 0; i2 < downloadGroupCount; ++i2)
                                             {
-                                                bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, null, counter, "NetworkInterrupt"));
+                                                m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, null, counter, "NetworkInterrupt"));
                                             }
                                         }
                                         catch (Exception)
@@ -296,12 +296,12 @@ namespace GoogleMailDownloaderDataSource
                                     impClient.SelectMailbox(FolderName);
                                     continue;
                                 }
-                                if (bk != null)
+                                if (m_MailRead != null)
                                 {
                                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "IterateMails", "IN -> bundle.MessageCount == 0");
                                     // Fifth consecutive empty bundle: one final interrupt event is
                                     // raised, the stop flag is set, and the method returns false.
-                                    bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, null, counter, "NetworkInterrupt"));
+                                    m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, null, counter, "NetworkInterrupt"));
                                 }
                                 m_objExceptionLogger.LogError("GMailDownloaderDataSource", "IterateMails", "IN -> m_stopDownLoading = true");
                                 // The stop flag is static, so setting it here also stops every
@@ -364,9 +364,9 @@ namespace GoogleMailDownloaderDataSource
                                             {
                                                 try
                                                 {
-                                                    if (bk != null)
+                                                    if (m_MailRead != null)
                                                     {
-                                                        bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, emailHeaders, counter, strMessage));
+                                                        m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, emailHeaders, counter, strMessage));
 
                                                     }
                                                 }
@@ -392,13 +392,13 @@ namespace GoogleMailDownloaderDataSource
                                             strMessage = ex.Message + "|" + ex.StackTrace;
                                         }
 
-                                        if (bk != null)
+                                        if (m_MailRead != null)
                                         {
                                             // Reading Subject throws if emailWithBundle is null.
                                             // The outer catch logs that and moves to the next
                                             // message.
                                             var varSubject = emailWithBundle.Subject;
-                                            bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, emailWithBundle, counter, strMessage));
+                                            m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, emailWithBundle, counter, strMessage));
                                         }
                                     }
                                     catch (Exception ex)
@@ -407,11 +407,11 @@ namespace GoogleMailDownloaderDataSource
                                     }
                                 }
                             }
-                            if (bl != null)
+                            if (m_Progress != null)
                             {
                                 // Progress is raised once per batch, after all of its messages
                                 // have been reported.
-                                bl(this, new OnProgressEventArgs(m_UserName, Message, counter));
+                                m_Progress(this, new OnProgressEventArgs(m_UserName, Message, counter));
                             }
                         }
                         catch (Exception ex)
@@ -466,13 +466,13 @@ namespace GoogleMailDownloaderDataSource
                                 time++;
                                 if (time < 3)
                                 {
-                                    if (bk != null)
+                                    if (m_MailRead != null)
                                     {
                                         try
                                         {
                                             m_objExceptionLogger.LogError("GMailDownloaderDataSource", "IterateMails", "IN -> bundle.MessageCount == 0");
 
-                                            bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, null, counter, "NetworkInterrupt"));
+                                            m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, null, counter, "NetworkInterrupt"));
                                         }
                                         catch (Exception ex)
                                         {
@@ -527,9 +527,9 @@ namespace GoogleMailDownloaderDataSource
                                             {
                                                 try
                                                 {
-                                                    if (bk != null)
+                                                    if (m_MailRead != null)
                                                     {
-                                                        bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, emailPlaceHolder, counter, null));
+                                                        m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, emailPlaceHolder, counter, null));
                                                     }
                                                 }
                                                 catch
@@ -554,10 +554,10 @@ namespace GoogleMailDownloaderDataSource
                                             strMessage = ex.Message + "|" + ex.StackTrace;
                                         }
 
-                                        if (bk != null)
+                                        if (m_MailRead != null)
                                         {
                                             var varSubject = bundleEmail.Subject;
-                                            bk(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, bundleEmail, counter, strMessage));
+                                            m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, bundleEmail, counter, strMessage));
                                             // Cleared after each report so an error is attached
                                             // only to the message that raised it.
                                             strMessage = null;
@@ -574,9 +574,9 @@ namespace GoogleMailDownloaderDataSource
                         {
                             m_objExceptionLogger.LogError("GMailDownloaderDataSource", "IterateMails", ex);
                         }
-                        if (bl != null)
+                        if (m_Progress != null)
                         {
-                            bl(this, new OnProgressEventArgs(m_UserName, Message, counter));
+                            m_Progress(this, new OnProgressEventArgs(m_UserName, Message, counter));
                         }
                     }
                     catch (Exception ex)
@@ -634,9 +634,9 @@ namespace GoogleMailDownloaderDataSource
                             {
                             }
                         }
-                        if (bl != null)
+                        if (m_Progress != null)
                         {
-                            bl(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole));
+                            m_Progress(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole));
                         }
 
                         dif = ms.Count;
@@ -666,14 +666,14 @@ namespace GoogleMailDownloaderDataSource
                                 // one, this percentage stays at 0.
                                 i2 = 100 * index / ms.Count;
                                 Email email = eBundle.GetEmail(j);
-                                if (bk != null)
+                                if (m_MailRead != null)
                                 {
                                     index = index + 1;
                                 }
                             }
-                            if (bl != null)
+                            if (m_Progress != null)
                             {
-                                bl(this, new OnProgressEventArgs(m_UserName, Message, i2));
+                                m_Progress(this, new OnProgressEventArgs(m_UserName, Message, i2));
                             }
                             from = from + 50;
                             to = to + 50;
@@ -688,16 +688,16 @@ namespace GoogleMailDownloaderDataSource
                     dif = MesCink;
                     if (dif == 0)
                     {
-                        if (bl != null)
+                        if (m_Progress != null)
                         {
-                            bl(this, new OnProgressEventArgs(fName, Message, PercentageWhole));
+                            m_Progress(this, new OnProgressEventArgs(fName, Message, PercentageWhole));
                         }
                         return istatus;
                     }
-                    if (bl != null)
+                    if (m_Progress != null)
                     {
                         // Doubles PercentageWhole on each pass and reports the new value.
-                        bl(this, new OnProgressEventArgs(fName, Message, PercentageWhole = PercentageWhole + PercentageWhole));
+                        m_Progress(this, new OnProgressEventArgs(fName, Message, PercentageWhole = PercentageWhole + PercentageWhole));
                     }
                 }
                 istatus = true;
@@ -983,12 +983,12 @@ namespace GoogleMailDownloaderDataSource
                 istatus = imapClient.Connect("imap.gmail.com");
                 if (istatus)
                 {
-                    if (this.bh != null)
+                    if (this.m_ConnectionSuccess != null)
                     {
                         var objMessage = new BackupErrorMessages();
                         // The connection event uses code 3. Login success uses 4 and login failure
                         // uses 2.
-                        bh(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        m_ConnectionSuccess(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
                     }
                     // With a null username or password, the connection is kept but no login is
                     // attempted, and the result is just the Connect result.
@@ -997,18 +997,18 @@ namespace GoogleMailDownloaderDataSource
                         istatus = imapClient.Login(Username, Password);
                         if (istatus)
                         {
-                            if (bf != null)
+                            if (m_LoginSuccess != null)
                             {
                                 var objMessage = new BackupErrorMessages();
-                                bf(this, new OnLoginSuccessEventArgs(m_UserName, 4, "LOGIN SUCCEEDED."));
+                                m_LoginSuccess(this, new OnLoginSuccessEventArgs(m_UserName, 4, "LOGIN SUCCEEDED."));
                             }
                         }
                         else
                         {
-                            if (bg != null)
+                            if (m_LoginFailure != null)
                             {
                                 var objMessage = new BackupErrorMessages();
-                                bg(this, new OnLoginFailureEventArgs(m_UserName, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                m_LoginFailure(this, new OnLoginFailureEventArgs(m_UserName, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
                             }
                         }
                     }
@@ -1017,12 +1017,12 @@ namespace GoogleMailDownloaderDataSource
                 {
                     // The failure text is saved to a field before the event is raised.
                     m_ErrorMessage = imapClient.LastErrorText;
-                    if (bi != null)
+                    if (m_ConnectionFailure != null)
                     {
                         var objMessage = new BackupErrorMessages();
                         // The connection-failure event is sent with the connection event code 3
                         // and the connection-failure text.
-                        bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
+                        m_ConnectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");
 

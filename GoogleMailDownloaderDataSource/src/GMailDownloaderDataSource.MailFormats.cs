@@ -514,9 +514,9 @@ namespace GoogleMailDownloaderDataSource
 
                 mbArray = this.getAllFolders(objClient, newPath);
 
-                if (bn != null)
+                if (m_MailboxRead != null)
                 {
-                    bn(this, new OnMailboxReadEventArgs(mbArray));
+                    m_MailboxRead(this, new OnMailboxReadEventArgs(mbArray));
                 }
                 if (mbArray != null)
                 {
@@ -541,9 +541,9 @@ namespace GoogleMailDownloaderDataSource
                             if (FolderName == "[Gmail]/All Mail")
                                 continue;
 
-                            if (bj != null)
+                            if (m_FolderRead != null)
                             {
-                                bj(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,Message,PercentageFolder));
+                                m_FolderRead(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,Message,PercentageFolder));
                             }
 
                             // Integer percent of folders reached. For example, with 4 folders, i =
@@ -573,18 +573,18 @@ namespace GoogleMailDownloaderDataSource
                             }
                             else
                             {
-                                if (bm != null)
+                                if (m_EmptyFolderRead != null)
                                 {
-                                    bm(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,Message,PercentageFolder));
+                                    m_EmptyFolderRead(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,Message,PercentageFolder));
                                 }
                             }
                             blnSuccess = true;
 
                             // The "Completed" event is sent only when no stop was requested during
                             // this folder.
-                            if ((bj != null) && m_stopDownLoading!=true)
+                            if ((m_FolderRead != null) && m_stopDownLoading!=true)
                             {
-                                bj(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,"Completed",PercentageFolder));
+                                m_FolderRead(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,"Completed",PercentageFolder));
                             }
                         }
                         catch (Exception error)
@@ -592,11 +592,11 @@ namespace GoogleMailDownloaderDataSource
                             m_objExceptionLogger.LogError("GMailDownloaderDataSource", "Start()", error);
                         }
                     }
-                    if (bl != null)
+                    if (m_Progress != null)
                     {
                         // This assignment doubles PercentageWhole and stores it before the event
                         // sees it.
-                        bl(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole=PercentageWhole+PercentageWhole));
+                        m_Progress(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole=PercentageWhole+PercentageWhole));
                     }
 
                 }
@@ -652,10 +652,10 @@ namespace GoogleMailDownloaderDataSource
                 }
 
                 Chilkat.Mailboxes mbArray = getAllFolders(objClient, newPath);
-                if (bj != null)
+                if (m_FolderRead != null)
                 {
                     string msg = "CallForResume";
-                    bj(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count, subfolderCount, msg, PercentageFolder));
+                    m_FolderRead(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count, subfolderCount, msg, PercentageFolder));
                 }
                 if (mbArray != null)
                 {
@@ -671,10 +671,10 @@ namespace GoogleMailDownloaderDataSource
                         if (FolderName == "[Gmail]/All Mail")
                             continue;
 
-                        if (bj != null)
+                        if (m_FolderRead != null)
                         {
                             string msg = "CallForResume";
-                            bj(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count, subfolderCount, msg, PercentageFolder));
+                            m_FolderRead(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count, subfolderCount, msg, PercentageFolder));
                         }
 
 
@@ -722,23 +722,23 @@ namespace GoogleMailDownloaderDataSource
                             }
                             else
                             {
-                                if (bm != null)
+                                if (m_EmptyFolderRead != null)
                                 {
-                                    bm(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,Message,PercentageFolder));
+                                    m_EmptyFolderRead(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,Message,PercentageFolder));
                                 }
                             }
                             blnSuccess = true;
 
 
-                            if ((bj != null) && m_stopDownLoading != true)
+                            if ((m_FolderRead != null) && m_stopDownLoading != true)
                             {
-                                bj(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,"Completed",PercentageFolder));
+                                m_FolderRead(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, mbArray.Count,subfolderCount,"Completed",PercentageFolder));
                             }
                         }
                     }
-                    if (bl != null)
+                    if (m_Progress != null)
                     {
-                        bl(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole = PercentageWhole + PercentageWhole));
+                        m_Progress(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole = PercentageWhole + PercentageWhole));
                     }
                 }
 

@@ -234,12 +234,12 @@ namespace GoogleMailDownloaderDataSource
             {
                 // Notifies the user-level handler first, then reports the status text. Either
                 // delegate may be unset.
-                if (bc != null)
-                    bc(m_UserName);
+                if (m_DriveFull != null)
+                    m_DriveFull(m_UserName);
 
-                if (az != null)
+                if (m_Status != null)
                 {
-                    az("Disk full...");
+                    m_Status("Disk full...");
                 }
             }
             catch (Exception Ex)
@@ -322,10 +322,10 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
-                if (bo != null)
+                if (m_EntryFound != null)
                 {
                     OnEntryFoundEventArgs p_EntryEvent = new OnEntryFoundEventArgs(iCount, DataSourceCommon.DOWNLOAD_TYPE.EMAIL, m_UserName);
-                    bo(this, p_EntryEvent);
+                    m_EntryFound(this, p_EntryEvent);
                 }
             }
             catch (Exception Ex)
@@ -1097,10 +1097,10 @@ namespace GoogleMailDownloaderDataSource
                 // this user.
                 var drive = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(path));
                 var freeSpace = (drive.AvailableFreeSpace / (1024 * 1024));
-                if (freeSpace < 10 && bc != null)
+                if (freeSpace < 10 && m_DriveFull != null)
                 {
                
-                        bc(m_UserName);
+                        m_DriveFull(m_UserName);
                 }
 
                 m_objExceptionLogger.LogError(

@@ -131,9 +131,9 @@ namespace GoogleMailDownloaderDataSource
                 }
 
                 Events.WriterEvents.OnWriteOutputFileFromUserName LWriteOutputFileFromUserName = new Events.WriterEvents.OnWriteOutputFileFromUserName(m_UserName, l_strFileName, p_strOutputFormat);
-                if (av != null)
+                if (m_WriteFileType != null)
                 {
-                    av(this, LWriteOutputFileFromUserName);
+                    m_WriteFileType(this, LWriteOutputFileFromUserName);
                 }
 
                 // This only changes the local parameter, so the computed file name is not returned
@@ -176,13 +176,13 @@ namespace GoogleMailDownloaderDataSource
                     //This condition has been added if the email pull get stopped becasue of network not availble then even if the email is complete it should go for ressumed proccess.
                     m_ISNetworkNotAvailable = false;
                     m_bIsCompleteUser = false;
-                    if (az != null)
+                    if (m_Status != null)
                     {
-                        az("Network not available");
+                        m_Status("Network not available");
                     }
                     
                     
-                        ay(m_UserName, "Network failure");
+                        m_NetworkFail(m_UserName, "Network failure");
 
                     return;
                 }
@@ -403,9 +403,9 @@ namespace GoogleMailDownloaderDataSource
                     checkItemType.bChkAll = true;
                 }
                 p_cloudDownloadParams.m_ObjScanObjectList = checkItemType;
-                if (az != null)
+                if (m_Status != null)
                 {
-                    az("Downloading Started...");
+                    m_Status("Downloading Started...");
                 }
 
 
@@ -433,9 +433,9 @@ namespace GoogleMailDownloaderDataSource
                     }
                     else if (m_iErrorCode == 1 || m_iErrorCode == 3)
                     {
-                        if (az != null)
+                        if (m_Status != null)
                         {
-                            az(l_ErrMsg);
+                            m_Status(l_ErrMsg);
                         }
 
                         // For codes 1 and 3 the reader state is saved to the per-run .dat path so
@@ -444,7 +444,7 @@ namespace GoogleMailDownloaderDataSource
                     }
                     else if (m_iErrorCode == 4)
                     {
-                        ax(m_UserName);
+                        m_LoginFailed(m_UserName);
                     }
                     else if (m_iErrorCode == 2)
                     {
@@ -482,8 +482,8 @@ namespace GoogleMailDownloaderDataSource
         }
         private void m_Reader2Obj_eveNetworkFailure(string p_uerName, string p_ErrorMess)
         {
-            if (ay != null)
-                ay(p_uerName, p_ErrorMess);
+            if (m_NetworkFail != null)
+                m_NetworkFail(p_uerName, p_ErrorMess);
         }
         private void m_Reader2Obj_eveContactEntry(string p_strFileName, string p_UserName, DataTable p_objContactDataTable)
         {
@@ -601,9 +601,9 @@ namespace GoogleMailDownloaderDataSource
                 // low-disk handler is told which user was being written.
                 if (num < 10)
                 {
-                    if (bc != null)
+                    if (m_DriveFull != null)
                     {
-                        bc(m_UserName);
+                        m_DriveFull(m_UserName);
                     }
                 }
                 m_objExceptionLogger.LogError("GMailDownloaderDataSource", "moveDocument", ex);

@@ -137,8 +137,8 @@ namespace GoogleMailDownloaderDataSource
                 objDownloadParams.m_ObjScanObjectList = objItemsToScan;
 
 
-                if (az != null)
-                    az("Downloading Started...");
+                if (m_Status != null)
+                    m_Status("Downloading Started...");
                 m_Reader2Obj.Scan(objDownloadParams);
                 m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out strErrorMsg);
 
@@ -149,8 +149,8 @@ namespace GoogleMailDownloaderDataSource
                 // retry count is used up or the connection returns.
                 if (m_iErrorCode == 1 || m_iErrorCode == 3)
                 {
-                    if (az != null)
-                        az(strErrorMsg);
+                    if (m_Status != null)
+                        m_Status(strErrorMsg);
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", strFunctionName, "NetworkNorAvaliable", null);
 
                     m_bPause = true;
@@ -163,20 +163,20 @@ namespace GoogleMailDownloaderDataSource
                     // wait, such as 2 or 5, do not raise it.
                     if (iErrorCode == 0 || iErrorCode == 1 || iErrorCode == 3)
                     {
-                        if (ay != null)
+                        if (m_NetworkFail != null)
                         {
                             m_objExceptionLogger.LogInformation("OnNetworkFail");
 
-                            ay(m_UserName, m_iErrorCode.ToString());
+                            m_NetworkFail(m_UserName, m_iErrorCode.ToString());
                         }
                     }
                 }
-                // Code 4 is reported through ax with the user name. ax is called without a null
+                // Code 4 is reported through m_LoginFailed with the user name. m_LoginFailed is called without a null
                 // check, so it must be set before a scan reaches this point.
                 if (m_iErrorCode == 4)
                 {
 
-                    ax(m_UserName);
+                    m_LoginFailed(m_UserName);
                 }
                 // Code 2 marks the user as finished. OnUserComplete releases that user's writer
                 // and reports progress.
@@ -212,7 +212,7 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
-                ay(p_UserName, "Network Failure");
+                m_NetworkFail(p_UserName, "Network Failure");
             }
             catch (Exception ex)
             {
@@ -234,7 +234,7 @@ namespace GoogleMailDownloaderDataSource
                 m_objiContactCount = 0;
                 m_iErrorCode = p_ErrorCode;
                 // Only code 2 counts as a finished user. Any other code passed in is reported
-                // through ay as a network failure.
+                // through m_NetworkFail as a network failure.
                 if (m_iErrorCode == 2)
                 {
                     // Only the Office 365 and PST writers hold a per-user writer that has to be
@@ -262,9 +262,9 @@ namespace GoogleMailDownloaderDataSource
                     progressUpdate(p_UserName, m_DestiPath);
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", strFunctionName, "UserComplete" + p_UserName);
                 }
-                else if (ay != null)
+                else if (m_NetworkFail != null)
                 {
-                    ay(p_UserName, "Network Failure");
+                    m_NetworkFail(p_UserName, "Network Failure");
                 }
 
 
@@ -370,11 +370,11 @@ namespace GoogleMailDownloaderDataSource
                     IntializeWriter(m_strDestinationFolderPathWithUser, m_objClassDownLoadOptions.EMLFORMAT, objMailbox.m_strMailboxName);
                 }
 
-                // bd is told the mailbox name only after the writer for that mailbox has been set
+                // m_MailboxFound is told the mailbox name only after the writer for that mailbox has been set
                 // up.
-                if (bd != null)
+                if (m_MailboxFound != null)
                 {
-                    bd(objMailbox.m_strMailboxName);
+                    m_MailboxFound(objMailbox.m_strMailboxName);
                 }
             }
 
@@ -418,8 +418,8 @@ namespace GoogleMailDownloaderDataSource
                     SleepForInterval(iScanDurationIntervel);
                     if (CheckForInternetConnection())
                     {
-                        if (az != null)
-                            az("Downloading Started...");
+                        if (m_Status != null)
+                            m_Status("Downloading Started...");
                         m_iErrorCode = 0;
                         break;
                     }
@@ -433,8 +433,8 @@ namespace GoogleMailDownloaderDataSource
                         m_bPause = false;
                         break;
                     }
-                    if (az != null)
-                        az(m_ErrorMessage);
+                    if (m_Status != null)
+                        m_Status(m_ErrorMessage);
                     // An explicit stop (code 5) ends the waiting only for non-OAuth logins; with
                     // OAuth credentials the loop keeps retrying until the attempt count runs out.
                     if (m_bStopExplicitly && m_iErrorCode == 5 && !m_objClassDownLoadOptions.IsOauthCredential)
@@ -612,8 +612,8 @@ namespace GoogleMailDownloaderDataSource
                     // Add throws if the same user name is already registered. That exception is
                     // caught below, and the scan then does not start.
                     m_HTUserNameNReaderObj.Add(m_objClassSourceCredentials.STR_USER_NAME, m_Reader2Obj);
-                    if (az != null)
-                        az("Downloading Started...");
+                    if (m_Status != null)
+                        m_Status("Downloading Started...");
 
                     m_Reader2Obj.Scan(objDownloadParams);
                     m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out strErrorMsg);
@@ -636,8 +636,8 @@ namespace GoogleMailDownloaderDataSource
                     {
                         try
                         {
-                            if (az != null)
-                                az(strErrorMsg);
+                            if (m_Status != null)
+                                m_Status(strErrorMsg);
                             m_Reader2Obj.Serialize(m_StrSerializePath);
                         }
                         catch (Exception exp)
@@ -647,7 +647,7 @@ namespace GoogleMailDownloaderDataSource
                     }
                     if (m_iErrorCode == 4)
                     {
-                        ax(m_objClassSourceCredentials.STR_USER_NAME);
+                        m_LoginFailed(m_objClassSourceCredentials.STR_USER_NAME);
                     }
                 }
                 catch (Exception ex)

@@ -43,12 +43,12 @@ namespace GoogleMailDownloaderDataSource
             add
             {
                 OnMailReadEventHandler handler2;
-                OnMailReadEventHandler onMailReadEvent = this.bk;
+                OnMailReadEventHandler onMailReadEvent = this.m_MailRead;
                 do
                 {
                     handler2 = onMailReadEvent;
                     OnMailReadEventHandler handler3 = (OnMailReadEventHandler)Delegate.Combine(handler2, value);
-                    onMailReadEvent = Interlocked.CompareExchange<OnMailReadEventHandler>(ref this.bk, handler3, handler2);
+                    onMailReadEvent = Interlocked.CompareExchange<OnMailReadEventHandler>(ref this.m_MailRead, handler3, handler2);
                 }
                 while (onMailReadEvent != handler2);
             }
@@ -58,12 +58,12 @@ namespace GoogleMailDownloaderDataSource
             remove
             {
                 OnMailReadEventHandler handler2;
-                OnMailReadEventHandler onMailReadEvent = this.bk;
+                OnMailReadEventHandler onMailReadEvent = this.m_MailRead;
                 do
                 {
                     handler2 = onMailReadEvent;
                     OnMailReadEventHandler handler3 = (OnMailReadEventHandler)Delegate.Remove(handler2, value);
-                    onMailReadEvent = Interlocked.CompareExchange<OnMailReadEventHandler>(ref this.bk, handler3, handler2);
+                    onMailReadEvent = Interlocked.CompareExchange<OnMailReadEventHandler>(ref this.m_MailRead, handler3, handler2);
                 }
                 while (onMailReadEvent != handler2);
             }
@@ -77,24 +77,24 @@ namespace GoogleMailDownloaderDataSource
             add
             {
                 OnProgressEventHandler handler2;
-                OnProgressEventHandler onProgressEvent = this.bl;
+                OnProgressEventHandler onProgressEvent = this.m_Progress;
                 do
                 {
                     handler2 = onProgressEvent;
                     OnProgressEventHandler handler3 = (OnProgressEventHandler)Delegate.Combine(handler2, value);
-                    onProgressEvent = Interlocked.CompareExchange<OnProgressEventHandler>(ref this.bl, handler3, handler2);
+                    onProgressEvent = Interlocked.CompareExchange<OnProgressEventHandler>(ref this.m_Progress, handler3, handler2);
                 }
                 while (onProgressEvent != handler2);
             }
             remove
             {
                 OnProgressEventHandler handler2;
-                OnProgressEventHandler onProgressEvent = this.bl;
+                OnProgressEventHandler onProgressEvent = this.m_Progress;
                 do
                 {
                     handler2 = onProgressEvent;
                     OnProgressEventHandler handler3 = (OnProgressEventHandler)Delegate.Remove(handler2, value);
-                    onProgressEvent = Interlocked.CompareExchange<OnProgressEventHandler>(ref this.bl, handler3, handler2);
+                    onProgressEvent = Interlocked.CompareExchange<OnProgressEventHandler>(ref this.m_Progress, handler3, handler2);
                 }
                 while (onProgressEvent != handler2);
             }
@@ -105,24 +105,24 @@ namespace GoogleMailDownloaderDataSource
             add
             {
                 OnEmptyFolderReadEventHandler handler2;
-                OnEmptyFolderReadEventHandler onEmptyFolderReadEvent = this.bm;
+                OnEmptyFolderReadEventHandler onEmptyFolderReadEvent = this.m_EmptyFolderRead;
                 do
                 {
                     handler2 = onEmptyFolderReadEvent;
                     OnEmptyFolderReadEventHandler handler3 = (OnEmptyFolderReadEventHandler)Delegate.Combine(handler2, value);
-                    onEmptyFolderReadEvent = Interlocked.CompareExchange<OnEmptyFolderReadEventHandler>(ref this.bm, handler3, handler2);
+                    onEmptyFolderReadEvent = Interlocked.CompareExchange<OnEmptyFolderReadEventHandler>(ref this.m_EmptyFolderRead, handler3, handler2);
                 }
                 while (onEmptyFolderReadEvent != handler2);
             }
             remove
             {
                 OnEmptyFolderReadEventHandler handler2;
-                OnEmptyFolderReadEventHandler onEmptyFolderReadEvent = this.bm;
+                OnEmptyFolderReadEventHandler onEmptyFolderReadEvent = this.m_EmptyFolderRead;
                 do
                 {
                     handler2 = onEmptyFolderReadEvent;
                     OnEmptyFolderReadEventHandler handler3 = (OnEmptyFolderReadEventHandler)Delegate.Remove(handler2, value);
-                    onEmptyFolderReadEvent = Interlocked.CompareExchange<OnEmptyFolderReadEventHandler>(ref this.bm, handler3, handler2);
+                    onEmptyFolderReadEvent = Interlocked.CompareExchange<OnEmptyFolderReadEventHandler>(ref this.m_EmptyFolderRead, handler3, handler2);
                 }
                 while (onEmptyFolderReadEvent != handler2);
             }
@@ -133,24 +133,24 @@ namespace GoogleMailDownloaderDataSource
             add
             {
                 OnMailboxReadEventHandler handler2;
-                OnMailboxReadEventHandler onMailboxReadEvent = this.bn;
+                OnMailboxReadEventHandler onMailboxReadEvent = this.m_MailboxRead;
                 do
                 {
                     handler2 = onMailboxReadEvent;
                     OnMailboxReadEventHandler handler3 = (OnMailboxReadEventHandler)Delegate.Combine(handler2, value);
-                    onMailboxReadEvent = Interlocked.CompareExchange<OnMailboxReadEventHandler>(ref this.bn, handler3, handler2);
+                    onMailboxReadEvent = Interlocked.CompareExchange<OnMailboxReadEventHandler>(ref this.m_MailboxRead, handler3, handler2);
                 }
                 while (onMailboxReadEvent != handler2);
             }
             remove
             {
                 OnMailboxReadEventHandler handler2;
-                OnMailboxReadEventHandler onMailboxReadEvent = this.bn;
+                OnMailboxReadEventHandler onMailboxReadEvent = this.m_MailboxRead;
                 do
                 {
                     handler2 = onMailboxReadEvent;
                     OnMailboxReadEventHandler handler3 = (OnMailboxReadEventHandler)Delegate.Remove(handler2, value);
-                    onMailboxReadEvent = Interlocked.CompareExchange<OnMailboxReadEventHandler>(ref this.bn, handler3, handler2);
+                    onMailboxReadEvent = Interlocked.CompareExchange<OnMailboxReadEventHandler>(ref this.m_MailboxRead, handler3, handler2);
                 }
                 while (onMailboxReadEvent != handler2);
             }
@@ -161,24 +161,24 @@ namespace GoogleMailDownloaderDataSource
             add
             {
                 OnEntryFoundEventHandler handler2;
-                OnEntryFoundEventHandler onEntryFound = this.bo;
+                OnEntryFoundEventHandler onEntryFound = this.m_EntryFound;
                 do
                 {
                     handler2 = onEntryFound;
                     OnEntryFoundEventHandler handler3 = (OnEntryFoundEventHandler)Delegate.Combine(handler2, value);
-                    onEntryFound = Interlocked.CompareExchange<OnEntryFoundEventHandler>(ref this.bo, handler3, handler2);
+                    onEntryFound = Interlocked.CompareExchange<OnEntryFoundEventHandler>(ref this.m_EntryFound, handler3, handler2);
                 }
                 while (onEntryFound != handler2);
             }
             remove
             {
                 OnEntryFoundEventHandler handler2;
-                OnEntryFoundEventHandler onEntryFound = this.bo;
+                OnEntryFoundEventHandler onEntryFound = this.m_EntryFound;
                 do
                 {
                     handler2 = onEntryFound;
                     OnEntryFoundEventHandler handler3 = (OnEntryFoundEventHandler)Delegate.Remove(handler2, value);
-                    onEntryFound = Interlocked.CompareExchange<OnEntryFoundEventHandler>(ref this.bo, handler3, handler2);
+                    onEntryFound = Interlocked.CompareExchange<OnEntryFoundEventHandler>(ref this.m_EntryFound, handler3, handler2);
                 }
                 while (onEntryFound != handler2);
             }
@@ -193,25 +193,25 @@ namespace GoogleMailDownloaderDataSource
         {
             add
             {
-                OnUserDownloadingCompltion handler2 = this.bp;
+                OnUserDownloadingCompltion handler2 = this.m_DownloadSuccess;
                 OnUserDownloadingCompltion onDownloadSuccess;
                 do
                 {
                     onDownloadSuccess = handler2;
                     OnUserDownloadingCompltion handler3 = (OnUserDownloadingCompltion)Delegate.Combine(onDownloadSuccess, value);
-                    handler2 = Interlocked.CompareExchange<OnUserDownloadingCompltion>(ref this.bp, handler3, onDownloadSuccess);
+                    handler2 = Interlocked.CompareExchange<OnUserDownloadingCompltion>(ref this.m_DownloadSuccess, handler3, onDownloadSuccess);
                 }
                 while (handler2 != onDownloadSuccess);
             }
             remove
             {
-                OnUserDownloadingCompltion handler2 = this.bp;
+                OnUserDownloadingCompltion handler2 = this.m_DownloadSuccess;
                 OnUserDownloadingCompltion onDownloadSuccess;
                 do
                 {
                     onDownloadSuccess = handler2;
                     OnUserDownloadingCompltion handler3 = (OnUserDownloadingCompltion)Delegate.Remove(onDownloadSuccess, value);
-                    handler2 = Interlocked.CompareExchange<OnUserDownloadingCompltion>(ref this.bp, handler3, onDownloadSuccess);
+                    handler2 = Interlocked.CompareExchange<OnUserDownloadingCompltion>(ref this.m_DownloadSuccess, handler3, onDownloadSuccess);
                 }
                 while (handler2 != onDownloadSuccess);
             }
@@ -239,10 +239,10 @@ namespace GoogleMailDownloaderDataSource
 
                 if (bResult)
                 {
-                    if (this.bh != null)
+                    if (this.m_ConnectionSuccess != null)
                     {
                         BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                        this.bh(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        this.m_ConnectionSuccess(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
                     }
                     // Login is attempted only when both the name and the password are non-null.
                     // Otherwise the method returns the result of Connect, which may be true
@@ -252,19 +252,19 @@ namespace GoogleMailDownloaderDataSource
                         bResult = imapClient.Login(p_objSourceCredentials.STR_USER_NAME, p_objSourceCredentials.STR_USER_PASSWORD);
                         if (bResult)
                         {
-                            if (this.bf != null)
+                            if (this.m_LoginSuccess != null)
                             {
                                 BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                                this.bf(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, "LOGIN SUCCEEDED."));
+                                this.m_LoginSuccess(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, "LOGIN SUCCEEDED."));
                             }
                         }
                         else
                         {
                             //LOGIN UNSUCCESSFUL Because of Incorrect UserName and password 
-                            if (this.bg != null)
+                            if (this.m_LoginFailure != null)
                             {
                                 BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                                this.bg(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                this.m_LoginFailure(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
                             }
                         }
                     }
@@ -275,10 +275,10 @@ namespace GoogleMailDownloaderDataSource
                     // connection failed.
                     m_ErrorMessage = imapClient.LastErrorText;
 
-                    if (this.bi != null)
+                    if (this.m_ConnectionFailure != null)
                     {
                         BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                        this.bi(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
+                        this.m_ConnectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "AuthenticateSourceUser", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }
@@ -472,20 +472,20 @@ namespace GoogleMailDownloaderDataSource
                 if (m_bISDemoVersion == true && this.m_bIsCompleteUser == true && this.m_bPause == false)
                 {
                     OnUserCompletionEventArgs objEventArgs = new OnUserCompletionEventArgs(p_UserName, p_DestPath);
-                    if (this.bp != null)
-                        bp(this, objEventArgs);
+                    if (this.m_DownloadSuccess != null)
+                        m_DownloadSuccess(this, objEventArgs);
                 }
                 else if (this.m_iErrorCode == 2 && this.m_bIsCompleteUser == true)
                 {
                     OnUserCompletionEventArgs objEventArgs = new OnUserCompletionEventArgs(p_UserName, p_DestPath);
-                    if (this.bp != null)
-                        bp(this, objEventArgs);
+                    if (this.m_DownloadSuccess != null)
+                        m_DownloadSuccess(this, objEventArgs);
                 }
                 else if (!m_objClassDownLoadOptions.ISEMAIL && this.m_bIsCompleteUser == true && this.m_bPause == false)
                 {
                     OnUserCompletionEventArgs objEventArgs = new OnUserCompletionEventArgs(p_UserName, p_DestPath);
-                    if (this.bp != null)
-                        bp(this, objEventArgs);
+                    if (this.m_DownloadSuccess != null)
+                        m_DownloadSuccess(this, objEventArgs);
                 }
             }
             catch (Exception objEx)
@@ -500,8 +500,8 @@ namespace GoogleMailDownloaderDataSource
                 {
                     if (this.m_DataTableObj.Rows.Count > 0)
                     {
-                        if (this.bb != null)
-                            this.bb(this.m_DataTableObj);
+                        if (this.m_FileNameChanged != null)
+                            this.m_FileNameChanged(this.m_DataTableObj);
                     }
                 }
                 this.m_DataTableObj.Clear();
@@ -602,9 +602,9 @@ namespace GoogleMailDownloaderDataSource
                         // starts without the earlier failure.
                         m_ISNetworkNotAvailable = false;
                         this.m_bIsCompleteUser = false;
-                        if (this.az != null)
-                            this.az("Network not available");
-                        this.ay(f_objClassSourceCredentials.STR_USER_NAME, "Network failure");
+                        if (this.m_Status != null)
+                            this.m_Status("Network not available");
+                        this.m_NetworkFail(f_objClassSourceCredentials.STR_USER_NAME, "Network failure");
                         return 0;
                     }
                     if (!m_bPause)
@@ -658,8 +658,8 @@ namespace GoogleMailDownloaderDataSource
                     {
                         if (!m_bPause)
                         {
-                            if (this.az != null)
-                                this.az("Downloading Started...");
+                            if (this.m_Status != null)
+                                this.m_Status("Downloading Started...");
                             // Every category checks m_bPause again before it starts, so a pause
                             // requested during one category skips the ones after it. The order is
                             // calendars, then documents, then contacts.
@@ -687,7 +687,7 @@ namespace GoogleMailDownloaderDataSource
                         // which stops the later steps in GetItems that depend on m_bPause.
                         this.m_bPause = true;
                         this.m_bIsCompleteUser = false;
-                        this.ay(f_objClassSourceCredentials.STR_USER_NAME, "Network failure");
+                        this.m_NetworkFail(f_objClassSourceCredentials.STR_USER_NAME, "Network failure");
                         
                     }
                 }

@@ -233,13 +233,13 @@ namespace GoogleMailDownloaderDataSource
             try
             {
 
-                // Only successful items raise iMailsCount, but the ar callback runs for every
+                // Only successful items raise iMailsCount, but the m_ExportStatus callback runs for every
                 // item, failed ones included, with the running total.
                 if (Sucess)
                     iMailsCount++;
                 
-                    if (ar != null)
-                        ar(p_objItemInfo, Sucess, iMailsCount);
+                    if (m_ExportStatus != null)
+                        m_ExportStatus(p_objItemInfo, Sucess, iMailsCount);
                 
             }
             catch (Exception)
@@ -306,10 +306,10 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
-                if (bo != null)
+                if (m_EntryFound != null)
                 {
                     OnEntryFoundEventArgs objEventArgs = new OnEntryFoundEventArgs(iCount, DataSourceCommon.DOWNLOAD_TYPE.CALENDER, m_UserName);
-                    bo(this, objEventArgs);
+                    m_EntryFound(this, objEventArgs);
                 }
             }
             catch (Exception ef)

@@ -231,8 +231,8 @@ namespace GoogleMailDownloaderDataSource
 
         public event ExportStatus eveExportStatus
         {
-            add { ar += value; }
-            remove { ar -= value; }
+            add { m_ExportStatus += value; }
+            remove { m_ExportStatus -= value; }
         }
 
         public event OnEmlWriteEventHandler OnWriteEmail;
@@ -241,55 +241,55 @@ namespace GoogleMailDownloaderDataSource
 
         public event OnWiteFileTypeEventHandler OnWriteFileType
         {
-            add { av += value; }
-            remove { av -= value; }
+            add { m_WriteFileType += value; }
+            remove { m_WriteFileType -= value; }
         }
 
         public event OnLoginFailure OnLoginFail;
 
         public event OnInvalidLogin OnLoginFailed
         {
-            add { ax += value; }
-            remove { ax -= value; }
+            add { m_LoginFailed += value; }
+            remove { m_LoginFailed -= value; }
         }
 
         public event NetworkFailure OnNetworkFail
         {
-            add { ay += value; }
-            remove { ay -= value; }
+            add { m_NetworkFail += value; }
+            remove { m_NetworkFail -= value; }
         }
 
         public event Status OnStatus
         {
-            add { az += value; }
-            remove { az -= value; }
+            add { m_Status += value; }
+            remove { m_Status -= value; }
         }
 
         public event OnEmailsEventCreated OnEmailsEvent;
 
         public event OnFileNameChanged eventOnFileNameChanged
         {
-            add { bb += value; }
-            remove { bb -= value; }
+            add { m_FileNameChanged += value; }
+            remove { m_FileNameChanged -= value; }
         }
 
         public event OnDriveFull eventOnDriveFull
         {
-            add { bc += value; }
-            remove { bc -= value; }
+            add { m_DriveFull += value; }
+            remove { m_DriveFull -= value; }
         }
 
         //for templist of users
         public event OnMailboxFound eveOnmailboxFound
         {
-            add { bd += value; }
-            remove { bd -= value; }
+            add { m_MailboxFound += value; }
+            remove { m_MailboxFound -= value; }
         }
 
         public event dAllUsersCompleted OnAllUsersCompleted
         {
-            add { be += value; }
-            remove { be -= value; }
+            add { m_AllUsersCompleted += value; }
+            remove { m_AllUsersCompleted -= value; }
         }
 
         #endregion
