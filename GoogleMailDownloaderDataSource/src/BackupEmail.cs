@@ -645,7 +645,6 @@ namespace GoogleMailDownloaderDataSource
 
                             m_objLogFile.Debug("loops " + loopNo.ToString());
                             MessageSet messageSet = new MessageSet();
-                            int fetchBundleCount = 0;
                             for (int i = startIndex; i < endIndex; i++)
                             {
                                 try
@@ -681,7 +680,6 @@ namespace GoogleMailDownloaderDataSource
                             // again.
                             startIndex = startIndex + downloadGroupCount;
                             endIndex = endIndex + downloadGroupCount;
-                            fetchBundleCount++;
                             // An empty full fetch is taken as a dropped connection. The handling
                             // is staged by the number of consecutive failures. The first two
                             // failures wait 20 s, reconnect and fetch the same group again. The

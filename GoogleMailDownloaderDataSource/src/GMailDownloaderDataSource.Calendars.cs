@@ -463,15 +463,6 @@ namespace GoogleMailDownloaderDataSource
                     if (cal_EventEntry.Start.DateTime != null)
                     {
                         DateTime dt = (DateTime)cal_EventEntry.Start.DateTime;
-                        int iStartHour = 0, iStartMin = 0, iStartSecond = 0;
-                        iStartYear = ((DateTime)cal_EventEntry.Start.DateTime).Year;
-                        iStartMonth = ((DateTime)cal_EventEntry.Start.DateTime).Month;
-                        iStartDay = ((DateTime)cal_EventEntry.Start.DateTime).Day;
-
-                        iStartHour = ((DateTime)cal_EventEntry.Start.DateTime).Hour;
-                        iStartMin = ((DateTime)cal_EventEntry.Start.DateTime).Minute;
-                        iStartSecond = ((DateTime)cal_EventEntry.Start.DateTime).Second;
-
                         iCalEvent.Start = new iCalDateTime(dt.ToUniversalTime());
                         iCalEvent.Start.IsUniversalTime = true;
                     }
@@ -493,15 +484,6 @@ namespace GoogleMailDownloaderDataSource
                     if (cal_EventEntry.End.DateTime != null)
                     {
                         DateTime dt = (DateTime)cal_EventEntry.End.DateTime;
-                        int EndHour = 0, EndMin = 0, EndSecond = 0;
-                        EndYear = ((DateTime)cal_EventEntry.End.DateTime).Year;
-                        Endmonth = ((DateTime)cal_EventEntry.End.DateTime).Month;
-                        EndDay = ((DateTime)cal_EventEntry.End.DateTime).Day;
-
-                        EndHour = ((DateTime)cal_EventEntry.End.DateTime).Hour;
-                        EndMin = ((DateTime)cal_EventEntry.End.DateTime).Minute;
-                        EndSecond = ((DateTime)cal_EventEntry.End.DateTime).Second;
-
                         iCalEvent.End = new iCalDateTime(dt.ToUniversalTime());
                         iCalEvent.End.IsUniversalTime = true;
                     }

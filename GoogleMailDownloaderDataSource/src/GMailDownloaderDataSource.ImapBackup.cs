@@ -196,7 +196,6 @@ namespace GoogleMailDownloaderDataSource
 
                             MessageSet ms_group = new MessageSet();
 
-                            int x = 0;
                             // Copies one window of IDs from ms into a new set for a single fetch.
                             // An ID of -1 is skipped, so the set may hold fewer than
                             // downloadGroupCount IDs.
@@ -234,7 +233,6 @@ namespace GoogleMailDownloaderDataSource
                             // retry path undoes this move so the same window is fetched again.
                             startIndex += downloadGroupCount;
                             endIndex += downloadGroupCount;
-                            x++;
 
                             // An empty bundle is treated as a dropped connection. After a 20
                             // second pause, attempts 1 and 2 reconnect and refetch the same

@@ -383,16 +383,7 @@ namespace PrinoVex.GoogleReader
                     int day = 0;
                     if (cal_EventEntry.Start.DateTime != null)
                     {
-                        int hour = 0;
-                        int min = 0;
-                        int sec = 0;
                         // The time is written as the same instant in UTC, without a TZID.
-                        year = ((DateTime)cal_EventEntry.Start.DateTime).Year;
-                        month = ((DateTime)cal_EventEntry.Start.DateTime).Month;
-                        day = ((DateTime)cal_EventEntry.Start.DateTime).Day;
-                        hour = ((DateTime)cal_EventEntry.Start.DateTime).Hour;
-                        min = ((DateTime)cal_EventEntry.Start.DateTime).Minute;
-                        sec = ((DateTime)cal_EventEntry.Start.DateTime).Second;
                         iCalEvent.Start = new iCalDateTime(((DateTime)cal_EventEntry.Start.DateTime).ToUniversalTime());
                         iCalEvent.Start.IsUniversalTime = true;
                     }
@@ -416,15 +407,6 @@ namespace PrinoVex.GoogleReader
                     int day = 0;
                     if (cal_EventEntry.End.DateTime != null)
                     {
-                        int hour = 0;
-                        int min = 0;
-                        int sec = 0;
-                        year = ((DateTime)cal_EventEntry.End.DateTime).Year;
-                        month = ((DateTime)cal_EventEntry.End.DateTime).Month;
-                        day = ((DateTime)cal_EventEntry.End.DateTime).Day;
-                        hour = ((DateTime)cal_EventEntry.End.DateTime).Hour;
-                        min = ((DateTime)cal_EventEntry.End.DateTime).Minute;
-                        sec = ((DateTime)cal_EventEntry.End.DateTime).Second;
                         iCalEvent.End = new iCalDateTime(((DateTime)cal_EventEntry.End.DateTime).ToUniversalTime());
                         iCalEvent.End.IsUniversalTime = true;
                     }
