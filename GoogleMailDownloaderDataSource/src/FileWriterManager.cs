@@ -636,6 +636,8 @@ namespace GoogleMailDownloaderDataSource
                             m_objExceptionLogger.LogError("FileWriterManager", "WriteContactEntry()", ex);
                         }
                         m_objExceptionLogger.LogError("FileWriterManager", "WriteContactEntry()", ex);
+                        m_strData = "";
+                        continue;
 
                     }
                     if (String.IsNullOrEmpty(l_strFullName))

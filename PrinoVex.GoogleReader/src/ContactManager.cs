@@ -1340,6 +1340,10 @@ internal class ContactManager
             dataTable.Columns.Add("TTY_TDD Phone");
             dataTable.Columns.Add("Telex Phone");
             dataTable.Columns.Add("Anniversary");
+            // The data source's contact writer reads these too; the reader leaves them empty.
+            dataTable.Columns.Add("WebSite");
+            dataTable.Columns.Add("Hobby");
+            dataTable.Columns.Add("Messaging Id");
             
             // Holds the photo as a base64 string, which the export writes unchanged after PHOTO.
             dataTable.Columns.Add("ImageByteArray");

@@ -95,6 +95,7 @@ namespace GMailBackup.Tests.DataSourceTests
             Assert.Equal(1, Count(DOWNLOAD_TYPE.DOCUMENT, TestGoogleDomain.Alice));
             string alice = Path.Combine(m_destination, TestGoogleDomain.Alice);
             Assert.Contains("Carol Client", string.Concat(Directory.GetFiles(alice, "*.vcf", SearchOption.AllDirectories).Select(File.ReadAllText)));
+            Assert.All(Directory.GetFiles(alice, "*.vcf", SearchOption.AllDirectories), f => Assert.EndsWith("END:VCARD\r\n", File.ReadAllText(f)));
             Assert.Contains("SUMMARY:Quarterly review", string.Concat(Directory.GetFiles(alice, "*.ics", SearchOption.AllDirectories).Select(File.ReadAllText)));
             Assert.Equal("Q1 figures", File.ReadAllText(Directory.GetFiles(alice, "q1.txt", SearchOption.AllDirectories).Single()));
             Assert.Equal(new[] { TestGoogleDomain.Alice, TestGoogleDomain.Bob }, m_completedUsers);
