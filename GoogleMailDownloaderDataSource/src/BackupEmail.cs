@@ -1461,7 +1461,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionSuccessEvent != null)
                     {
                         new BackupErrorMessages();
-                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_SUCCESS));
                     }
                     if (Username != null && Password != null)
                     {
@@ -1471,7 +1471,7 @@ namespace GoogleMailDownloaderDataSource
                             if (OnLoginSuccessEvent != null)
                             {
                                 new BackupErrorMessages();
-                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(m_strUserName, 4, "LOGIN SUCCEEDED."));
+                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(m_strUserName, 4, BackupErrorMessages.AUTHENTICATION_SUCCESS));
                             }
                         }
                         else
@@ -1479,7 +1479,7 @@ namespace GoogleMailDownloaderDataSource
                             if (OnLoginFailureEvent != null)
                             {
                                 new BackupErrorMessages();
-                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(m_strUserName, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(m_strUserName, 2, BackupErrorMessages.AUTHENTICATION_FAILED));
                             }
                         }
                     }
@@ -1491,7 +1491,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionFailureEvent != null)
                     {
                         new BackupErrorMessages();
-                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_FAILED));
                     }
                     m_objLogFile.Error("CONNECTION TO THE IMAP SERVER FAILED.");
                 }

@@ -986,7 +986,7 @@ namespace GoogleMailDownloaderDataSource
                         var objMessage = new BackupErrorMessages();
                         // The connection event uses code 3. Login success uses 4 and login failure
                         // uses 2.
-                        m_ConnectionSuccess(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        m_ConnectionSuccess(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_SUCCESS));
                     }
                     // With a null username or password, the connection is kept but no login is
                     // attempted, and the result is just the Connect result.
@@ -998,7 +998,7 @@ namespace GoogleMailDownloaderDataSource
                             if (m_LoginSuccess != null)
                             {
                                 var objMessage = new BackupErrorMessages();
-                                m_LoginSuccess(this, new OnLoginSuccessEventArgs(m_UserName, 4, "LOGIN SUCCEEDED."));
+                                m_LoginSuccess(this, new OnLoginSuccessEventArgs(m_UserName, 4, BackupErrorMessages.AUTHENTICATION_SUCCESS));
                             }
                         }
                         else
@@ -1006,7 +1006,7 @@ namespace GoogleMailDownloaderDataSource
                             if (m_LoginFailure != null)
                             {
                                 var objMessage = new BackupErrorMessages();
-                                m_LoginFailure(this, new OnLoginFailureEventArgs(m_UserName, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                m_LoginFailure(this, new OnLoginFailureEventArgs(m_UserName, 2, BackupErrorMessages.AUTHENTICATION_FAILED));
                             }
                         }
                     }
@@ -1020,7 +1020,7 @@ namespace GoogleMailDownloaderDataSource
                         var objMessage = new BackupErrorMessages();
                         // The connection-failure event is sent with the connection event code 3
                         // and the connection-failure text.
-                        m_ConnectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
+                        m_ConnectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_FAILED));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");
 

@@ -242,7 +242,7 @@ namespace GoogleMailDownloaderDataSource
                     if (this.m_ConnectionSuccess != null)
                     {
                         BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                        this.m_ConnectionSuccess(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        this.m_ConnectionSuccess(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_SUCCESS));
                     }
                     // Login is attempted only when both the name and the password are non-null.
                     // Otherwise the method returns the result of Connect, which may be true
@@ -255,7 +255,7 @@ namespace GoogleMailDownloaderDataSource
                             if (this.m_LoginSuccess != null)
                             {
                                 BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                                this.m_LoginSuccess(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, "LOGIN SUCCEEDED."));
+                                this.m_LoginSuccess(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, BackupErrorMessages.AUTHENTICATION_SUCCESS));
                             }
                         }
                         else
@@ -264,7 +264,7 @@ namespace GoogleMailDownloaderDataSource
                             if (this.m_LoginFailure != null)
                             {
                                 BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                                this.m_LoginFailure(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                this.m_LoginFailure(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, BackupErrorMessages.AUTHENTICATION_FAILED));
                             }
                         }
                     }
@@ -278,7 +278,7 @@ namespace GoogleMailDownloaderDataSource
                     if (this.m_ConnectionFailure != null)
                     {
                         BackupErrorMessages backupErrorMessages = new BackupErrorMessages();
-                        this.m_ConnectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
+                        this.m_ConnectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, BackupErrorMessages.CONNECTION_FAILED));
                     }
                     m_objExceptionLogger.LogError("GMailDownloaderDataSource", "AuthenticateSourceUser", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }

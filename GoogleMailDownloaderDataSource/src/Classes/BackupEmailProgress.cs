@@ -2151,7 +2151,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                     if (ConnectionSuccessEvent != null)
                     {
                         BackupErrorMessages imerr = new BackupErrorMessages();
-                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs("imap.gmail.com", ConnectionSuccessEventArgs.ConnectionSuccessErrorCodes.CONNECTION_SUCCESSFU, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs("imap.gmail.com", ConnectionSuccessEventArgs.ConnectionSuccessErrorCodes.CONNECTION_SUCCESSFU, BackupErrorMessages.CONNECTION_SUCCESS));
                     }
                     // With a null user name or password, the method only connects. It then returns
                     // the result of the connect, without logging in.
@@ -2163,7 +2163,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                             if (OnLoginSuccessEvent != null)
                             {
                                 BackupErrorMessages imerr = new BackupErrorMessages();
-                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(f_strUserName, OnLoginSuccessEventArgs.OnLoginSuccessErrorCodes.LOGIN_SUCCESSFUL, "LOGIN SUCCEEDED."));
+                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(f_strUserName, OnLoginSuccessEventArgs.OnLoginSuccessErrorCodes.LOGIN_SUCCESSFUL, BackupErrorMessages.AUTHENTICATION_SUCCESS));
                             }
                         }
                         else
@@ -2171,7 +2171,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                             if (OnLoginFailureEvent != null)
                             {
                                 BackupErrorMessages imerr = new BackupErrorMessages();
-                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(f_strUserName, OnLoginFailureEventArgs.OnLoginFailureErrorCodes.INVALID_CREDENTIALS, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(f_strUserName, OnLoginFailureEventArgs.OnLoginFailureErrorCodes.INVALID_CREDENTIALS, BackupErrorMessages.AUTHENTICATION_FAILED));
                             }
                         }
                     }
@@ -2182,7 +2182,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                     if (ConnectionFailureEvent != null)
                     {
                         BackupErrorMessages imerr = new BackupErrorMessages();
-                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", ConnectionFailureEventArgs.ConnectionFailureErrorCodes.CONNECTION_SUCCESSFU, "CONNECTION TO THE IMAP SERVER FAILED."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", ConnectionFailureEventArgs.ConnectionFailureErrorCodes.CONNECTION_SUCCESSFU, BackupErrorMessages.CONNECTION_FAILED));
                     }
                     m_objLogFile.Error("CONNECTION TO THE IMAP SERVER FAILED.");
                 }
