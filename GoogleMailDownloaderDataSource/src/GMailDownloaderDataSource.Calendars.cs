@@ -857,20 +857,8 @@ namespace GoogleMailDownloaderDataSource
                                 paramFunc_item.DestinationFileNameWithoutExtension = strFileName;
                                 paramFunc_item.objGenericMsgItem = obj;
 
-                                // CSV and EML set their own writer event. Any other format passes
-                                // the configured output format.
-                                if (m_objClassDownLoadOptions.EMLFORMAT == OUTPUT_MAILSTORE_TYPE.CSV)
-                                {
-                                    onWriteEmailEntryEvent = new OnWriteEmailEntry(obj, strDestFolder, OUTPUT_MAILSTORE_TYPE.CSV);
-                                }
-                                if (m_objClassDownLoadOptions.EMLFORMAT == OUTPUT_MAILSTORE_TYPE.EML)
-                                {
-                                    onWriteEmailEntryEvent = new OnWriteEmailEntry(obj, strDestFolder, OUTPUT_MAILSTORE_TYPE.EML);
-                                }
-                                if (m_objClassDownLoadOptions.EMLFORMAT != OUTPUT_MAILSTORE_TYPE.CSV && m_objClassDownLoadOptions.EMLFORMAT != OUTPUT_MAILSTORE_TYPE.EML)
-                                {
-                                    onWriteEmailEntryEvent = new OnWriteEmailEntry(obj, strDestFolder, m_objClassDownLoadOptions.EMLFORMAT);
-                                }
+                                // Every file gets a writer event for the configured output format.
+                                onWriteEmailEntryEvent = new OnWriteEmailEntry(obj, strDestFolder, m_objClassDownLoadOptions.EMLFORMAT);
 
                                 onWriteEmailEntryEvent.CREATE_PARAMS_FOR_SINGLE_ITEM = paramFunc_item;
                                 onWriteEmailEntryEvent.SYS_FOLDER = sys_pstFolder;
