@@ -275,12 +275,14 @@ namespace GoogleMailDownloaderDataSource
 
                                   
 
+                                    // Weekdays of a monthly rule are kept in a weekly sub-object,
+                                    // which the fresh Recurrence does not have yet.
+                                    if (recpat.ByDay.Count > 0)
+                                    {
+                                        objCalRecurrence.WeeklyRecurrence = new TORTEZA.SysMessagingItems.Weekly();
+                                    }
                                     for (int i = 0; i < recpat.ByDay.Count; i++)
                                     {
-                                        if (objCalRecurrence.WeeklyRecurrence == null)
-                                        {
-                                            objCalRecurrence.WeeklyRecurrence = new TORTEZA.SysMessagingItems.Weekly();
-                                        }
                                         objCalRecurrence.WeeklyRecurrence.WeekDays = objCalRecurrence.WeeklyRecurrence.WeekDays + ((DayOfWeek)recpat.ByDay[i].DayOfWeek).ToString() + ";";
                                     }
 
