@@ -528,6 +528,15 @@ namespace TORTEZA.WebMailReader
         }
 
         /// <summary>
+        /// A run of non-printable characters in IMAP modified UTF-7: .NET UTF-7 with '/' as ','
+        /// and '+' as '&'.
+        /// </summary>
+        private static string ToModifiedUTF7Run(string run)
+        {
+            return System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF7.GetBytes(run)).Replace('/', ',').Replace('+', '&');
+        }
+
+        /// <summary>
         /// Convert folder name string in EncodedModifiedUTF7
         /// </summary>
         /// <param name="text"></param>
@@ -559,10 +568,9 @@ namespace TORTEZA.WebMailReader
                     {
                         if (buf.Length > 0)
                         {
-                            // A run of non-printable characters is encoded with .NET UTF-7 and
-                            // mapped to the modified form, where '+' becomes '&' and '/' becomes
-                            // ','. A run still held in buf when the loop ends is appended after it.
-                            result.Append(System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF7.GetBytes(buf.ToString())).Replace('/', ',').Replace('+', '&'));
+                            // A run of non-printable characters ends here. A run still held in
+                            // buf when the loop ends is appended after it.
+                            result.Append(ToModifiedUTF7Run(buf.ToString()));
                             buf = new System.Text.StringBuilder();
                         }
                         // A literal '&' has to be written as "&-" in modified UTF-7.
@@ -578,7 +586,7 @@ namespace TORTEZA.WebMailReader
                 }
                 if (buf.Length > 0)
                 {
-                    result.Append(System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF7.GetBytes(buf.ToString())).Replace('/', ',').Replace('+', '&'));
+                    result.Append(ToModifiedUTF7Run(buf.ToString()));
                 }
             }
             catch (Exception)
