@@ -400,6 +400,8 @@ namespace PrinoVex.GoogleReader
             {
                 m_objLogFile.LogError("ProcessMails", MethodName, "In DeSerialize Method.");
                 binaryFormatter = new BinaryFormatter();
+                // Only the types of a reader's state are read back from the file.
+                binaryFormatter.Binder = new StateFileBinder(typeof(ProcessMailBox).Assembly);
                 if (!File.Exists(p_strDeSerialiseFilePath))
                 {
                     return false;

@@ -90,6 +90,8 @@ namespace TORTEZA.WebMailReader
                 
 
                 objBiFormatter = new BinaryFormatter();
+                // Only the types of a reader's state are read back from the file.
+                objBiFormatter.Binder = new StateFileBinder(typeof(CloudMailReader).Assembly);
 
                 if (!File.Exists(p_strDeSerialiseFilePath))
                 {
