@@ -993,7 +993,8 @@ namespace PrinoVex.GoogleReader
                 {
                     if (this.m_CalendarFolder == null)
                     {
-                        Folder FolderItem = null;
+                        // The calendar folder has no parent folder of the mailbox.
+                        Folder FolderItem = new Folder { m_objFolderID = new FolderID() };
 
                         this.m_CalendarFolder = new Folder();
                         this.m_CalendarFolder.m_FolderType = FolderType.CALENDAR;

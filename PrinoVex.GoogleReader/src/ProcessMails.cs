@@ -88,6 +88,8 @@ namespace PrinoVex.GoogleReader
         Dictionary<string, MailBoxContainEntry> m_UserLIst;
         Dictionary<string, List<Message>> MesgIdList_to_Resume;
         bool m_StopProcess = false;
+        // Set while ReadMailbox or Resume runs; only a running read answers a stop.
+        volatile bool m_IsProcessRunning = false;
         bool m_IsNetConnectionNotAvailable = false;
         ErrorCode_Messages LastErrorCode;
         string exceptionMsg = null;
@@ -101,7 +103,8 @@ namespace PrinoVex.GoogleReader
             {
                 StopPrcoessEvent = new ManualResetEvent(false);
                 m_StopProcess = true;
-                StopPrcoessEvent.WaitOne();
+                if (m_IsProcessRunning)
+                    StopPrcoessEvent.WaitOne();
             }
         }
         [SecuritySafeCritical]
@@ -236,6 +239,7 @@ namespace PrinoVex.GoogleReader
         internal bool ReadMailbox(DownloadParams p_objScanParams)
         {
             m_objLogFile.LogDebug("-----In  ReadMails");
+            m_IsProcessRunning = true;
             m_DownloadParams = p_objScanParams;
             DownloadParams objDownloadParamsTemp = null;
             String userEmail = "";
@@ -289,6 +293,7 @@ namespace PrinoVex.GoogleReader
             }
             finally
             {
+                m_IsProcessRunning = false;
                 if (m_StopProcess)
                 {
                     LastErrorCode = ErrorCode_Messages.DOWNLOAD_ERROR_STOP_FORCEFULLY;
@@ -302,7 +307,8 @@ namespace PrinoVex.GoogleReader
                         if (eveNetworkFailure != null)
                             eveNetworkFailure(userEmail, "Network not available.");
                     }
-                    if (LastErrorCode == ErrorCode_Messages.DOWNLOAD_ERROR_UNKNOWN_ERROR)
+                    // The users' reads leave the code at success once a mailbox is read whole.
+                    if (LastErrorCode == ErrorCode_Messages.DOWNLOAD_ERROR_UNKNOWN_ERROR || LastErrorCode == ErrorCode_Messages.DOWNLOAD_COMPLETE_SUCCESS)
                     {
                         LastErrorCode = ErrorCode_Messages.DOWNLOAD_COMPLETE_SUCCESS;
                         isDownLoadComplete = true;
@@ -424,7 +430,7 @@ namespace PrinoVex.GoogleReader
                 
                 pDestinationPath = m_CloudParmsObj.m_strDestinationPath;
                 UserName = (String)m_DownloadParams.UserList[0];
-                m_objLogFile.LogDebug("In DeSerailization: Remaining Folder(Labels)  count: " + m_UserLIst.First().Value.FolderDownloadIncompletedList.Count + "----Resume folder item count " + MesgIdList_to_Resume.First().Value.Count);
+                m_objLogFile.LogDebug("In DeSerailization: Remaining Folder(Labels)  count: " + m_UserLIst.Values.Sum(entry => entry.FolderDownloadIncompletedList.Count) + "----Resume folder item count " + MesgIdList_to_Resume.Values.Sum(list => list.Count));
                 m_objLogFile.LogDebug("DeSerailization file name : " + p_strDeSerialiseFilePath);
                 if (m_UserLIst != null)
                 {
@@ -474,7 +480,7 @@ namespace PrinoVex.GoogleReader
                 var js = new JavaScriptSerializer();
                 string strMesgIdList_to_Resume = js.Serialize(MesgIdList_to_Resume);
 
-                m_objLogFile.LogDebug("In Serailization: Remaining Folder(Labels)  count: " + m_UserLIst.First().Value.FolderDownloadIncompletedList.Count + "----Resume folder item count " + MesgIdList_to_Resume.First().Value.Count);
+                m_objLogFile.LogDebug("In Serailization: Remaining Folder(Labels)  count: " + m_UserLIst.Values.Sum(entry => entry.FolderDownloadIncompletedList.Count) + "----Resume folder item count " + MesgIdList_to_Resume.Values.Sum(list => list.Count));
                 m_objLogFile.LogDebug("Serailization file name : " + p_strSerialiseFilePath);
                 binaryFormatter.Serialize(stream, strMesgIdList_to_Resume);
                 return true;
@@ -497,6 +503,7 @@ namespace PrinoVex.GoogleReader
         internal bool Resume()
         {
             m_objLogFile.LogDebug("-----In  Resume");
+            m_IsProcessRunning = true;
             FolderID folderId = null;
             bool IsFolderResume = false;
             Boolean retVal = false;
@@ -561,7 +568,8 @@ namespace PrinoVex.GoogleReader
                             return ReadMailbox(m_DownloadParams);
                         }
                         gmailServiceObj = GetGmailServiceObject(m_UserLIst[userName].mailbox.m_strMailboxName, m_DownloadParams);
-                        if (MesgIdList_to_Resume != null)
+                        // The resume list is empty once its folder was finished for an earlier user.
+                        if (MesgIdList_to_Resume != null && MesgIdList_to_Resume.Count > 0)
                         {
                             m_objLogFile.LogError("ProcessMails", " REsume folder id :" + MesgIdList_to_Resume.First().Key, "");
                             downloadResumeFodler(gmailServiceObj, userName, MesgIdList_to_Resume.First().Key);
@@ -666,6 +674,7 @@ namespace PrinoVex.GoogleReader
             }
             finally
             {
+                m_IsProcessRunning = false;
                 if (m_StopProcess)
                 {
                     LastErrorCode = ErrorCode_Messages.DOWNLOAD_ERROR_STOP_FORCEFULLY;
@@ -1770,6 +1779,9 @@ namespace PrinoVex.GoogleReader
                     catch (Exception e)
                     {
                         Console.WriteLine("An error occurred: " + e.Message);
+                        // A page that cannot be listed leaves the label's list unknown: no list is
+                        // returned, so the label is not taken as read whole.
+                        return null;
                     }
                 } while (!String.IsNullOrEmpty(request.PageToken));
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Google.Apis.Calendar.v3.Data;
 using PrinoVex.GoogleReader;
 using TORTEZA.MailExaminerCommon;
@@ -31,6 +32,8 @@ namespace GMailBackup.Tests.GoogleReaderTests
             TestGoogleDomain.Create();
         }
 
+        private bool m_scanned;
+
         private ICloudReader Scan(bool demo, string from, string to, params string[] users)
         {
             ICloudReader reader = new GoogleReaderFactory().CreateInstance(new CreateCloudParams
@@ -45,7 +48,7 @@ namespace GMailBackup.Tests.GoogleReaderTests
             reader.eveCalendarEntry += (calendar, name, user) => m_calendars.Add((Events)calendar);
             reader.eveDocumentdownload += (path, user, name) => m_documents.Add(new[] { path, user, name, File.ReadAllText(path) });
             reader.eventMailboxCompletion += m_completed.Add;
-            reader.Scan(new DownloadParams
+            m_scanned = reader.Scan(new DownloadParams
             {
                 m_objMode = Mode.EXTRACT,
                 m_objScanType = ScanType.PRE,
@@ -85,6 +88,20 @@ namespace GMailBackup.Tests.GoogleReaderTests
             string[] document = m_documents.First();
             Assert.Equal(new[] { TestGoogleDomain.Alice, "q1.txt", "Q1 figures" }, document.Skip(1));
             Assert.Equal(new[] { 2, 2 }, m_completed.Select(c => c.ErrorCode));
+            Assert.True(m_scanned);
+        }
+
+        [Fact]
+        public void AStopAfterTheScanEnded_ReturnsAndItsStateIsSavedAndLoaded()
+        {
+            ICloudReader reader = Scan(false, null, null, TestGoogleDomain.Alice);
+            string state = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+            Thread stop = new Thread(() => reader.StopProcess(new ClsStopProcessParams { UserName = TestGoogleDomain.Alice })) { IsBackground = true };
+            stop.Start();
+            Assert.True(stop.Join(10000));
+            Assert.True(reader.Serialize(state));
+            Assert.True(reader.DeSerialize(state));
         }
 
         [Fact]
