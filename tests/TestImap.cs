@@ -103,6 +103,22 @@ namespace GMailBackup.Tests
             }
         }
 
+        /// <summary>The subjects of the mails without the \Seen flag in all of the user's folders, sorted.</summary>
+        public static List<string> UnreadSubjects(string user, string password)
+        {
+            using (ImapClient client = Open(user, password))
+            {
+                List<string> subjects = new List<string>();
+                foreach (IMailFolder folder in client.GetFolders(client.PersonalNamespaces[0]))
+                {
+                    folder.Open(FolderAccess.ReadOnly);
+                    subjects.AddRange(folder.Fetch(folder.Search(SearchQuery.NotSeen), MessageSummaryItems.Envelope).Select(m => m.Envelope.Subject));
+                }
+                client.Disconnect(true);
+                return subjects.OrderBy(s => s).ToList();
+            }
+        }
+
         /// <summary>The subjects of the mails in all of the user's folders, sorted.</summary>
         public static List<string> Subjects(string user, string password)
         {

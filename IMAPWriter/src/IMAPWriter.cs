@@ -418,6 +418,8 @@ namespace IMAPWriter
                     objEptItemInfo.Subject = objEmail.Subject;
 
                     //Append email with EML file Path..
+                    // An unread source item is appended without the \Seen flag, so it stays unread.
+                    m_ObjIMAPClient.AppendSeen = !p_Unread;
 
                     if (m_ObjIMAPClient.AppendMimeWithDate(p_Destipath, objEmail.GetMime(), objEmail.LocalDate))
                     {

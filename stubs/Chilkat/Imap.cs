@@ -22,6 +22,8 @@ namespace Chilkat
 
         public bool Ssl { get; set; }
         public bool PeekMode { get; set; }
+        /// <summary>Whether appended mail gets the \Seen flag; true unless set otherwise.</summary>
+        public bool AppendSeen { get; set; } = true;
         public int Port { get; set; } = 143;
         public string LastErrorText { get; private set; } = "";
 
@@ -231,7 +233,7 @@ namespace Chilkat
             return Run(() =>
             {
                 MimeMessage message = MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(mimeText)));
-                m_client.GetFolder(mailbox).Append(new AppendRequest(message) { InternalDate = internalDate });
+                m_client.GetFolder(mailbox).Append(new AppendRequest(message, AppendSeen ? MessageFlags.Seen : MessageFlags.None) { InternalDate = internalDate });
             });
         }
 

@@ -69,6 +69,7 @@ namespace GMailBackup.Tests.DataSourceTests
             Source(GmailPassword, out fileParam).ThreadPoolCallback(fileParam);
 
             Assert.Equal(new[] { "Invoice 1", "Invoice 2", "Receipt 1" }, TargetSubjects());
+            Assert.Equal(TargetSubjects(), TestImap.UnreadSubjects(Verse, VersePassword));
             Assert.Equal(new[] { "Invoice 1 True", "Invoice 2 True", "Receipt 1 True" }, m_exported.OrderBy(s => s));
             Assert.Equal(new[] { Gmail }, m_completed);
 
