@@ -86,14 +86,15 @@ namespace TORTEZA.WebMailReader
 
                     if (Bytes > 0)
                     {
-                        // ASCII decoding turns any byte above 127 into '?', so the written file
-                        // holds only 7-bit text.
-                        output = Encoding.ASCII.GetString(downloadBuffer, 0, Bytes);
+                        // ISO-8859-1 maps each byte to one character, so 8-bit and binary
+                        // parts are written back byte for byte.
+                        output = Encoding.GetEncoding("ISO-8859-1").GetString(downloadBuffer, 0, Bytes);
 
                         res.Append(output);
-                        // Each chunk is tested alone, so a status line split across two reads is
-                        // not recognised until a later read completes it.
-                        if (output.Contains("$ OK"))
+                        // The read is tested together with the end of the one before, so a
+                        // status line split across two reads is still recognised. The tag "$" is
+                        // matched as plain text, so a body that contains "$ OK" can end the read early.
+                        if (res.ToString(Math.Max(0, res.Length - Bytes - 3), Math.Min(res.Length, Bytes + 3)).Contains("$ OK"))
                         {
                             break;
                         }
@@ -178,7 +179,7 @@ namespace TORTEZA.WebMailReader
 
                     // Opens in append mode, so a message fetched in several calls adds to the same
                     // file. A leftover file from an earlier run would also be appended to.
-                    writerWithOutUniCode = new StreamWriter(param.fileName, true);
+                    writerWithOutUniCode = new StreamWriter(param.fileName, true, Encoding.GetEncoding("ISO-8859-1"));
                     writerWithOutUniCode.Write(res.ToString());
                     writerWithOutUniCode.Flush();
                     writerWithOutUniCode.BaseStream.Flush();
@@ -734,9 +735,9 @@ namespace TORTEZA.WebMailReader
                     }
                 }
 
-                // Joined with "||", and the first two tests can never both be false, so this block
-                // always runs.
-                if (LastErrorCode != ErrorCode_Messages.NeedtoRestartInternet || LastErrorCode != ErrorCode_Messages.DownloadBreakdown || m_bInternetConnection)
+                // A download that needs a restart or broke down keeps its code, unless the
+                // connection is still there.
+                if (LastErrorCode != ErrorCode_Messages.NeedtoRestartInternet && LastErrorCode != ErrorCode_Messages.DownloadBreakdown || m_bInternetConnection)
                 {
                     if (needtoCreation == true)
                     {
