@@ -291,10 +291,9 @@ namespace GMailBackup.Controlls
                     user = m_objDirectoryService.Users.Get(p_strUserID).Execute();
                     if (user != null)
                     {
-                        // The match is exact and case-sensitive, so an address that differs from
-                        // the stored primary address only in letter case, or an alias, is left out
-                        // without raising the invalid-users warning.
-                        if (user.PrimaryEmail.Equals(p_strUserID))
+                        // Letter case does not matter in an address. An alias is left out without
+                        // raising the invalid-users warning.
+                        if (user.PrimaryEmail.Equals(p_strUserID, StringComparison.OrdinalIgnoreCase))
                         {
                             bIsSuccess = true;
                         }
