@@ -798,8 +798,9 @@ namespace GoogleMailDownloaderDataSource
                                             bool setmailflag = false;
                                             // A GetMailFlag result of 0 means the SEEN flag is not
                                             // set. The message is then flagged again as unseen, so
-                                            // the backup leaves its read state as it was.
-                                            int retval = impClient.GetMailFlag(emailFull, "SEEN");
+                                            // the backup leaves its read state as it was. A null
+                                            // entry has no flags and is handled below.
+                                            int retval = emailFull == null ? -1 : impClient.GetMailFlag(emailFull, "SEEN");
                                             if (retval == 0)
                                             {
                                                 Console.WriteLine("This Is UnSeen Mail" + emailFull.Subject.ToString());
@@ -1084,7 +1085,11 @@ namespace GoogleMailDownloaderDataSource
                     {
 
                         // With fewer than 50 messages the whole set is fetched in one request.
-                        Mybundle = impClient.FetchHeaders(ms);
+                        // After the parts of an earlier pass, only the messages they left are.
+                        MessageSet m_RestSet = new MessageSet();
+                        for (int k = msgCount - noOfMessages; k < msgCount; k++)
+                            m_RestSet.InsertId(ms.GetId(k));
+                        Mybundle = impClient.FetchHeaders(noOfMessages == msgCount ? ms : m_RestSet);
                         if (Mybundle == null)
                         {
                             return result;
@@ -1313,11 +1318,14 @@ namespace GoogleMailDownloaderDataSource
             }
             Directory.CreateDirectory(Path);
             // Removes the characters Windows forbids in file names. For example, the subject "Re:
-            // a/b?" gives "Re ab.eml". Two messages with the same subject map to the same file.
+            // a/b?" gives "Re ab.eml".
             m_strNewFileName = System.Text.RegularExpressions.Regex.Replace((email.Subject.ToString() + ".eml"), "[\\\\/:*?\"<>|]", "");
+            string folderPath = Path;
             Path = Path = System.IO.Path.Combine(Path, m_strNewFileName);
-            // Opened in append mode, so a second message that maps to an existing name is added to
-            // the end of that file rather than replacing it.
+            // A second message with the same subject gets a numeric suffix: name_1.eml, then
+            // name_2.eml, and so on, so each message has a file of its own.
+            for (int iCheckLoopFlag = 1; File.Exists(Path); iCheckLoopFlag++)
+                Path = System.IO.Path.Combine(folderPath, System.IO.Path.GetFileNameWithoutExtension(m_strNewFileName) + "_" + iCheckLoopFlag + ".eml");
             writer = new StreamWriter(Path, true);
             writer.WriteLine(email.GetMime());
             writer.Close();

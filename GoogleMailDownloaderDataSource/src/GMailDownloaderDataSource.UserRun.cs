@@ -527,7 +527,7 @@ namespace GoogleMailDownloaderDataSource
             string sMethodName = "PauseResume()";
             bool backResult = false;
 
-            ICloudReader objCloudReader = null;
+            ICloudReader objCloudReader = m_Reader2Obj;
             try
             {
                 // true stops the reader, and false resets it before resuming, so the resume starts

@@ -119,6 +119,9 @@ namespace Chilkat
             get { return m_message.BodyParts.OfType<TextPart>().Select(p => p.ContentType.Charset).FirstOrDefault(c => c != null) ?? "utf-8"; }
         }
 
+        /// <summary>The HTML body, or null when the mail has none.</summary>
+        public string GetHtmlBody() { return m_message.HtmlBody; }
+
         /// <summary>The HTML body in the charset named (UTF-8 when the name is not a charset).</summary>
         public byte[] GetMbHtmlBody(string charset)
         {

@@ -50,10 +50,11 @@ namespace GMailBackup.Tests.DataSourceTests
         [Fact]
         public void BackupEmail_SavesTheRangesMailsAsEmlPerFolder_AndReportsEachFolder()
         {
+            TestImap.Seed(Gmail, GmailPassword, "INBOX", "Invoice 1");
             Assert.True(Backup(GmailPassword).Start(m_from, m_to, false, "run1", 100, "RANGE"));
 
             string run = Path.Combine(m_destination, "Profile", Gmail, "run1");
-            Assert.Equal(new[] { "Invoice 1.eml", "Invoice 2.eml" }, Files(Path.Combine(run, "INBOX")));
+            Assert.Equal(new[] { "Invoice 1.eml", "Invoice 1_1.eml", "Invoice 2.eml" }, Files(Path.Combine(run, "INBOX")));
             Assert.Equal(new[] { "Receipt 1.eml" }, Files(Path.Combine(run, "Receipts")));
             Assert.Contains("Subject: Invoice 1", File.ReadAllText(Path.Combine(run, "INBOX", "Invoice 1.eml")));
             Assert.Equal(new[] { "login " + Gmail, "mailbox", "folder INBOX 2 Completed", "folder Receipts 2 Completed" },

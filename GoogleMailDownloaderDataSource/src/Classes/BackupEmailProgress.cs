@@ -435,6 +435,9 @@ namespace GoogleMailDownloaderDataSource.Classes
                     this.m_objGlobalMailBoxID.m_strMailboxID = Guid.NewGuid().ToString();
                     this.m_objGlobalMailBoxID.m_strReaderID = "";
                     this.m_objGlobalMailBox = new Mailbox(this.m_objGlobalMailBoxID, "Personel Folder");
+                    // An earlier Start released the folder caches when it ended.
+                    this.m_htMailBoxMaintainer = new Hashtable();
+                    this.m_htChileParentFolderMaintainer = new Hashtable();
 
                     //To get Folders   
                     Mailboxes mailBoxNames = getAllFolders(imapClient, f_strNewPath);
@@ -710,7 +713,7 @@ namespace GoogleMailDownloaderDataSource.Classes
             finally
             {
                 // Runs on every exit, including a failed login. Afterwards the hashtables and
-                // mailbox objects are null for this instance.
+                // mailbox objects are null until the next Start makes them again.
                 this.m_objGlobalMailBox = null;
                 this.m_objGlobalMailBoxID = null;
                 this.m_htChileParentFolderMaintainer = null;
@@ -1145,12 +1148,16 @@ namespace GoogleMailDownloaderDataSource.Classes
                     int i;
                     if (totalParts == 0)
                     {
-                        emailBundleHeader = impClient.FetchHeaders(ms);
+                        // After the batches of an earlier pass, only the messages they left are fetched.
+                        MessageSet partsRemaining = new MessageSet();
+                        for (int j = headerOriginal - n; j < headerOriginal; j++)
+                            partsRemaining.InsertId(ms.GetId(j));
+                        emailBundleHeader = impClient.FetchHeaders(n == headerOriginal ? ms : partsRemaining);
                         // A null header fetch ends the method with false.
                         if (emailBundleHeader == null) { return loopResult; }
                         bool bWriteOK = SaveEmlFromMSet(impClient, emailBundleHeader, fName, UName, PassWord, ms);
                         if (bWriteOK)
-                            CopyMailsToTrash(ms, impClient);
+                            CopyMailsToTrash(n == headerOriginal ? ms : partsRemaining, impClient);
 
 
                         // Trial limit: processing stops once more than 25 messages have been
@@ -1169,9 +1176,11 @@ namespace GoogleMailDownloaderDataSource.Classes
                     else
                     {
 
+                        // The range carries across batches, so each batch fetches the next 50
+                        // indexes of ms.
+                        int starts = 0; int ends = 49;
                         for (int loopIndex = 1; loopIndex <= totalParts; loopIndex++)
                         {
-                            int starts = 0; int ends = 100;
                             MessageSet partsToProcess = new MessageSet();
                             for (int j = starts; j <= ends; j++)
                             {
@@ -1182,9 +1191,9 @@ namespace GoogleMailDownloaderDataSource.Classes
 
                             if (emailBundleHeader == null) { return loopResult; }
 
-                            bool bWriteOK = SaveEmlFromMSet(impClient, emailBundleHeader, fName, UName, PassWord, ms);
+                            bool bWriteOK = SaveEmlFromMSet(impClient, emailBundleHeader, fName, UName, PassWord, partsToProcess);
                             if (bWriteOK)
-                                CopyMailsToTrash(ms, impClient);
+                                CopyMailsToTrash(partsToProcess, impClient);
 
                             if (PrinoVex.Gadgets.Util.IsFullVersion() == false && m_iMailCount > 25)
                                 return true;
@@ -1192,13 +1201,13 @@ namespace GoogleMailDownloaderDataSource.Classes
                             if (OnProgressEvent != null)
                                 OnProgressEvent(this, new OnProgressEventArgs(f_strUserName, f_strMessage, starts));
 
-                            starts = starts + 100;
-                            ends = ends + 100;
+                            starts = starts + 50;
+                            ends = ends + 50;
 
                         }
 
 
-                        i = totalParts * 100;
+                        i = totalParts * 50;
                     }
                     n = headerOriginal - i;
                     i = n;
@@ -1504,7 +1513,8 @@ namespace GoogleMailDownloaderDataSource.Classes
                                             {
                                                 {
                                                     m_objLogFile.Fatal("Deleting Mail :- count= " + "(" + m_iDeleteCount++.ToString() + ")" + "    subject=" + email.Subject.ToString());
-                                                    bReturnValue = true;
+                                                    // Only a mail whose .eml was written may go to the trash.
+                                                    bReturnValue = System.IO.File.Exists(destinationPath3);
                                                 }
                                             }
                                         }
@@ -1550,7 +1560,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                                                 if (PrinoVex.Gadgets.Util.IsFullVersion() == false && m_iMailCount > 25)
                                                 {
                                                     System.IO.File.Delete(destinationPath3);
-                                                    return bReturnValue;
+                                                    return false;
                                                 }
                                                 objWriteEmailEntry = new OnWriteEmailEntry(email, destinationPath3, f_strOutputFormat);
                                                 objWriteEmailEntry.EML_WRITE_DESTINATION_PATH = destinationPath3;
@@ -1565,6 +1575,8 @@ namespace GoogleMailDownloaderDataSource.Classes
                                                     OnMailReadEvent(this, new OnMailReadEventArgs(p_strUserName, "imap.gmail.com", p_FolderNameToProces, destinationPath3, email, f_iPercentageWhole, Convert.ToString(m_dRate)));
                                                 else if (OnWriteEmail != null && OnWriteEmail(this, objWriteEmailEntry))
                                                     OnMailReadEvent(this, new OnMailReadEventArgs(p_strUserName, "imap.gmail.com", p_FolderNameToProces, destinationPath3, email, f_iPercentageWhole, Convert.ToString(m_dRate)));
+                                                else
+                                                    bReturnValue = false;
                                             }
                                         }
                                         catch (Exception)
@@ -1660,7 +1672,7 @@ namespace GoogleMailDownloaderDataSource.Classes
                     p_objSysMessagingObject.SenderName = p_ChilkatEmail.FromName;
                     p_objSysMessagingObject.SenderEmailAddress = p_ChilkatEmail.FromAddress;
                 }
-                p_objSysMessagingObject.HTMLBody = p_ChilkatEmail.GetMbHtmlBody(p_ChilkatEmail.Body).ToString();
+                p_objSysMessagingObject.HTMLBody = p_ChilkatEmail.GetHtmlBody();
                 p_objSysMessagingObject.Subject = p_ChilkatEmail.Subject;
                 String temp = string.Empty;
                 int i;

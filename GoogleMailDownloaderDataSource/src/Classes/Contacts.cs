@@ -530,17 +530,17 @@ namespace GoogleMailDownloaderDataSource.Classes
         {
             try
             {
-                // First delete the file if exists 
+                // Characters not valid in a file name are replaced with '_'.
                 foreach (char c in f_invalid)
                 {
                     sEmail = sEmail.Replace(c, '_');
                 }
-                // The name is cleaned of invalid characters, but an existing file with the same
-                // name is deleted. Two contacts that share an address or name therefore leave only
-                // the last card.
-                strDestination = strDestination + "\\" + sEmail + ".vcf";
-                if (File.Exists(strDestination))
-                    File.Delete(strDestination);
+                // The name is cleaned of invalid characters. A second contact with the same name
+                // gets a numeric suffix: name_1.vcf, then name_2.vcf, and so on.
+                string strCardPath = strDestination + "\\" + sEmail;
+                strDestination = strCardPath + ".vcf";
+                for (int iCheckLoopFlag = 1; File.Exists(strDestination); iCheckLoopFlag++)
+                    strDestination = strCardPath + "_" + iCheckLoopFlag + ".vcf";
 
                 FileStream fileStream = File.Create(strDestination);
 
