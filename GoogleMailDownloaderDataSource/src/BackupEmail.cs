@@ -1086,10 +1086,14 @@ namespace GoogleMailDownloaderDataSource
 
                         // With fewer than 50 messages the whole set is fetched in one request.
                         // After the parts of an earlier pass, only the messages they left are.
-                        MessageSet m_RestSet = new MessageSet();
-                        for (int k = msgCount - noOfMessages; k < msgCount; k++)
-                            m_RestSet.InsertId(ms.GetId(k));
-                        Mybundle = impClient.FetchHeaders(noOfMessages == msgCount ? ms : m_RestSet);
+                        MessageSet m_RestSet = ms;
+                        if (noOfMessages < msgCount)
+                        {
+                            m_RestSet = new MessageSet();
+                            for (int k = msgCount - noOfMessages; k < msgCount; k++)
+                                m_RestSet.InsertId(ms.GetId(k));
+                        }
+                        Mybundle = impClient.FetchHeaders(m_RestSet);
                         if (Mybundle == null)
                         {
                             return result;

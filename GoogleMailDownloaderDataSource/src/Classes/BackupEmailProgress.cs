@@ -1149,15 +1149,19 @@ namespace GoogleMailDownloaderDataSource.Classes
                     if (totalParts == 0)
                     {
                         // After the batches of an earlier pass, only the messages they left are fetched.
-                        MessageSet partsRemaining = new MessageSet();
-                        for (int j = headerOriginal - n; j < headerOriginal; j++)
-                            partsRemaining.InsertId(ms.GetId(j));
-                        emailBundleHeader = impClient.FetchHeaders(n == headerOriginal ? ms : partsRemaining);
+                        MessageSet partsRemaining = ms;
+                        if (n < headerOriginal)
+                        {
+                            partsRemaining = new MessageSet();
+                            for (int j = headerOriginal - n; j < headerOriginal; j++)
+                                partsRemaining.InsertId(ms.GetId(j));
+                        }
+                        emailBundleHeader = impClient.FetchHeaders(partsRemaining);
                         // A null header fetch ends the method with false.
                         if (emailBundleHeader == null) { return loopResult; }
                         bool bWriteOK = SaveEmlFromMSet(impClient, emailBundleHeader, fName, UName, PassWord, ms);
                         if (bWriteOK)
-                            CopyMailsToTrash(n == headerOriginal ? ms : partsRemaining, impClient);
+                            CopyMailsToTrash(partsRemaining, impClient);
 
 
                         // Trial limit: processing stops once more than 25 messages have been
