@@ -30,19 +30,20 @@ def gmail_ok(command, argument):
 
 
 def client_to_server(client, server, commands):
-    """Relays the client's commands and remembers each tag's command and first argument."""
+    """Relays the client's commands and remembers each tag's command and first argument, before
+    dovecot can answer it."""
     buffer = b""
     while True:
         data = client.recv(65536)
         if not data:
             break
-        server.sendall(data)
         buffer += data
         while b"\r\n" in buffer:
             line, buffer = buffer.split(b"\r\n", 1)
             match = COMMAND.match(line)
             if match:
                 commands[match.group(1)] = (match.group(2).upper(), match.group(3) or b"")
+        server.sendall(data)
 
 
 def server_to_client(server, client, commands):

@@ -58,7 +58,7 @@ namespace GMailBackup.Tests.DataSourceTests
                 mapping.Rows.Add(user);
             source.m_SelectedUsersDetails = mapping;
             source.eveExportStatus += (item, ok, count) => { lock (m_exported) m_exported.Add(item.FolderPath.Split('\\')[0] + " " + ok + " " + count); };
-            source.OnEntryFound += (sender, e) => m_entries.Add(e);
+            source.OnEntryFound += (sender, e) => { lock (m_entries) m_entries.Add(e); };
             source.OnLoginFailed += m_invalidLogins.Add;
             source.OnDownloadSuccess += (sender, e) => m_completedUsers.Add(e.ENTRY_BELONG_USER_NAME);
 

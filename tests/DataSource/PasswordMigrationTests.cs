@@ -48,7 +48,7 @@ namespace GMailBackup.Tests.DataSourceTests
             source.eveExportStatus += (item, ok, count) => { lock (m_exported) m_exported.Add(item.Subject + " " + ok); };
             source.OnLoginFailed += m_invalidLogins.Add;
             source.OnDownloadSuccess += (sender, e) => m_completed.Add(e.ENTRY_BELONG_USER_NAME);
-            source.OnEntryFound += (sender, e) => m_entries.Add(Tuple.Create(e.DOWNLOAD_TYPE, e.ENTRY_COUNT));
+            source.OnEntryFound += (sender, e) => { lock (m_entries) m_entries.Add(Tuple.Create(e.DOWNLOAD_TYPE, e.ENTRY_COUNT)); };
 
             ClsGMailDownLoadOptions options = new ClsGMailDownLoadOptions(true, true, true, true, false, OUTPUT_MAILSTORE_TYPE.IBM_VERSE, m_destination,
                 DateTime.MinValue, DateTime.MinValue, false, "1", Path.GetTempPath(), null, false, null);

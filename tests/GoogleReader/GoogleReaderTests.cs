@@ -46,7 +46,7 @@ namespace GMailBackup.Tests.GoogleReaderTests
             reader.eGetMail += m => { lock (m_mails) m_mails.Add((Mail)m); };
             reader.eveContactEntry += (file, user, table) => m_contacts.Add(table.Copy());
             reader.eveCalendarEntry += (calendar, name, user) => m_calendars.Add((Events)calendar);
-            reader.eveDocumentdownload += (path, user, name) => m_documents.Add(new[] { path, user, name, File.ReadAllText(path) });
+            reader.eveDocumentdownload += (path, user, name) => { lock (m_documents) m_documents.Add(new[] { path, user, name, File.ReadAllText(path) }); };
             reader.eventMailboxCompletion += m_completed.Add;
             m_scanned = reader.Scan(new DownloadParams
             {
