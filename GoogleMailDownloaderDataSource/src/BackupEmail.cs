@@ -1086,14 +1086,14 @@ namespace GoogleMailDownloaderDataSource
 
                         // With fewer than 50 messages the whole set is fetched in one request.
                         // After the parts of an earlier pass, only the messages they left are.
-                        MessageSet m_RestSet = ms;
+                        MessageSet partsRemaining = ms;
                         if (noOfMessages < msgCount)
                         {
-                            m_RestSet = new MessageSet();
+                            partsRemaining = new MessageSet();
                             for (int k = msgCount - noOfMessages; k < msgCount; k++)
-                                m_RestSet.InsertId(ms.GetId(k));
+                                partsRemaining.InsertId(ms.GetId(k));
                         }
-                        Mybundle = impClient.FetchHeaders(m_RestSet);
+                        Mybundle = impClient.FetchHeaders(partsRemaining);
                         if (Mybundle == null)
                         {
                             return result;
