@@ -843,14 +843,14 @@ namespace GoogleMailDownloaderDataSource
                                         {
                                             // A failure reading a message does not skip it. The
                                             // error text travels with the OnMailReadEvent below,
-                                            // and once set it stays attached to every later
-                                            // message in this bundle.
+                                            // and is cleared once reported.
                                             strExceptionMessage = ee.Message + "|" + ee.StackTrace;
                                         }
                                         if (OnMailReadEvent != null)
                                         {
                                             String strSubject = emailFull.Subject;
                                             OnMailReadEvent(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, m_strNewPath, emailFull, perCount, strExceptionMessage));
+                                            strExceptionMessage = null;
                                         }
                                     }
                                     catch (Exception ee)
@@ -1014,8 +1014,7 @@ namespace GoogleMailDownloaderDataSource
                                                 String strSubject = email.Subject;
                                                 OnMailReadEvent(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, m_strNewPath, email, perCount, strExceptionMessage));
                                                 // The error text is cleared after each report so it
-                                                // does not stick to later messages. The full-group
-                                                // branch above does not clear it.
+                                                // does not stick to later messages.
                                                 strExceptionMessage = null;
                                             }
                                         }
@@ -1098,7 +1097,7 @@ namespace GoogleMailDownloaderDataSource
                         {
                             return result;
                         }
-                        SaveEmlFromMSet(impClient, Mybundle, fName, UName, PassWord, ms);
+                        SaveEmlFromMSet(impClient, Mybundle, fName, UName, PassWord, partsRemaining);
                         for (int i = 0; i < Mybundle.MessageCount; i++)
                         {
                             try
@@ -1244,6 +1243,10 @@ namespace GoogleMailDownloaderDataSource
                             // intYear and m_strNewPath are passed in, but generateEMLPath builds
                             // its own path and year from the message.
                             generateEMLPath(email, intYear, m_strNewPath, fname);
+                            if (OnMailReadEvent != null)
+                            {
+                                OnMailReadEvent(this, new OnMailReadEventArgs(userName, "imap.gmail.com", fname, m_strNewPath, email, PercentageWhole, null));
+                            }
                         }
                         catch (Exception ee)
                         {

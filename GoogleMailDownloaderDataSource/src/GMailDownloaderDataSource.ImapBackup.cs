@@ -384,9 +384,8 @@ namespace GoogleMailDownloaderDataSource
                                         catch (Exception ex)
                                         {
                                             // The exception text and stack trace are joined with
-                                            // '|' and passed to the next read event. In this
-                                            // branch strMessage is never cleared, so it carries
-                                            // over to every later message in the batch.
+                                            // '|' and passed to the next read event, then cleared
+                                            // once reported.
                                             strMessage = ex.Message + "|" + ex.StackTrace;
                                         }
 
@@ -397,6 +396,7 @@ namespace GoogleMailDownloaderDataSource
                                             // message.
                                             var varSubject = emailWithBundle.Subject;
                                             m_MailRead(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, emailWithBundle, counter, strMessage));
+                                            strMessage = null;
                                         }
                                     }
                                     catch (Exception ex)
@@ -611,14 +611,23 @@ namespace GoogleMailDownloaderDataSource
                     int dif;
                     int i2 = 0;
                     // Fewer than 50 messages: the whole set is fetched in one request, and the
-                    // remaining count is set to ms.Count.
+                    // remaining count is set to ms.Count. After the groups of an earlier pass,
+                    // only the messages they left are fetched.
                     if (groupCount == 0)
                     {
-                        eBundle = impClient.FetchHeaders(ms);
+                        MessageSet remaining = ms;
+                        if (MesCink < MesSetCount)
+                        {
+                            remaining = new MessageSet();
+                            for (int z = MesSetCount - MesCink; z < MesSetCount; z++)
+                                remaining.InsertId(ms.GetId(z));
+                        }
+                        eBundle = impClient.FetchHeaders(remaining);
                         if (eBundle == null)
                         {
                             return istatus;
                         }
+                        SaveEmlFromMSet(impClient, eBundle, fName, UName, PassWord, remaining);
                         for (int j = 0; j < eBundle.MessageCount; j++)
                         {
                             try
@@ -658,6 +667,7 @@ namespace GoogleMailDownloaderDataSource
                             {
                                 return istatus;
                             }
+                            SaveEmlFromMSet(impClient, eBundle, fName, UName, PassWord, group);
                             for (int j = 0; j < eBundle.MessageCount; j++)
                             {
                                 // index only advances when a read handler is attached. Without
@@ -758,6 +768,10 @@ namespace GoogleMailDownloaderDataSource
 
                             }
                             generateEMLPath(email, intYear, newPath, fname);
+                            if (m_MailRead != null)
+                            {
+                                m_MailRead(this, new OnMailReadEventArgs(userName, "imap.gmail.com", fname, newPath, email, PercentageWhole, null));
+                            }
                         }
                         catch (Exception ex)
                         {

@@ -1745,7 +1745,7 @@ namespace PrinoVex.GoogleReader
 
                     Console.WriteLine("ACTUAL FROM DATE:: " + DateFrom);
 
-                    string query = "after:" + (DateFrom.Date).ToString("yyyy/M/dd") + " before:" + (DateTo.Date).ToString("yyyy/M/dd") + " label:" + LabelID;
+                    string query = "after:" + (DateFrom.Date).ToString("yyyy/M/dd", System.Globalization.CultureInfo.InvariantCulture) + " before:" + (DateTo.Date).ToString("yyyy/M/dd", System.Globalization.CultureInfo.InvariantCulture) + " label:" + string.Format("\"{0}\"", LabelID);
                     request.Q = query;
                 }
                 else

@@ -51,15 +51,19 @@ namespace GMailBackup.Tests.DataSourceTests
         public void BackupEmail_SavesTheRangesMailsAsEmlPerFolder_AndReportsEachFolder()
         {
             TestImap.Seed(Gmail, GmailPassword, "INBOX", "Invoice 1");
+            string[] receipts = Enumerable.Range(2, 51).Select(i => "Receipt " + i).ToArray();
+            TestImap.Seed(Gmail, GmailPassword, "Receipts", receipts);
             Assert.True(Backup(GmailPassword).Start(m_from, m_to, false, "run1", 100, "RANGE"));
 
             string run = Path.Combine(m_destination, "Profile", Gmail, "run1");
             Assert.Equal(new[] { "Invoice 1.eml", "Invoice 1_1.eml", "Invoice 2.eml" }, Files(Path.Combine(run, "INBOX")));
-            Assert.Equal(new[] { "Receipt 1.eml" }, Files(Path.Combine(run, "Receipts")));
+            Assert.Equal(new[] { "Receipt 1" }.Concat(receipts).Select(r => r + ".eml").OrderBy(f => f), Files(Path.Combine(run, "Receipts")));
             Assert.Contains("Subject: Invoice 1", File.ReadAllText(Path.Combine(run, "INBOX", "Invoice 1.eml")));
             Assert.Equal(new[] { "login " + Gmail, "mailbox", "folder INBOX 2 Completed", "folder Receipts 2 Completed" },
-                m_events.Where(e => !e.StartsWith("folder") || e.EndsWith("Completed")).Where(e => !e.StartsWith("progress")));
-            Assert.Equal("progress 200", m_events.Last());
+                m_events.Where(e => !e.StartsWith("folder") || e.EndsWith("Completed")).Where(e => !e.StartsWith("progress") && !e.StartsWith("mail ")));
+            Assert.Equal(new[] { "mail INBOX Invoice 1", "mail INBOX Invoice 2", "mail INBOX Invoice 1", "mail Receipts Receipt 1" }.Concat(receipts.Select(r => "mail Receipts " + r)),
+                m_events.Where(e => e.StartsWith("mail ")));
+            Assert.Equal("progress 400", m_events.Last());
         }
 
         [Fact]

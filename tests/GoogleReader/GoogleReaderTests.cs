@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -105,11 +106,22 @@ namespace GMailBackup.Tests.GoogleReaderTests
         }
 
         [Fact]
-        public void Scan_WithADateFilter_LeavesOutTheMailsOutsideIt()
+        public void Scan_WithADateFilter_LeavesOutTheMailsOutsideIt_OnAMachineWhoseDatesUseDots_AndInALabelWithASpace()
         {
-            Scan(false, "2026/03/01", "2026/03/31", TestGoogleDomain.Alice);
+            TestGoogleDomain.AddMail(TestGoogleDomain.Alice, "Team Notes", "a-team-1", "Team plan", "2026-03-15");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Scan(false, "01.03.2026", "31.03.2026", TestGoogleDomain.Alice);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
-            Assert.Equal(new[] { "Beta plan", "Welcome aboard" }, m_mails.Select(m => m.Subject).OrderBy(s => s));
+            Assert.Equal(new[] { "Beta plan", "Team plan", "Welcome aboard" }, m_mails.Select(m => m.Subject).OrderBy(s => s));
         }
 
         [Fact]
